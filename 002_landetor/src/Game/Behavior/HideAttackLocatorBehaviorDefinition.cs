@@ -1,0 +1,11 @@
+using landetor.Game.Behavior;
+
+namespace landetor.Game.Behavior
+{
+    /// <summary>
+    /// Holds no settings.
+    /// </summary>
+    public class HideAttackLocatorBehaviorDefinition : UnitBehaviorDefinition
+    {
+    }
+}

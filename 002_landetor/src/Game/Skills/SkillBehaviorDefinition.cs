@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace landetor.Game.Skills
+{
+	public abstract class SkillBehaviorDefinition : ScriptableObject
+	{
+
+	}
+}

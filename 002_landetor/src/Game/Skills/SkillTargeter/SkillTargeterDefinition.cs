@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace landetor.Game.Skills.SkillTargeter
+{
+	public abstract class SkillTargeterDefinition : ScriptableObject
+	{
+
+	}
+}
