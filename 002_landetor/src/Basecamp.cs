@@ -1,11 +1,8 @@
 using landetor.Game;
 using landetor.Menu;
-using landetor.UserProgress.LocationStateResolver.LocationState;
-using landetor.Gui.MetaGameElements;
 using landetor.Content;
 using landetor.UserProgress;
 using landetor.Client.Services;
-using landetor.Client.Analytics;
 using UnityEngine;
 
 namespace landetor

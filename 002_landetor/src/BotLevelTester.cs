@@ -2,8 +2,6 @@ using landetor.Game.Events;
 using TeltaRex.Core.Logging;
 using landetor.Client.DTO.Common;
 using landetor.Client.Conversion;
-using landetor.UserProgress.LocationStateResolver.LocationState.Computation.Entities;
-using landetor.Database;
 using landetor.Game;
 using landetor.GameLogic;
 using landetor.GameLogic.Replay;

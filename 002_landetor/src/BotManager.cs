@@ -2,8 +2,6 @@ using UnityEngine;
 using landetor.GameLogic;
 using landetor.GameLogic.Replay;
 using landetor.Game.Tutorial;
-using landetor.MatchDrop;
-using landetor.Stats;
 
 /// <summary>
 /// Lets a Bot take actions for one side while the game accepts input from that side.

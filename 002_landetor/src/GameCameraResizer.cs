@@ -1,5 +1,4 @@
 using landetor.Game;
-using landetor.Game.Logic;
 using landetor.GameLogic;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using landetor.GameLogic.Core.Helpers;
 using UnityEngine;
 
 namespace landetor

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using landetor.GameLogic;
 using landetor.GameLogic.Board.Unit;
-using landetor.GameLogic.Core.KeyValuePairs;
+using static landetor.GameLogic.Core.KeyValuePairs;
 using landetor.UserProgress.Data;
 using UnityEngine;
 

@@ -4,21 +4,14 @@ using TeltaRex.Core.Logging;
 using landetor;
 using landetor.Client.Services;
 using landetor.Common;
-using landetor.Common.Animation;
-using landetor.Common.Json;
 using landetor.Game;
 using landetor.Game.Attacks.Views;
 using landetor.Game.Board;
-using landetor.Game.Buffs;
 using landetor.Game.Events;
 using landetor.Game.Skills.Logic;
-using landetor.Game.VS;
 using landetor.GameLogic;
-using landetor.GameLogic.AI;
 using landetor.GameLogic.Board;
-using landetor.GameLogic.Board.Movement;
 using landetor.GameLogic.Board.Unit;
-using landetor.GameLogic.Buffs.Logic;
 using landetor.GameLogic.Core;
 using landetor.Scripts;
 using landetor.Sound;
@@ -612,7 +605,7 @@ namespace landetor
 
             if (level.introUnit != null)
             {
-                unitIntro = RenderUtil.InstantiatePrefab(gameViewSetup.unitIntroPrefab);
+                unitIntro = RenderUtil.InstantiatePrefab<UnitIntroSequence>(gameViewSetup.unitIntroPrefab);
                 unitIntro.Init(level.introUnit, level.GetEnemyLevel((int)ApplicationModel.difficulty));
                 gameLogic.SetPaused(true, true);
             }

@@ -11,33 +11,21 @@ using landetor.Common;
 using landetor.Common.LocalNotifications;
 using landetor.Content;
 using landetor.Game;
-using landetor.Game.PersistentData;
 using landetor.GameLogic.Core;
 using landetor.GameLogic.Replay;
 using landetor.GameLogic.Services;
-using landetor.Input;
 using landetor.Menu;
 using landetor.Scripts;
 using landetor.Sound;
 using landetor.UserProgress;
 using landetor.UserProgress.Data;
 using UnityEngine;
-using landetor.Extensions;
-using landetor.Game.Editor;
 using landetor.GameLogic;
 using landetor.GameLogic.Data;
 using landetor.GameLogic.Board.Unit;
-using landetor.GameLogic.Mutators;
-using landetor.GameLogic.Board.Tile;
-using landetor.Core.Geometry;
-using landetor.Core.Math;
-using landetor.Game.PersistentData.TemplateOptions;
-using landetor.Menu.UserGeneratedContent;
 using landetor.GameLogic.Board;
-using landetor.Game.UserSelectedSettings;
 using landetor.Client.DTO.Universe;
 using Newtonsoft.Json;
-using landetor.Extras;
 
 namespace landetor
 {

@@ -1,39 +1,13 @@
 using System.Collections.Generic;
-using ArabicSupport;
-using PG.Client;
-using Landetor.ServiceLayer.JsonConverters;
-using landetor.Assets.Scripts;
-using landetor.Assets.Scripts.Loot;
 using landetor.GameLogic;
 using landetor.GameLogic.Board.Unit;
-using landetor.Loot.Data;
 using landetor.Menu;
-using landetor.Menu.Navigation;
-using landetor.Newtonsoft.Json;
-using landetor.Newtonsoft.Json.Converters;
-using landetor.Services;
 using landetor.UserProgress;
 using landetor.UserProgress.Data;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using NetworkManager = landetor.Services.NetworkManager;
 using Object = UnityEngine.Object;
 using landetor.Game;
-using UnityEngine.Assertions;
-using landetor.Game.Achievements_;
-using landetor.Game.Logic;
-using landetor.Game.Story;
-using landetor.GameLogic.Board.Grid;
-using landetor.GameLogic.Combat;
-using landetor.GameLogic.Core.BezierPath;
-using landetor.GameLogic.Movement;
-using landetor.Loot.Data.LootSources;
-using landetor.Menu.Cards;
-using landetor.Menu.MissionStart;
-using landetor.Test.TestHelpers;
-using landetor.GameLogic.Core.Helpers;
-using landetor.GameLogic.Maps;
-using landetor.Game.Models;
 
 namespace landetor
 {

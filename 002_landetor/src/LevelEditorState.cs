@@ -7,7 +7,6 @@ using landetor.GameLogic.Board;
 using landetor.GameLogic.Board.Definition;
 using landetor.GameLogic.Board.Unit;
 using landetor.GameLogic.Core;
-using landetor.GameLogic.Execution;
 using landetor.Scripts;
 using landetor.Common;
 using landetor.Game.Board;

@@ -7,22 +7,17 @@ using landetor.Common;
 using landetor.Content;
 using landetor.Game;
 using landetor.GameLogic;
-using landetor.GameLogic.AI;
 using landetor.GameLogic.Replay;
-using landetor.Input;
+using landetor.Controls;
 using landetor.Menu;
 using landetor.Sound;
 using landetor.UserProgress;
 using landetor.UserProgress.Data;
 using TeltaRex.Core.Logging;
 using TeltaRex.Core;
-using landetor.Client.Services.Gameplay.Configuration;
 using landetor.Assets.Source.Client.Response;
-using landetor.Assets.Source.Profile;
 using landetor.Assets.Source.Game;
-using landetor.Assets.Source.Content;
 using landetor.Assets.Source.Menu;
-using landetor.Constants;
 
 namespace landetor
 {
@@ -587,7 +582,7 @@ namespace landetor
 		public void FastForwardTo(int turn, Side side)
 		{
 			int safetyCount = 1000;
-			gameLogic.SetPaused(paused: false);
+			gameLogic.SetPaused(false, false);
 			while (safetyCount-- > 0 && (gameLogic.GetTurn() < turn || (gameLogic.GetTurn() == turn && gameLogic.GetTurnSide() != side)))
 			{
 				FixedUpdate();

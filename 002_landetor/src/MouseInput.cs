@@ -1,14 +1,9 @@
 using TeltaRex.Core.Logging;
 using landetor;
-using landetor.Art;
 using landetor.Common;
-using landetor.Effect;
 using landetor.Game;
-using landetor.Game.Abilities;
 using landetor.Game.Board;
-using landetor.Game.Board.Unit;
 using landetor.Game.Events;
-using landetor.Game.Utils.Ux;
 using landetor.GameLogic;
 using landetor.GameLogic.Board;
 using landetor.GameLogic.Core;
@@ -16,8 +11,6 @@ using landetor.Menu;
 using landetor.Scripts;
 using landetor.Sound;
 using landetor.UserProgress;
-using landetor.Utils;
-using landetor.Utils.Ux;
 using UnityEngine;
 
 /// <summary>

@@ -139,7 +139,7 @@ namespace landetor
 			
 			
 
-			GameLogic.GameRoundValues gameRoundValues = new GameLogic.GameRoundValues(playerUnits, location, ApplicationModel.difficulty, universe, seed , unitLootSeed, true);
+			GameLogic.GameRoundValues gameRoundValues = new GameLogic.GameRoundValues(playerUnits, location, ApplicationModel.difficulty, universe, seed , unitLootSeed, true, false, null, null);
 			gameLogic.StartLevel(gameRoundValues);
 				
 			replayManager.OnStartLevel(location.level, gameRoundValues);

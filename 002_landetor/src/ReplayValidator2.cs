@@ -67,7 +67,7 @@ namespace landetor
 			ApplicationModel.playerUnitsFixedProgress = replayData.startState.units;
 			ApplicationModel.heroFixedProgress = replayData.startState.hero;
 				
-			GameRoundValues gameRoundValues = new GameRoundValues(playerUnits, location, ApplicationModel.difficulty, globals.universe, replayData.startState.seed, replayData.startState.seed , true);
+			GameRoundValues gameRoundValues = new GameRoundValues(playerUnits, location, ApplicationModel.difficulty, globals.universe, replayData.startState.seed, replayData.startState.seed , true, false, null, null);
 			gameLogic.StartLevel(gameRoundValues);
 			replayManager.StartReplay(replayData);
 

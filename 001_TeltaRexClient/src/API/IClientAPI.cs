@@ -27,7 +27,7 @@ namespace TeltaRex.Client.API
         /// <summary>
         /// Pass peek true to check without consuming the pending error.
         /// </summary>
-        bool UniverseMissingError(bool peek);
+        bool UniverseMissingError(bool peek = false);
         void Update();
         void OnApplicationFocus(bool hasFocus);
         long SendGameEvent(GameEvent gameEvent, bool onlineEvent);

@@ -4,7 +4,6 @@ using TeltaRex.Client.API.DataTypes;
 using TeltaRex.Client.Config;
 using TeltaRex.Client.Session;
 using TeltaRex.Client.Web;
-using TeltaRex.Client.Web.DTO.Response.Account;
 using Error = TeltaRex.Client.API.DataTypes.Error;
 
 namespace TeltaRex.Client.Connectors

@@ -3,10 +3,8 @@ using System.Text;
 using TeltaRex.Client.API;
 using TeltaRex.Client.Config;
 using landetor.Client.Services;
-using landetor.Game.Gem.Services;
 using landetor.Scripts;
 using UnityEngine;
-using ApplicationUtils = TeltaRex.Client.System.ApplicationUtils;
 
 namespace landetor.Common
 {

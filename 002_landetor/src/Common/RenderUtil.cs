@@ -1,16 +1,11 @@
-using TeltaRex.Client.Services.Loggers;
 using TeltaRex.Core.Logging;
 using landetor.Scripts;
 using UnityEngine;
 
 namespace landetor.Common
 {
-	public class RenderUtil
+	public static class RenderUtil
 	{
-		public RenderUtil()
-		{
-		}
-
 		/// <summary>
 		/// Cached once, so the tint methods avoid a string lookup per renderer.
 		/// </summary>
@@ -24,7 +19,7 @@ namespace landetor.Common
 			Debug.DrawLine(position + new Vector3(-0.5f, 0, 0.5f), position + new Vector3(-0.5f, 0, -0.5f), color);
 		}
 
-		public static void DestroyChildren(GameObject gameObject)
+		public static void DestroyChildren(this GameObject gameObject)
 		{
 			if (gameObject)
 			{
@@ -37,7 +32,7 @@ namespace landetor.Common
 			}
 		}
 
-		public static void DestroyChildren(Transform transform)
+		public static void DestroyChildren(this Transform transform)
 		{
 			if (transform)
 			{
@@ -113,7 +108,7 @@ namespace landetor.Common
 			}
 		}
 
-		public static void ColorChildrenParticleEffects(GameObject gameObject, Color color, bool keepAlpha = true)
+		public static void ColorChildrenParticleEffects(this GameObject gameObject, Color color, bool keepAlpha = true)
 		{
 			if (gameObject)
 			{
@@ -226,7 +221,7 @@ namespace landetor.Common
 		/// Canvases and renderers are set separately, since Canvas is not a Renderer but both need
 		/// the same layer to sort together.
 		/// </summary>
-		public static void SetSortingLayer(Transform transform, int sortingLayerId)
+		public static void SetSortingLayer(this Transform transform, int sortingLayerId)
 		{
 			Canvas[] renderers = transform.GetComponentsInChildren<Canvas>(true);
 			foreach (Canvas render in renderers)
@@ -317,6 +312,14 @@ namespace landetor.Common
 			return null;
 		}
 
+		/// <summary>
+		/// Same as above for a prefab referenced by one of its components.
+		/// </summary>
+		public static T InstantiatePrefab<T>(T prefab, Transform parent = null, int index = -1) where T : Component
+		{
+			return prefab ? InstantiatePrefab<T>(prefab.gameObject, parent, index) : null;
+		}
+
 		public static string GetHierarchyString(GameObject gameObject)
 		{
 			string hierarchyString = string.Empty;
@@ -354,7 +357,7 @@ namespace landetor.Common
 		/// </summary>
 		/// <param name="gameObject">The object to change renderers.</param>
 		/// <param name="material">The material to use.</param>
-		public static void SetSkinnedRendererMaterial(GameObject gameObject, Material material)
+		public static void SetSkinnedRendererMaterial(this GameObject gameObject, Material material)
 		{
 			if (material && gameObject)
 			{

@@ -12,8 +12,8 @@ namespace landetor.Game
         /// Both boards are kept only to size the world origin and to pick the board for baseline
         /// lookups; the static conversions do not use them.
         /// </summary>
-        private readonly Board playerBoard;
-        private readonly Board enemyBoard;
+        private readonly GameLogic.Board.Board playerBoard;
+        private readonly GameLogic.Board.Board enemyBoard;
 
         // Measured in game coordinates, the origo of the world
         private readonly Vector2 worldOrigoInGameCoords;
@@ -25,7 +25,7 @@ namespace landetor.Game
         /// Spacing values are read once here, so later changes to boardSpacing or grid spacing do
         /// not reach an existing converter's origin. The static methods read them on every call.
         /// </summary>
-        public CoordinateConverter(Board playerBoard, Board enemyBoard)
+        public CoordinateConverter(GameLogic.Board.Board playerBoard, GameLogic.Board.Board enemyBoard)
         {
             tweakValues = Globals.Get().tweakValues;
 
@@ -56,7 +56,7 @@ namespace landetor.Game
         /// </summary>
         public Vector2 GetBaseLinePosition(Side side)
         {
-            Board board = side == Side.Player ? playerBoard : enemyBoard;
+            GameLogic.Board.Board board = side == Side.Player ? playerBoard : enemyBoard;
             Vector2 pos = BoardToGame(new Vector2i(0, board.unitGrid.size.y - 1), side);
             pos.x = (board.unitGrid.size.x - 1) / 2.0f;
             pos.y += board.boardOffset;

@@ -9,7 +9,7 @@ using landetor.Game.Events;
 using landetor.Game.Tutorial;
 using landetor.GameLogic;
 using landetor.GameLogic.Board;
-using landetor.GameLogic.Core.KeyValuePairs;
+using static landetor.GameLogic.Core.KeyValuePairs;
 using landetor.Menu;
 using landetor.Scripts;
 using landetor.Sound;
@@ -365,7 +365,7 @@ namespace landetor.Game
 
 		private void ShowDynamicMoveTutorial()
 		{
-			dynamicMoveTutorial = RenderUtil.InstantiatePrefab(gameViewSetup.dynamicMoveTutorial);
+			dynamicMoveTutorial = RenderUtil.InstantiatePrefab<DynamicMoveTutorial>(gameViewSetup.dynamicMoveTutorial);
 			dynamicMoveTutorial.Show(gameLogic.playerBoard, gameViews, gameLogic.CanPressReinforce(), invalidMove.attacking);
 		}
 
@@ -457,7 +457,7 @@ namespace landetor.Game
 				// The completion flag is saved only at the end of the turn the tutorial names as
 				// its completion turn, and only when a flag is set. Ending any other turn leaves
 				// progress unchanged.
-				if (flag != FtueProgressionData.Flags.NONE && gameLogic.GetTurn() + 1 == tutorialState.GetCompletedOnTurn())
+				if (flag != FtueProgressionData.Flags.None && gameLogic.GetTurn() + 1 == tutorialState.GetCompletedOnTurn())
 				{
 					userProgression.ftueProgression.SetFtueProgressFlag(flag);
 				}
@@ -558,7 +558,7 @@ namespace landetor.Game
 			}
 		}
 
-		private void OnBoardTakeDamage(Board board)
+		private void OnBoardTakeDamage(GameLogic.Board.Board board)
 		{
 			// Reacts only to the enemy board below 5 hp. At 0 or less the low hp popup is removed,
 			// since the battle is over.

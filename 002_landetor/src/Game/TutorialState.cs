@@ -4,7 +4,6 @@ using landetor.Client.Services;
 using landetor.Game.Tutorial;
 using landetor.GameLogic;
 using landetor.GameLogic.Core;
-using landetor.GameLogic.Tutorial;
 using landetor.Menu;
 using landetor.Sound;
 using landetor.UserProgress;
@@ -68,9 +67,9 @@ namespace landetor.Game
 
         public static bool IsTutorialCompleted(GameLogic.Tutorial tutorial, UserProgression userProgression) 
         {
-            // A tutorial whose completedFlag is Nothing never counts as completed, even if the
+            // A tutorial whose completedFlag is None never counts as completed, even if the
             // progression has that flag.
-            return tutorial != null && tutorial.completedFlag != FtueProgressionData.Flags.Nothing && userProgression.ftueProgression.CheckFtueProgressFlag(tutorial.completedFlag);
+            return tutorial != null && tutorial.completedFlag != FtueProgressionData.Flags.None && userProgression.ftueProgression.CheckFtueProgressFlag(tutorial.completedFlag);
         }
 
         //*************************************************
@@ -352,7 +351,7 @@ namespace landetor.Game
             for (int i = 0; i < modalStates.Count; i++)
             {
                 TutorialModalState modal = modalStates[i];
-                if (modal.tutorialPart.trigger == GameLogic.Tutorial.TutorialPart.Trigger.LevelStart)
+                if (modal.tutorialPart.trigger == GameLogic.Tutorial.TutorialPart.Trigger.StartOfLevel)
                 {
                     QueueModal(modal);
                 }
@@ -463,9 +462,9 @@ namespace landetor.Game
                         validAction |= valid;
                         invalidAction |= !valid;
                     }
-                    if (action.type == GameActionType.Drag)
+                    if (action.type == GameActionType.Select)
                     {
-                        var valid = forcedMoves[i].type == ForcedMove.Type.Drag && action.target == forcedMoves[i].fromPosition;
+                        var valid = forcedMoves[i].type == ForcedMove.Type.Move && action.target == forcedMoves[i].fromPosition;
                         validAction |= valid;
                         invalidAction |= !valid;
                         if (valid)
@@ -477,7 +476,7 @@ namespace landetor.Game
                     {
                         // A Drop is judged against Drag entries; only the target cell and the cell
                         // recorded at the drag start are compared.
-                        var valid = forcedMoves[i].type == ForcedMove.Type.Drag && action.target == forcedMoves[i].toPosition;
+                        var valid = forcedMoves[i].type == ForcedMove.Type.Move && action.target == forcedMoves[i].toPosition;
                         if (valid)
                         {
                             valid = forcedMoves[i].fromPosition == activeForcedMoveFromPosition;

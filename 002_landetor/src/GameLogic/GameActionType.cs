@@ -4,6 +4,7 @@ namespace landetor.GameLogic
     // the ordinals MUST NOT CHANGE
     public enum GameActionType
     {
+        None = -1,
         /// <summary>
         /// GameAction records persist these ordinals, so a new action takes the next free number.
         /// </summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using landetor.Core;
 using landetor.Game;
 using landetor.Game.Board;
 using landetor.Game.Events;
@@ -13,9 +12,7 @@ using landetor.GameLogic.Board.Definition;
 using landetor.GameLogic.Board.Unit;
 using landetor.GameLogic.Core;
 using landetor.GameLogic.Data;
-using landetor.GameLogic.Effects;
 using landetor.GameLogic.Match;
-using landetor.GameLogic.Skills;
 using landetor.GameLogic.Tasks;
 using landetor.GameLogic.UnitBehavior;
 using landetor.Menu;
@@ -25,14 +22,9 @@ using TeltaRex.Core.Logging;
 using landetor.Game.Skills.Logic.SkillBehaviors;
 using landetor.Client.Services;
 using DamageProperties = landetor.Game.Skills.Logic.SkillBehaviors.DamageProperties;
-using landetor.GameLogic.UnitProperties;
-using landetor.Core.Extensions;
 using landetor.UserProgress.Data;
 using UnityEngine;
-using landetor.Game.Loot.LootConfigs;
-using landetor.Game.Missions;
 using landetor.Client.Data;
-using Generated;
 namespace landetor.GameLogic
 {
 	/// <summary>
@@ -49,8 +41,8 @@ namespace landetor.GameLogic
 		
 		private UnitLootDecider unitLootDecider;
 		
-		public Board playerBoard;
-		public Board enemyBoard;
+		public Board.Board playerBoard;
+		public Board.Board enemyBoard;
 		
 		private WaveSpawner waveSpawner;
 		
@@ -206,8 +198,8 @@ namespace landetor.GameLogic
 			
 			skillHelper = new SkillHelper(skillManager, level.data.playerCanCrit, gameEvents);
             
-			playerBoard = new Board(gameStats, gameLogicConfig, universe, gameRoundValues, Side.Player, gameEvents, this, skillHelper, tweakValues);
-			enemyBoard = new Board(gameStats, gameLogicConfig, universe, gameRoundValues, Side.Enemy, gameEvents, this, skillHelper, tweakValues);
+			playerBoard = new Board.Board(gameStats, gameLogicConfig, universe, gameRoundValues, Side.Player, gameEvents, this, skillHelper, tweakValues);
+			enemyBoard = new Board.Board(gameStats, gameLogicConfig, universe, gameRoundValues, Side.Enemy, gameEvents, this, skillHelper, tweakValues);
 			
 			playerBoard.Init(enemyBoard, behaviorFactory, tweakValues);
 			// Each board is linked to the other as its opponent after both exist.
@@ -255,7 +247,7 @@ namespace landetor.GameLogic
 		
 		private bool TryMatch()
 		{
-			Board board = GetBoard(gameState.turnSide);
+			Board.Board board = GetBoard(gameState.turnSide);
 			
 			MatchResult result = matcher.TryMatch(board, gameStats);
 			
@@ -273,7 +265,7 @@ namespace landetor.GameLogic
 			return result.didMatch;
 		}
 
-		public bool Spawn(Board board)
+		public bool Spawn(Board.Board board)
 		{
 			bool activatedSpawner = false;
 			// Board spawners do not run in the editor.
@@ -368,7 +360,7 @@ namespace landetor.GameLogic
 			gameStats.numMoves++;
 		}
 
-		private void EndTurn(Board board)
+		private void EndTurn(Board.Board board)
 		{
 			board.StepEndTurn();
 		}
@@ -416,9 +408,9 @@ namespace landetor.GameLogic
 		private bool StepWaitForStable()
 		{
 			bool shouldStillWait = true;
-			Board board = GetBoard(gameState.turnSide);
+			Board.Board board = GetBoard(gameState.turnSide);
 			Side opositeTurnSide = gameState.turnSide == Side.Player ? Side.Enemy : Side.Player;
-			Board oppositeSide = GetBoard(opositeTurnSide);
+			Board.Board oppositeSide = GetBoard(opositeTurnSide);
 			if (board.IsStable() && oppositeSide.IsStable())
 			{
 				// Sorting takes priority over matching, and matching over attacks. Each step waits
@@ -521,7 +513,7 @@ namespace landetor.GameLogic
 						return;
 					}
 				}
-				Board board = GetBoard(gameState.turnSide);
+				Board.Board board = GetBoard(gameState.turnSide);
 
 				if (gameState.state == GameState.State.StartLevel)
 				{
@@ -801,7 +793,7 @@ namespace landetor.GameLogic
 
 		private bool UnitsWillAttackAtTurnEnd()
 		{
-			Board board = GetBoard(gameState.turnSide);
+			Board.Board board = GetBoard(gameState.turnSide);
 			List<Unit> units = board.unitGrid.GetAllUnitsSnapshot();
 			
 			foreach (Unit unit in units)
@@ -916,7 +908,7 @@ namespace landetor.GameLogic
 				// decided.
 				gameEvents.onUnitKilled -= OnUnitKilled;
 
-				gameEndData.endReason = result.type == GameEndDecider.ResultType.Victory ? LevelPlayData.LevelEndReason.Completed : quit ? LevelPlayData.LevelEndReason.Quit : LevelPlayData.LevelEndReason.Lose;
+				gameEndData.endReason = result.type == GameEndDecider.ResultType.Victory ? LevelPlayData.LevelEndReason.Win : quit ? LevelPlayData.LevelEndReason.Quit : LevelPlayData.LevelEndReason.Loss;
 				gameEndData.xpGained = 0;
 				gameEndData.enemiesKilledLoot = unitLootDecider.GetEnemiesKilledLoot();
 				gameEndData.enemiesKilled = enemiesKilled;
@@ -1002,7 +994,7 @@ namespace landetor.GameLogic
 			}
 		}
 
-		public Board GetBoard(Side side)
+		public Board.Board GetBoard(Side side)
 		{
 			return side == Side.Enemy ? enemyBoard : playerBoard;
 		}
@@ -1014,7 +1006,7 @@ namespace landetor.GameLogic
 
 		private bool DeleteUnit(int unitId, Side side)
 		{
-			Board board = GetBoard(side);
+			Board.Board board = GetBoard(side);
 			
 			Unit unit = board.GetUnit(unitId);
 			if (unit && !blockInput && gameState.state == GameState.State.WaitForInput)
@@ -1045,7 +1037,7 @@ namespace landetor.GameLogic
 		
 		public void UpdateSelectionTarget(bool target, Vector2i targetPoint)
 		{
-			Board board = GetBoard(GetTurnSide());
+			Board.Board board = GetBoard(GetTurnSide());
 			board.UpdateSelectionTarget(target, targetPoint);
 		}
 
@@ -1101,7 +1093,7 @@ namespace landetor.GameLogic
 			return validMove;
 		}
 		
-		public int GetFirstSelectableRow(Board board, int column)
+		public int GetFirstSelectableRow(Board.Board board, int column)
 		{
 			Vector2i check = new Vector2i(column, 0);
 			// The search goes from the highest row down. The first unit that is not charging is
@@ -1130,7 +1122,7 @@ namespace landetor.GameLogic
 		
 		private bool IsSelectable(Unit unit)
 		{
-			Board board = GetBoard(gameState.turnSide);
+			Board.Board board = GetBoard(gameState.turnSide);
 
 			// Only the last unit in its column can be picked up.
 			return unit != null && unit.type != null && unit == board.GetLastUnitInColumn(unit.GetPosition().x) && unit.IsSelectable();
@@ -1142,7 +1134,7 @@ namespace landetor.GameLogic
 			{
 				if (GetNumMovesLeft() > 0)
 				{
-					Board board = GetBoard(side);
+					Board.Board board = GetBoard(side);
 					if (!board.selection.selectedUnit)
 					{
 						Unit unit = board.GetUnit(unitId);
@@ -1210,7 +1202,7 @@ namespace landetor.GameLogic
 		public int GetNumberOfReinforcements(Side side)
 		{
 			int reinforcePool = side == Side.Player ? level.data.reinforcementPool : level.data.enemyReinforcementPool;
-			Board board = GetBoard(side);
+			Board.Board board = GetBoard(side);
 
 			int cost = board.population;
 
@@ -1497,14 +1489,14 @@ namespace landetor.GameLogic
 
 		private bool KillUnit(Side side, int unitId)
 		{
-			Board board = side == Side.Player ? playerBoard : enemyBoard;
+			Board.Board board = side == Side.Player ? playerBoard : enemyBoard;
 
 			Unit unit = board.GetUnit(unitId);
 			
 			if (unit)
 			{
 				// The damage equals the unit's own strength.
-				DamageProperties damageProperties = new DamageProperties(unit.GetStrength(), 0,DamageSource.Default, unit.GetPosition());
+				DamageProperties damageProperties = new DamageProperties(unit.GetStrength(), 0,new DamageSource(null), unit.GetPosition());
 
 				unit.Damage(damageProperties);
 				SetWaitForStable(true);
@@ -1611,7 +1603,7 @@ namespace landetor.GameLogic
 			}
 		}
 
-		private void EditorSpawnReinforcement(Board board, int turn)
+		private void EditorSpawnReinforcement(Board.Board board, int turn)
 		{
 			Wave wave = board.GetReinforcement(turn);
 			bool reinforced;
@@ -1620,13 +1612,13 @@ namespace landetor.GameLogic
 		
 		public void EditorRemoveUnit(Side side, Vector2i position)
 		{
-			Board board = side == Side.Player ? playerBoard : enemyBoard;
+			Board.Board board = side == Side.Player ? playerBoard : enemyBoard;
 			board.RemoveUnit(board.GetUnit(position), true);
 		}
 
 		public void EditorAddUnit(Side side, Vector2i position, WaveItem waveItem)
 		{
-			Board board = side == Side.Player ? playerBoard : enemyBoard;
+			Board.Board board = side == Side.Player ? playerBoard : enemyBoard;
 			// Any existing unit at the cell is removed before the new one is spawned.
 			board.RemoveUnit(board.GetUnit(position), true);
 
@@ -1648,7 +1640,7 @@ namespace landetor.GameLogic
 
 		public void EditorMoveItem(Side side, Vector2i fromPosition, Vector2i toPosition)
 		{
-			Board board = side == Side.Player ? playerBoard : enemyBoard;
+			Board.Board board = side == Side.Player ? playerBoard : enemyBoard;
 			board.SwapUnits(fromPosition, toPosition);
 		}
 

@@ -79,11 +79,11 @@ namespace landetor.GameLogic
 					{
 						turn++;
 					}
-					turnSide = turnSide == Side.Player ? Side.AI : Side.Player;
+					turnSide = turnSide == Side.Player ? Side.Enemy : Side.Player;
 				}
 				else if (stateForNextState == State.EndSubTurn2)
 				{
-					if (turnSide == Side.AI)
+					if (turnSide == Side.Enemy)
 					{
 						var minEnemyFrames = introReplay ? tweakValues.minFramesInEnemyTurnForIntroSequence : tweakValues.minFramesInEnemyTurn;
 						// Pads the AI turn up to a minimum frame count, e.g. minimum 60 after 45
@@ -142,7 +142,7 @@ namespace landetor.GameLogic
 
 		public void FixedUpdate()
 		{
-			if (turnSide == Side.AI)
+			if (turnSide == Side.Enemy)
 			{
 				enemyTurnFrames++;
 			}
@@ -230,7 +230,8 @@ namespace landetor.GameLogic
 			DefeatSequence,
 			GameEnded,
 			Exit,
-			Delay
+			Delay,
+			None
 		}
 		#endregion
 	}

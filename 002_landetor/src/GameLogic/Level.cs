@@ -7,6 +7,7 @@ using landetor.Game.Loot;
 using landetor.GameLogic.Board;
 using landetor.GameLogic.Board.Definition;
 using landetor.GameLogic.Board.Unit;
+using landetor.GameLogic.Tasks;
 using TeltaRex.Core.Logging;
 using UnityEngine;
 using UnityEngine.Serialization;

@@ -24,7 +24,8 @@ namespace landetor.GameLogic
                 BeforePlayerInput,
                 AfterMoves,
                 EndOfTurn,
-                StartOfEnemyTurn
+                StartOfEnemyTurn,
+                Never
             }
 
             public string name;

@@ -3,7 +3,7 @@ using landetor.GameLogic;
 using landetor.GameLogic.Core;
 using UnityEngine;
 
-namespace landetor.Input
+namespace landetor.Controls
 {
     /// <summary>
     /// Keyboard and gamepad cursor over the player's board: it moves a pickup column and row, picks

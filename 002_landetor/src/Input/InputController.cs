@@ -11,7 +11,7 @@ using landetor.Content;
 using TeltaRex.Core.Logging;
 using landetor.GameLogic.Core;
 using landetor.Common;
-namespace landetor.Input
+namespace landetor.Controls
 {
     /// <summary>
     /// Developer and cheat keyboard shortcuts used during a level, plus level-editor commands.

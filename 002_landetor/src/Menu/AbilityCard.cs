@@ -11,7 +11,7 @@ namespace landetor.Menu
 	/// <summary>
 	/// Modal card that shows a unit ability and can start a battle on tryLocation to try the unit.
 	/// </summary>
-	public class AbilityCard : MonoBehaviour, IModal
+	public class AbilityCard : IModal
 	{
 		public GameObject iconRoot;
 		public Text headerText;

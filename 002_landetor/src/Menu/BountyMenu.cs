@@ -92,7 +92,7 @@ namespace landetor.Menu
                     Hide();
                 return;
             }
-            swipeToClose.Open(force: true);
+            swipeToClose.Open(forceFromClosed: true);
             menuSystems.modalManager.ShowDirection(this, modalDepth, true, UIUtils.Direction.Down);
             soundManager.SetMixerSnapshot(soundSetup.pregameMenuAudioMixerSnapshot);
             Populate();

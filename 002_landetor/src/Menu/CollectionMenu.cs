@@ -1,16 +1,12 @@
 using System.Collections.Generic;
 using landetor.Common;
 using landetor.Content;
-using landetor.Events;
 using landetor.Game;
 using landetor.Game.Events;
 using landetor.GameLogic.Board.Unit;
-using landetor.Stats;
-using landetor.Trackers;
 using landetor.UserProgress;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Assertions;
 using landetor.Assets.Source.Menu;
 using landetor.Client.Services;
 

@@ -1,14 +1,9 @@
-using Assets.Scripts.Common;
 using System.Collections.Generic;
 using landetor.Content;
 using landetor.Game;
 using landetor.Game.Events;
-using landetor.Game.Meta;
-using landetor.Game.Services;
-using landetor.Services;
 using landetor.UserProgress;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 using landetor.Common;
 

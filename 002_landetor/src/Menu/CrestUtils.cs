@@ -1,7 +1,5 @@
-using Assets.Scripts.Common;
 using landetor.Content;
-using landetor.Game.Services;
-using Spine.Unity;
+using landetor.Game;
 
 namespace landetor.Menu {
 	class CrestUtils {

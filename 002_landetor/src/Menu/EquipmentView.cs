@@ -5,7 +5,6 @@ using landetor.Common;
 using landetor.Content;
 using landetor.UserProgress;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 
 namespace landetor.Menu {

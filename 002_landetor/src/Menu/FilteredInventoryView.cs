@@ -14,7 +14,6 @@ namespace landetor.Menu
 	/// </summary>
 	public class FilteredInventoryView : MonoBehaviour
 	{
-		public delegate void OnItemClicked(Item item);
 		/// <summary>
 		/// The empty default handler lets the event be raised with no subscribers.
 		/// </summary>

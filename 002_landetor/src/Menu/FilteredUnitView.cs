@@ -9,11 +9,6 @@ using TeltaRex.Core.Logging;
 using UnityEngine;
 namespace landetor.Menu
 {
-	/// <summary>
-	/// Raised when a unit card is clicked.
-	/// </summary>
-	public delegate void OnUnitClicked(UnitCard unit);
-	public delegate void OnSlotClicked(UnitSlot unit);
 	public class FilteredUnitView : MonoBehaviour
 	{
 		public GameObject unitCard;
@@ -91,7 +86,7 @@ namespace landetor.Menu
 				{
 					// Element is a flag set. A unit passes if it shares any flag with the filter.
 					// The default ALL passes every unit whose flags overlap it.
-					if (filter == null || (unit.data.element & filter.element) != Unit.UnitElement.NONE)
+					if (filter == null || (unit.data.element & filter.element) != GameLogic.Board.Unit.UnitElement.NONE)
 					{
 						filteredUnits.Add(unit);
 					}

@@ -3,7 +3,6 @@ using landetor.Game;
 using landetor.GameLogic.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
-using landetor.GameLogic.Task.Events;
 
 namespace landetor.Menu
 {

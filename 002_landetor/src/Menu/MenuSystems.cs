@@ -259,9 +259,9 @@ namespace landetor.Menu
 			ReplayMenu.UpdateStatus();
 		}
 
-		Menu<T> CreateMenu<T>(GameObject prefab, Action<T> initCallback) where T : MonoBehaviour
+		Menu<T> CreateMenu<T>(T prefab, Action<T> initCallback) where T : MonoBehaviour
 		{
-			return new Menu<T>(prefab, initCallback, canvasTransform, lazyInstantiateMenus);
+			return new Menu<T>(prefab.gameObject, initCallback, canvasTransform, lazyInstantiateMenus);
 		}
 
 		/// <summary>

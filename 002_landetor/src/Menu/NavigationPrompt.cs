@@ -1,11 +1,10 @@
 using UnityEngine;
 using UnityEngine.UI;
-using landetor.Client.Services.PlayerProfileService;
 using landetor.Game;
 using landetor.Game.Loot;
 using landetor.Content;
 using landetor.UserProgress;
-using landetor.UserProgress.Data.UserProgressionData;
+using static landetor.UserProgress.Data.UserProgressionData;
 using landetor.Common;
 using landetor.Assets.Source.Menu;
 using landetor.Scripts;

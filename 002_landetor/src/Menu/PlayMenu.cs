@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using landetor.Common;
 using landetor.Game;
-using landetor.Client.Services.PlayerProfileService;
+using static landetor.Client.Services.PlayerProfileService;
 using System.Collections.Generic;
 
 namespace landetor.Menu

@@ -46,7 +46,7 @@ namespace landetor.Menu {
     private SoundSetup soundSetup;
 
     private string userId;
-    private landetor.Menu.VoidFunction onHideCallback;
+    private landetor.VoidFunction onHideCallback;
     private ItemDatabase itemDatabase;
 
     public void Init(MenuSystems menuSystems, UserProgression userProgression, Universe universe,

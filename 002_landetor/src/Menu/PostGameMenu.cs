@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using landetor.Game;
 using landetor.Sound;
 using landetor.Game.Events;
-using landetor.UserProgress.Helpers;
 using landetor.UserProgress.Data;
 using landetor.UserProgress;
 using landetor.Game.Loot;
@@ -94,7 +93,7 @@ namespace landetor.Menu
             xpEarned.text = "0";
 
             Globals.Get().menuSystems.modalManager.Show( this, 450 );
-            swipeToClose.Open( fast: true );
+            swipeToClose.Open( instant: true );
 
             if( gameEndData.IsVictory() )
             {

@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using landetor.Game;
-using landetor.UserProgress.Helpers;
 using landetor.UserProgress;
 using landetor.Game.Events;
 using landetor.UserProgress.Data;
@@ -10,7 +9,6 @@ using TeltaRex.Core;
 using landetor.Common;
 using landetor.Client.Data;
 using landetor.Content;
-using landetor.UserProgress.Common.Stats;
 using landetor.Client.Services;
 using landetor.Game.Loot;
 

@@ -247,8 +247,8 @@ namespace landetor.Menu
       ApplicationModel.location = location;
 
       soundManager.SetMixerSnapshot(soundSetup.pregameMenuAudioMixerSnapshot);
-      swipeToClose.Open(force: true, snap: false);
-      menuSystems.modalManager.ShowDirection(this, modalDepth, uiEffect: false, UIUtils.Direction.Up);
+      swipeToClose.Open(forceFromClosed: true, instant: false);
+      menuSystems.modalManager.ShowDirection(this, modalDepth, dontSort: false, UIUtils.Direction.Up);
 
       ShowTutorials();
     }
@@ -680,7 +680,7 @@ namespace landetor.Menu
             WorldLootPresenter.Hide(menuSystems);
             gameObject.SetActive(true);
             isOpen = true;
-            menuSystems.modalManager.Add(this, modalDepth, uiEffect: false);
+            menuSystems.modalManager.Add(this, modalDepth, dontSort: false);
             // The unit cards are refreshed after the loot, because loot can unlock the bounty
             // unit.
             PopulateUnitCards(); // Bounty unit can unlock in the loot
@@ -908,7 +908,7 @@ namespace landetor.Menu
     private void OnLevelUpComplete()
     {
       gameObject.SetActive(true);
-      menuSystems.modalManager.Add(this, modalDepth, uiEffect: true);
+      menuSystems.modalManager.Add(this, modalDepth, dontSort: true);
     }
 
     /// <summary>

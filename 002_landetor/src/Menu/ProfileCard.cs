@@ -1,4 +1,4 @@
-using landetor.Client.Services.PlayerProfileService;
+using static landetor.Client.Services.PlayerProfileService;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using landetor.Client.Services;
-using landetor.Client.Services.ReplayService;
 using landetor.Common;
 using landetor.Game.Events;
 using landetor.GameLogic.Replay;

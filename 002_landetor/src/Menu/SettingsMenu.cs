@@ -1,16 +1,12 @@
 using UnityEngine;
-using ArabicSupport;
 using UnityEngine.UI;
-using TeltaRex.ServerCalls;
 using TeltaRex.Core;
 using landetor.Common;
 using landetor.Scripts;
 using landetor.Client;
 using landetor.Sound;
-using landetor.Client.Auth;
 using landetor.Client.Services;
-using landetor.User;
-using landetor.Client.Services.PlayerProfileService;
+using static landetor.Client.Services.PlayerProfileService;
 
 namespace landetor.Menu
 {

@@ -212,8 +212,8 @@ namespace landetor.Menu
 			if (userProgression.productProgression.PurchaseProduct(
 				product,
 				ProductProgression.PurchaseContext.Store,
-				claimLoot: isChest,
-				responseFunction: OnPurchaseComplete)) {
+				addDelayedLoot: isChest,
+				purchaseCompletedCallback: OnPurchaseComplete)) {
 
 				if (isChest) {
 					waitingForLoot = true;

@@ -89,10 +89,10 @@ namespace landetor.Menu {
 		public void OnClaimButton () {
 			// Holding Control claims without loot and never calls onQuestClaimed.
 			if (Input.GetKey(KeyCode.LeftControl) || Input.GetKey(KeyCode.RightControl)) {
-				userProgression.questProgression.ClaimQuest(quest, claimLoot: false, onClaimQuestCompleted: (bool error) => { });
+				userProgression.questProgression.ClaimQuest(quest, addDelayedReward: false, claimQuestCompletedCallback: (bool error) => { });
 			}
 			else {
-				userProgression.questProgression.ClaimQuest(quest, claimLoot: true, onClaimQuestCompleted: (bool error) => {
+				userProgression.questProgression.ClaimQuest(quest, addDelayedReward: true, claimQuestCompletedCallback: (bool error) => {
 					if (!error) {
 						// Callback runs only on a successful claim, after the popup is already
 						// hidden.

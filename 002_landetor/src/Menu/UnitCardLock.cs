@@ -1,5 +1,4 @@
 using landetor.GameLogic.Board;
-using landetor.GameLogic.Site;
 using landetor.Content;
 using landetor.UserProgress;
 using UnityEngine;
@@ -156,25 +155,25 @@ namespace landetor.Menu
                     Color color = menuSetup.yellowLockedColor;
                     Material material = yellowLockedColorMaterial;
 
-                    if (unitType.data.element == Unit.UnitElement.RED)
+                    if (unitType.data.element == GameLogic.Board.Unit.UnitElement.RED)
                     {
                         lockedBackground.sprite = redLockedBackgroundSprite;
                         color = menuSetup.redLockedColor;
                         material = redLockedColorMaterial;
                     }
-                    else if (unitType.data.element == Unit.UnitElement.PURPLE)
+                    else if (unitType.data.element == GameLogic.Board.Unit.UnitElement.PURPLE)
                     {
                         lockedBackground.sprite = purpleLockedBackgroundSprite;
                         color = menuSetup.purpleLockedColor;
                         material = purpleLockedColorMaterial;
                     }
-                    else if (unitType.data.element == Unit.UnitElement.GREEN)
+                    else if (unitType.data.element == GameLogic.Board.Unit.UnitElement.GREEN)
                     {
                         lockedBackground.sprite = greenLockedBackgroundSprite;
                         color = menuSetup.greenLockedColor;
                         material = greenLockedColorMaterial;
                     }
-                    else if (unitType.data.element == Unit.UnitElement.YELLOW)
+                    else if (unitType.data.element == GameLogic.Board.Unit.UnitElement.YELLOW)
                     {
                         lockedBackground.sprite = yellowLockedBackgroundSprite;
                         color = menuSetup.yellowLockedColor;

@@ -4,7 +4,6 @@ using landetor.Assets.Source.Client.Response;
 using landetor.Assets.Source.Menu;
 using landetor.Client.Services;
 using landetor.Game;
-using landetor.Game.Event;
 using landetor.Game.Loot;
 using landetor.GameLogic;
 using landetor.UserProgress;

@@ -364,7 +364,7 @@ namespace landetor.Scripts
 			return gameObject;
 		}
 
-		public static void PlaySoundEvent(SoundEvent soundEvent, List<GameObject> createdSounds, Transform transform, bool stop, bool followParent)
+		public static void PlaySoundEvent(SoundEvent soundEvent, List<GameObject> createdSounds = null, Transform transform = null, bool stop = false, bool followParent = false)
 		{
 			// Passes null instead of the list when stop is false, so those sounds are not
 			// collected with the effect.

@@ -9,17 +9,11 @@ using landetor.Game;
 using landetor.Game.Loot;
 using landetor.GameLogic;
 using landetor.GameLogic.Board;
-using landetor.GameLogic.Skill.Yuki;
 using landetor.Menu;
 using landetor.Game.Skills;
 using landetor.Content;
-using landetor.Menu.Scripts.Elements;
 using landetor.Game.Events;
-using landetor.Game.Loot.Zone;
-using landetor.Game.Stats;
-using landetor.GameLogic.Spell;
 using landetor.Scripts;
-using landetor.Services.Model;
 using UnityEngine.EventSystems;
 
 namespace landetor.Ui {

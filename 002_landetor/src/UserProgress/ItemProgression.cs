@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using TeltaRex.Core.Logging;
 using landetor.Client.Services;
-using landetor.Logic;
 using landetor.UserProgress.Data;
 using landetor.Game.Loot;
 using landetor.Game.Events;

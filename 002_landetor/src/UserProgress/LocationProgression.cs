@@ -4,35 +4,25 @@ using landetor.Assets.Source.Client.Response;
 using Newtonsoft.Json;
 using TeltaRex.Client;
 using TeltaRex.Client.API.DataTypes;
-using TeltaRex.Client.Core;
-using TeltaRex.Client.Data.Args.Request;
-using TeltaRex.Client.Web.DTO.Response.Failure;
 using TeltaRex.Core;
 using TeltaRex.Core.Logging;
 using landetor.Client.DTO.Events.GameEvents.Request;
 using landetor.Client.Data;
-using landetor.Client.DTO.Event;
 using landetor.Client.DTO.Events.GameEvents.Request;
 using landetor.Client.DTO.Events.GameEvents.Response;
-using landetor.Client.Request.Tower;
-using landetor.Client.Response.Tower;
 using landetor.Client.Response;
 using landetor.Client.Services;
 using landetor.Game;
-using landetor.GameLogic.Board.Unit.Stats.Modifiers;
 using landetor.GameLogic.Data;
 using landetor.Menu;
 using landetor.Scripts;
 using landetor.UserProgress.Data;
-using _.scripts.Localization;
 using landetor.Content;
 using landetor.GameLogic;
 using landetor.Game.Loot;
 using landetor.GameLogic.Board.Unit;
-using landetor.UserProgress.Services;
 using UnityEngine;
-using landetor.UnitProgress.Stats.Calculators;
-using landetor.Utils;
+using UnitData = landetor.Client.Data.UnitData;
 
 namespace landetor.UserProgress
 {

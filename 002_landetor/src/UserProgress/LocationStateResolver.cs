@@ -80,7 +80,7 @@ namespace landetor.UserProgress
 			//How many times each player have attempted
 			foreach(UserProgressionData.PugData.PugAttempt attempt in pugData.pugAttempts ){
 				if (location.id == attempt.locationId) {
-					bool attemptedBySameUser = attempt.pugAttemptType == UserProgressionData.PugData.PugAttempt.PugAttemptType.ATTEMPT;
+					bool attemptedBySameUser = attempt.pugAttemptType == UserProgressionData.PugData.PugAttempt.PugAttemptType.START;
 
 					if (attemptedBySameUser) {
 						if (!playerAttempts.ContainsKey (attempt.userId)) {
@@ -123,7 +123,7 @@ namespace landetor.UserProgress
 					if (attempt.pugAttemptType == UserProgressionData.PugData.PugAttempt.PugAttemptType.COMPLETED) {
 						result = PugLocationState.PlayedState.SomeoneCompleted;
 						break;
-					} else if (attempt.pugAttemptType == UserProgressionData.PugData.PugAttempt.PugAttemptType.ATTEMPT) {//Someone is attempting
+					} else if (attempt.pugAttemptType == UserProgressionData.PugData.PugAttempt.PugAttemptType.START) {//Someone is attempting
 						// This compares client time, not server time. An attempt created at 12:00
 						// still counts as playing at 12:05 and has timed out by 12:05:01.
 						if (attempt.createdOn.AddMinutes (5) >= TimeManager.CurrentClientTimeUtc ()) {

@@ -1,7 +1,6 @@
 using landetor.Game;
 using landetor.UserProgress.Data;
 using landetor.Client.Services;
-using landetor.Client.Services.Recorder;
 using landetor.Scripts;
 
 namespace landetor.UserProgress

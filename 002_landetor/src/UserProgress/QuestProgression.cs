@@ -266,10 +266,10 @@ namespace landetor.UserProgress {
 		}
 
 		/// <summary>
-		/// Only units on the left board side count toward kill objectives.
+		/// Only units on the left (enemy) board side count toward kill objectives.
 		/// </summary>
 		private void OnUnitKilled(landetor.GameLogic.Board.Unit.Unit unit) {
-			bool left = unit.board.side == BoardSide.left;
+			bool left = unit.board.side == GameLogic.Side.Enemy;
 			if (left) {
 				List<Quest> questsWithPropertyStartedKillEnemyUnitTypes = GetStartedKillQuests();
 				foreach (var quest in questsWithPropertyStartedKillEnemyUnitTypes) {
@@ -515,7 +515,7 @@ namespace landetor.UserProgress {
 			SchedulerSlot? currentSchedulerSlot =
 				SchedulerTools.GetActiveLocationSchedulerSlot(serverNow, schedulerSlots);
 
-			return currentSchedulerSlot.IsBothInSchedulerSlot(serverNow,
+			return SchedulerTools.IsBothInSchedulerSlot(currentSchedulerSlot, serverNow,
 				questProgress == null ? (DateTime?) null : TimeManager.ConvertToServerTime(questProgress.lastCompletedOn));
 		}
 

@@ -8,7 +8,6 @@ using TeltaRex.Client.API.DataTypes;
 using UnityEngine;
 using TeltaRex.Core.Logging;
 using TeltaRex.Core;
-using TeltaRex.Core.Configuration;
 using TeltaRex;
 
 namespace landetor.UserProgress

@@ -1,4 +1,3 @@
-using landetor.Root;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -6,7 +5,6 @@ using landetor.Content;
 using landetor.GameLogic.Board.Unit;
 using landetor.GameLogic.Board.Definition;
 using landetor.GameLogic.Core;
-using landetor.Client.Definition;
 using landetor.Game;
 using landetor.Game.Skills;
 using landetor.UserProgress.Data;

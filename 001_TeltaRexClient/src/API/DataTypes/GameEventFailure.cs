@@ -1,5 +1,5 @@
 using System;
-using TeltaRex.Client.Web.DTO.Response.Failure;
+using static TeltaRex.Client.Web.DTO.Response.Failure;
 
 namespace TeltaRex.Client.API.DataTypes
 {

@@ -1,5 +1,5 @@
 using System;
-using landetor.UserProgress.LocationStateResolver.LocationState;
+using static landetor.UserProgress.LocationStateResolver;
 using TeltaRex.Core.Logging;
 
 namespace landetor.Client.Conversion

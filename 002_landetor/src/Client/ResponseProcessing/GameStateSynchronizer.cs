@@ -17,6 +17,7 @@ using landetor.UserProgress.Data;
 using landetor.UserProgress;
 using static landetor.UserProgress.Data.UserProgressionData;
 using Event = landetor.Client.DTO.Events.GameEvents.Response.Event;
+using PugData = landetor.UserProgress.Data.UserProgressionData.PugData;
 
 namespace landetor.Client.ResponseProcessing
 {
@@ -408,7 +409,7 @@ namespace landetor.Client.ResponseProcessing
             }
         }
 
-        private void ApplyEquipmentDataFromServer(EquipmentDto equipment)
+        private void ApplyEquipmentDataFromServer(landetor.Client.DTO.Common.EquipmentDto equipment)
         {
             if (equipment.equipmentItems.feet != null)
                 userProgressionData.heroProgress.equipment[EquipmentSlot.Feet] = equipment.equipmentItems.feet.itemId;

@@ -17,7 +17,7 @@ using landetor.Content;
 using landetor.Game;
 using landetor.GameLogic.Data;
 using landetor.Scripts;
-using landetor.UserProgress.ProductProgression;
+using static landetor.UserProgress.ProductProgression;
 using Newtonsoft.Json;
 
 namespace landetor.Client.Services

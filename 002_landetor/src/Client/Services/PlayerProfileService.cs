@@ -13,7 +13,6 @@ using landetor.UserProgress.Data;
 using landetor.Game;
 using UnityEngine;
 using TeltaRex.Client.Config;
-using landetor.Client.Net;
 
 namespace landetor.Client.Services
 {

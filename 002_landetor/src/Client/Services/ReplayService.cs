@@ -3,15 +3,12 @@ using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using TeltaRex.Client.API;
-using TeltaRex.Client.System;
 using TeltaRex.Client.Web.DTO;
 
 using TeltaRex.Core;
 using TeltaRex.Core.Logging;
 using TeltaRex.Client.Web;
 using TeltaRex.Client.Config;
-using TeltaRex.Client.Config.Mutex;
-using TeltaRex.Client.API.StateStore;
 using Newtonsoft.Json;
 
 

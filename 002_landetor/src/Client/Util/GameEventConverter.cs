@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using TeltaRex.Client.API;
 using TeltaRex.Client.API.DataTypes;
-using TeltaRex.Client.System;
 using TeltaRex.Client.Web.DTO;
 using TeltaRex.Core;
 using TeltaRex.Core.Logging;

@@ -62,7 +62,7 @@ namespace landetor.Client.Util
 		/// True only when serverNow lies inside the slot and the last completion is either missing
 		/// or outside that slot, meaning nothing was completed in this slot.
 		/// </summary>
-		public static bool IsBothInSchedulerSlot( UserProgressionData.SchedulerSlot? schedulerSlot, DateTime serverNow, DateTime? lastCompletedOn )
+		public static bool IsBothInSchedulerSlot( this UserProgressionData.SchedulerSlot? schedulerSlot, DateTime serverNow, DateTime? lastCompletedOn )
 		{
 			if( schedulerSlot.HasValue && IsInSchedulerSlot( serverNow, schedulerSlot.Value ) )
 			{

@@ -69,7 +69,7 @@ namespace landetor.Common.LocalNotifications
         /// </summary>
         public void TryRegisterForNotifications()
         {
-            if (DeviceData.GetPlatform() == DeviceData.Platform.Desktop)
+            if (DeviceData.GetPlatform() == DeviceData.Platform.Editor)
                 return;
 
             if (settings.IsRegisteredForNotifications()) return;

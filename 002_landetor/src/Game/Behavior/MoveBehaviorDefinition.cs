@@ -1,7 +1,6 @@
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
-using System.Ext;
 using UnityEngine;
 using landetor.Game.Behavior;
 using landetor.Game.Skills.Logic.SkillBehaviors;

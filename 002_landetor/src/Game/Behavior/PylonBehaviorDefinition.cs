@@ -1,5 +1,4 @@
 using Newtonsoft.Json.Linq;
-using System.Ext;
 using UnityEngine;
 using landetor.Game.Behavior;
 using landetor.GameLogic.Board.Unit;

@@ -1,6 +1,5 @@
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
-using System.Ext;
 using UnityEngine;
 using landetor.Game.Behavior;
 using landetor.Game.Skills.Logic.SkillBehaviors;

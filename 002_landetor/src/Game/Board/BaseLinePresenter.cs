@@ -1,7 +1,6 @@
 using System;
 using landetor.GameLogic.Board;
 using landetor.GameLogic.Core;
-using landetor.GameLogic.Core.Primitives;
 using landetor.UserProgress;
 
 namespace landetor.Game.Board

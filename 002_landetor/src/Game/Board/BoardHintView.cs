@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using landetor.Common;
-using landetor.Game.Scripts;
 using landetor.GameLogic.Board;
 using landetor.GameLogic.Board.Definition;
 using landetor.GameLogic.Core;
-using landetor.GameLogic.Core.Primitives;
 using landetor.UserProgress;
 
 namespace landetor.Game.Board

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using landetor.GameLogic.Board;
 using landetor.GameLogic.Board.Definition;
 using landetor.GameLogic.Core;
-using landetor.GameLogic.Core.Primitives;
 
 namespace landetor.Game.Board
 {

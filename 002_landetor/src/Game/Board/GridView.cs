@@ -43,8 +43,8 @@ namespace landetor.Game.Board
       {
         // The enemy side uses its own line prefabs; everything else about placement is mirrored
         // inside AddLine.
-        GameObject line = side == Side.ENEMY ? gameViewSetup.gridLineEnemy : gameViewSetup.gridLine;
-        GameObject lineFade = side == Side.ENEMY ? gameViewSetup.gridLineFadeEnemy : gameViewSetup.gridLineFade;
+        GameObject line = side == Side.Enemy ? gameViewSetup.gridLineEnemy : gameViewSetup.gridLine;
+        GameObject lineFade = side == Side.Enemy ? gameViewSetup.gridLineFadeEnemy : gameViewSetup.gridLineFade;
         AddLine(tweakValues, line, new Vector2i(0, 0), tweakValues.gridSpacingX * (gridSize.x), 0);
         leftLine = AddLine(tweakValues, line, new Vector2i(0 , 0), tweakValues.gridSpacingY * (gridSize.y - 1), 90);
         // The top segment of each side edge uses the fading prefab so the outline thins out toward
@@ -80,9 +80,9 @@ namespace landetor.Game.Board
     {
       Vector3 pos = coordinateConverter.BoardToWorld(position, side);
       pos.x -= tweakValues.gridSpacingX / 2;
-      pos.z += side == Side.ENEMY ? -tweakValues.gridSpacingY / 2 : tweakValues.gridSpacingY / 2;
+      pos.z += side == Side.Enemy ? -tweakValues.gridSpacingY / 2 : tweakValues.gridSpacingY / 2;
 
-       var line = (GameObject)UnityEngine.Object.Instantiate(gridLine, Vector3.zero, Quaternion.Euler(new Vector3(90, (side == Side.ENEMY)?-rotY:rotY, 0)));
+       var line = (GameObject)UnityEngine.Object.Instantiate(gridLine, Vector3.zero, Quaternion.Euler(new Vector3(90, (side == Side.Enemy)?-rotY:rotY, 0)));
 
       line.transform.SetParent(gameObject.transform);
       line.transform.localPosition = pos;

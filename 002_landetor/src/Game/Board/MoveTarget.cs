@@ -6,7 +6,6 @@ using landetor.Game.Board;
 using landetor.Game.Events;
 using landetor.GameLogic.Core;
 using landetor.GameLogic;
-using landetor.GameLogic.Board.Unit.Ability;
 
 namespace landetor.Game.Board
 {

@@ -191,7 +191,7 @@ namespace landetor.Game.Board
     {
       // Each side keeps one marker per anchor point; a second one at the same point is ignored
       // with a warning.
-      var hints = boardside == Side.ENEMY ? enemySideHints : playerSideHints;
+      var hints = boardside == Side.Enemy ? enemySideHints : playerSideHints;
 
       if (hints.ContainsKey(point))
       {
@@ -205,7 +205,7 @@ namespace landetor.Game.Board
       // Markers larger than one tile are centred on their footprint from the anchor; the y offset
       // is negated on the enemy side to match its mirrored rows. Example: size (2,3) on the player
       // side gives offset (0.5, 1).
-      Vector2 offset = new Vector2((size.x - 1) / 2f, (size.y - 1) / 2f * (boardside == Side.ENEMY ? -1 : 1));
+      Vector2 offset = new Vector2((size.x - 1) / 2f, (size.y - 1) / 2f * (boardside == Side.Enemy ? -1 : 1));
       instantiation.transform.position = coordinateConverter.BoardToWorld(point, boardside) + CoordinateConverter.GameDistanceToWorld(offset);
       instantiation.transform.localScale = new Vector3(size.x, 1, size.y);
 
@@ -214,7 +214,7 @@ namespace landetor.Game.Board
 
     void RemoveTarget(Vector2i point, Side boardside)
     {
-      var hints = boardside == Side.ENEMY ? enemySideHints : playerSideHints;
+      var hints = boardside == Side.Enemy ? enemySideHints : playerSideHints;
 
       if (hints.ContainsKey(point))
       {

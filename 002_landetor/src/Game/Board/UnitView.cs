@@ -320,7 +320,7 @@ namespace landetor.Game.Board
 				if (tapDelay < 0f)
 				{
 					tapDelay = 0f;
-					if (unit.state == UnitState.Normal)
+					if (unit.state == Unit.State.Still)
 					{
 						Trigger(tapped);
 					}

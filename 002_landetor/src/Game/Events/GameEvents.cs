@@ -2,7 +2,7 @@ using landetor.GameLogic;
 using landetor.GameLogic.Replay;
 using landetor.Client.Data;
 using landetor.GameLogic.Board;
-using landetor.GameLogic.GameState;
+using static landetor.GameLogic.GameState;
 using landetor.Game.Loot;
 using landetor.GameLogic.Data;
 using landetor.GameLogic.Board.Unit;
@@ -10,6 +10,7 @@ using landetor.Game.Skills.Logic;
 
 namespace landetor.Game.Events
 {
+    using Board = global::landetor.GameLogic.Board.Board;
     /// <summary>
     /// Per-match event hub. Every event starts with an empty handler, so raising it needs no null
     /// check even with no subscribers. Handlers run synchronously in subscription order, and an

@@ -4,6 +4,7 @@ using landetor.Game.Loot;
 
 namespace landetor.Game.Events
 {
+    using Board = global::landetor.GameLogic.Board.Board;
     /// <summary>
     /// Static hub for tutorial triggers. As with GlobalEvents, subscribers stay referenced until
     /// they remove themselves, and every event starts with an empty handler so it can be raised

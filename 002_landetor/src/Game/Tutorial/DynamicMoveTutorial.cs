@@ -59,7 +59,7 @@ namespace landetor.Game.Tutorial {
             Destroy(gameObject);
 
             foreach (Unit unit in units) {
-                gameViews.GetUnitView(unit).SetIgnoreVignette(false);
+                gameViews.GetUnitView(unit).SetIgnoreVignette(false, false);
             }
         }
 
@@ -84,7 +84,7 @@ namespace landetor.Game.Tutorial {
 
             gameViews.SetVignetteHighlightEnabled(true);
             // id is needed by Hide to remove this highlight again.
-            ViewEvents.AddTileHighlight(UnitElement.NONE, tiles, Side.Player, true, out id);
+            ViewEvents.AddTileHighlight(UnitElement.NONE, tiles, Side.Player, true, ref id);
 
             string message;
             // With no movable units, the reinforce message is shown whatever the flags say.
@@ -103,7 +103,7 @@ namespace landetor.Game.Tutorial {
             }
 
             tutorialPopup = RenderUtil.InstantiatePrefab<TutorialPopup>(tutorialPopupPrefab, canvas.transform, -1);
-            tutorialPopup.Init(new Dialog(message, dialogPosition), GameLogic.MetaTutorial.StingerPosition.None);
+            tutorialPopup.Init(new Dialog(message, dialogPosition, false), GameLogic.MetaTutorial.StingerPosition.None);
         }
     }
 }

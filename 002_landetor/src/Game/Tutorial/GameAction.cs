@@ -15,7 +15,7 @@ public class GameAction {
 
     public GameAction() {}
 
-    public GameAction(Side side, GameActionType type, Vector2i target, int value) {
+    public GameAction(Side side, GameActionType type, Vector2i target, int value = 0) {
         Set(side, type, target, value);
     }
 

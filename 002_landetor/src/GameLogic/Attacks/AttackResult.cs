@@ -60,9 +60,10 @@ namespace landetor.GameLogic.Attacks
             }
         }
 
-        public static AttackResult BoardDamageAndDefaultTriggers(DamageProperties damageProperties, landetor.GameLogic.Board.Unit.Unit unit, float multiplier = 1.0f, bool canCrit = true, bool canDie = true)
+        public static AttackResult BoardDamageAndDefaultTriggers(DamageProperties damageProperties, landetor.GameLogic.Board.Unit.Unit unit, float multiplier = 1.0f, bool canCrit = true, bool canDie = true, bool neutralizeDamage = false)
         {
-            AttackResult attackResult = new AttackResult(damageProperties, unit.unitState, unit.GetGameRandom());
+            // neutralizeDamage leaves out the unit's own block and strength cap, as for a null state.
+            AttackResult attackResult = new AttackResult(damageProperties, neutralizeDamage ? null : unit.unitState, unit.GetGameRandom());
             if (!canCrit)
             {
                 if (attackResult.isCrit)

@@ -2,7 +2,6 @@ using landetor.Game;
 using System.Collections.Generic;
 using landetor.GameLogic.Board.Unit;
 using landetor.GameLogic.Core;
-using landetor.Skills;
 using landetor.Game.Skills.Logic;
 using landetor.Game.Skills.Logic.SkillBehaviors;
 using UnityEngine;

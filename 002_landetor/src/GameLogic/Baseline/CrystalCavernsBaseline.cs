@@ -16,7 +16,7 @@ namespace landetor.GameLogic.Baseline {
 
         public CrystalCavernsBaseline(Board.Board board, CrystalCavernsBaselineDefinition definition ) : base(board) {
             this.definition = definition;
-            this.skillData = new SkillData(definition.skillDefinition);
+            this.skillData = new SkillData(definition.skillDefinition, 0);
             this.soundManager = Globals.Get().soundManager;
         }
 

@@ -5,6 +5,7 @@ using landetor.Game.Skills.TileEffects;
 
 namespace landetor.GameLogic.Board
 {
+    using GameLogic = global::landetor.GameLogic;
     /// <summary>
     /// Column-major grid (slots[x][y]) with extraRows slots above the visible height. A multi-cell
     /// unit fills every slot it covers and is anchored at its lower-left slot.

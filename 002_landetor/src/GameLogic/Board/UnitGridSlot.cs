@@ -5,6 +5,7 @@ using landetor.Game.Skills.TileEffects;
 
 namespace landetor.GameLogic.Board
 {
+    using GameLogic = global::landetor.GameLogic;
     /// <summary>
     /// One grid cell: it holds its unit, its void flag, an optional spawner and its tile effects.
     /// </summary>

@@ -10,14 +10,11 @@ using landetor.GameLogic.Core;
 
 using landetor.GameLogic.Match;
 using landetor.GameLogic.Match.MatchTypes;
-using landetor.MatchDrop;
-using landetor.Storage;
 
 using landetor.Sound;
 using landetor.UserProgress;
 using Newtonsoft.Json;
 using CenterSpace.Free;
-using landetor.Stats;
 using TeltaRex.Core;
 using TeltaRex.Core.Logging;
 
@@ -136,7 +133,7 @@ namespace landetor.GameLogic.Board
             bool spawnedUnits = false;
 
             Wave wave = IsPredeterminedWavesOk(board) ? board.GetWave(turn) : null;
-            var inBattle = board.side == Side.Cpu && !levelEditorState.enabled;
+            var inBattle = board.side == Side.Enemy && !levelEditorState.enabled;
 
 			// The enemy waves are built lazily on the first call, and that build also spawns the
 			// first wave's obstacles.
@@ -316,7 +313,7 @@ namespace landetor.GameLogic.Board
 
 								// Only the non-pvp CPU gets scaled enemy levels; other sides use 0
 								// or the editor's player level.
-								if(board.side == Side.Cpu && !gameRoundValues.level.data.pvp)
+								if(board.side == Side.Enemy && !gameRoundValues.level.data.pvp)
 								{
 									lvl = gameRoundValues.level.GetEnemyLevel(wi.unitType, gameRoundValues.GetEnemyLevel());
 								}
@@ -761,7 +758,7 @@ namespace landetor.GameLogic.Board
 			int[] order = new int[MAX_UNIT_COUNT];
 
 			int count;
-			bool useEnemyDifficulty = board.side == Side.Cpu && !enemyMirrorUnits;
+			bool useEnemyDifficulty = board.side == Side.Enemy && !enemyMirrorUnits;
             if (useEnemyDifficulty)
 			{
 				count = bounty != null ? bounty.villain.unitSetup.Count : enemyUnits.Count;

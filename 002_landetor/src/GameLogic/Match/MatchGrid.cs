@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using landetor.GameLogic.Board;
-using landetor.GameLogic.Board.GridEvents;
 using landetor.GameLogic.Board.Unit;
 using landetor.GameLogic.Core;
 

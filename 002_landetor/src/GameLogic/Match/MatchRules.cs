@@ -21,7 +21,7 @@ namespace landetor.GameLogic.Match
 			this.sameElement = sameElement;
 		}
 
-		public MatchRules(System.Collections.Generic.List<UnitForm> originForms, System.Collections.Generic.List<UnitForm> secondaryForms, bool sameElement)
+		public MatchRules(System.Collections.Generic.List<UnitForm> originForms, System.Collections.Generic.List<UnitForm> secondaryForms, bool sameElement = true)
 		{
 			this.originForms = originForms;
 			this.secondaryForms = secondaryForms;

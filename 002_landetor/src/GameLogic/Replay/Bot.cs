@@ -9,11 +9,9 @@ using landetor.GameLogic.Replay;
 using landetor.GameLogic.Match;
 using landetor.GameLogic.Match.MatchTypes;
 
-using landetor.Storage;
 using landetor.Game.Tutorial;
 using landetor.Game;
 using landetor.UserProgress;
-using landetor.Stats;
 
 namespace landetor.GameLogic.Replay
 {
@@ -56,7 +54,7 @@ namespace landetor.GameLogic.Replay
         /// Copies the score and makes a new move list so adding moves does not change the old set;
         /// null gives an empty set with score 0.
         /// </summary>
-        public ScoredMoveSet(ScoredMoveSet old)
+        public ScoredMoveSet(ScoredMoveSet old = null)
         {
             if (old != null)
             {

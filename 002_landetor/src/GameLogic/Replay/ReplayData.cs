@@ -6,9 +6,7 @@ using landetor.Game;
 using landetor.Game.Tutorial;
 using landetor.GameLogic.Board;
 using landetor.UserProgress;
-using landetor.UserProgress.Data.UserProgressionData;
-using landetor.UserProgress.UnitCodex;
-using landetor.UserProgress.UnitCodex.Enums;
+using static landetor.UserProgress.Data.UserProgressionData;
 using UnityEngine;
 using Vector2i = landetor.GameLogic.Core.Vector2i;
 

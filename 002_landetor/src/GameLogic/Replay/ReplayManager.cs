@@ -5,9 +5,7 @@ using landetor.Game.Events;
 using landetor.GameLogic.Core;
 using landetor.GameLogic.Match;
 using landetor.UserProgress;
-using landetor.UserProgress.Data.UserProgressionData;
-using landetor.UserProgress.UnitCodex;
-using landetor.UserProgress.UnitCodex.Enums;
+using static landetor.UserProgress.Data.UserProgressionData;
 using Vector2i = landetor.GameLogic.Core.Vector2i;
 
 namespace landetor.GameLogic.Replay

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using landetor.Game;
 using UnityEngine;
 
 namespace landetor.GameLogic.Tasks

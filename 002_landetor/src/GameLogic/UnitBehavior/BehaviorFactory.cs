@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using landetor.Game;
 using landetor.Game.Behavior;
-using landetor.Game.Behavior.Interfaces;
 using landetor.Game.Events;
 using landetor.GameLogic.Core;
 using landetor.GameLogic.UnitBehavior.Behaviors;

@@ -1,15 +1,14 @@
 using landetor.GameLogic.Attacks;
 using landetor.Game.Behavior;
-using landetor.GameLogic.Board.Grid;
 using landetor.GameLogic.Board.Unit;
 using landetor.GameLogic.Core;
-using landetor.Game.Mods;
 using landetor.Game.Skills.Logic;
 using landetor.Game.Skills.Logic.SkillBehaviors;
 using UnityEngine;
 
 namespace landetor.GameLogic.UnitBehavior
 {
+    using Unit = global::landetor.GameLogic.Board.Unit;
     /// <summary>
     /// Base for configurable unit behaviors; every hook defaults to doing nothing, and damage goes
     /// to the unit's default handling.

@@ -2,11 +2,9 @@ using System.Linq;
 using System.Collections.Generic;
 using landetor.Game;
 using UnityEngine;
-using landetor.Logic;
 using landetor.GameLogic.Board;
 using landetor.UI;
 using landetor.Client;
-using landetor.UI.Shops;
 using landetor.Game.Events;
 using landetor.UserProgress.Data;
 
@@ -136,7 +134,7 @@ namespace landetor.UserProgress.Data
 		public bool HasSlottedThirdUnit()
 		{
 			// The third unit is detected by a GREEN unit in the lineup, whatever its type.
-			return userProgression.unitProgression.GetUnitInLineup(Unit.UnitElement.GREEN) != null;
+			return userProgression.unitProgression.GetUnitInLineup(GameLogic.Board.Unit.UnitElement.GREEN) != null;
 		}
 
 		public bool SlotThirdUnit()

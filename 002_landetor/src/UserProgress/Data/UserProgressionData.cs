@@ -4,11 +4,9 @@ using JetBrains.Annotations;
 using Newtonsoft.Json;
 using TeltaRex.Core;
 using TeltaRex.Core.SaveLoading;
-using landetor.Client.Analytics;
 using landetor.Content;
 using landetor.Game;
 using landetor.GameLogic.Board.Unit;
-using landetor.Utils;
 
 namespace landetor.UserProgress.Data
 {
@@ -597,8 +595,8 @@ namespace landetor.UserProgress.Data
                                              Difficulty              difficulty,
                                              bool                    completedOnce)
         {
-            // Any difficulty above Casual counts as heroic.
-            if (completedOnce && difficulty > Difficulty.Casual)
+            // Any difficulty above Easy counts as heroic.
+            if (completedOnce && difficulty > Difficulty.Easy)
             {
                 hasCompleteOneHeroicLevelOnce = true;
             }
@@ -621,7 +619,7 @@ namespace landetor.UserProgress.Data
                 return false;
             }
 
-            if (difficulty > Difficulty.Casual)
+            if (difficulty > Difficulty.Easy)
             {
                 hasCompleteOneHeroicLevelOnce = true;
             }

@@ -85,7 +85,7 @@ namespace landetor.Assets.Source.Menu
             return tutorialPopup;
         }
 
-        private GameObject GetPopupPrefab(MetaTutorial.PopupType popupType)
+        private landetor.Assets.Source.Ui.TutorialPopup GetPopupPrefab(MetaTutorial.PopupType popupType)
         {
             if (popupType == MetaTutorial.PopupType.Conversation)
                 return menuSetup.conversationPopup;

@@ -5,9 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using landetor.Game;
 using landetor.GameLogic;
-using landetor.Menu.Decks;
-using landetor.Scripts.Ui;
-using landetor.View.Ui;
 using Object = UnityEngine.Object;
 
 namespace landetor.Assets.Source.Ui {
@@ -125,7 +122,7 @@ namespace landetor.Assets.Source.Ui {
             popups[0].SetText(text);
         }
 
-        public void AddButton(string buttonText, global::VoidFunction onClickCallback) {
+        public void AddButton(string buttonText, landetor.VoidFunction onClickCallback) {
             popups[0].AddButton(buttonText, onClickCallback);
         }
 

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using landetor.Game;
-using landetor.GameLogic.MetaTutorial;
+using static landetor.GameLogic.MetaTutorial;
 using landetor.Menu;
 
 namespace landetor.Assets.Source.Ui

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ArabicSupport;
 using Newtonsoft.Json;
 using TeltaRex.Core;
 using TeltaRex.Core.Logging;
@@ -9,8 +8,7 @@ using landetor.Game;
 using landetor.Game.Loot;
 using landetor.GameLogic;
 using landetor.GameLogic.Board.Definition;
-using landetor.GameLogic.LevelData;
-using landetor.GameLogic.Move;
+using static landetor.GameLogic.LevelData;
 using landetor.GameLogic.Unit;
 using landetor.Products;
 using landetor.UserProgress;

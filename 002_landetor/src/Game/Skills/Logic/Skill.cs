@@ -14,6 +14,7 @@ using landetor.GameLogic.Board.Unit;
 
 namespace landetor.Game.Skills.Logic
 {
+    using Board = global::landetor.GameLogic.Board.Board;
     /// <summary>
     /// Controls how one skill cast is divided into several timed instances.
     /// </summary>

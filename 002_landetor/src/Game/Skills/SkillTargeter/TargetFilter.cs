@@ -5,6 +5,7 @@ using landetor.GameLogic.Core;
 
 namespace landetor.Game.Skills.SkillTargeter
 {
+	using Board = global::landetor.GameLogic.Board.Board;
 	using System;
 	using Assets.Source.Common;
 	using UnityEngine;

@@ -1339,7 +1339,7 @@ namespace landetor.GameLogic.Board.Unit
 
 		public Side GetEnemySide()
 		{
-			return board.side == Side.Left ? Side.Right : Side.Left;
+			return board.side == Side.Enemy ? Side.Player : Side.Enemy;
 		}
 
 		public bool AttackedThisTurn()

@@ -45,7 +45,7 @@ namespace landetor.GameLogic.Board.Unit
         {
             SkillData data = new SkillData(def, skillRank);
             // The skill rank must be a valid index into skillRanks; out of range throws.
-            SkillDefinition.SkillRank rank = def.skillRanks[skillRank];
+            SkillRank rank = def.skillRanks[skillRank];
             AddTriggers(rank.triggers, data);
         }
 

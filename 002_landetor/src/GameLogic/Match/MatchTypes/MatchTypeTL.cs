@@ -4,6 +4,7 @@ using landetor.GameLogic.Core;
 
 namespace landetor.GameLogic.Match.MatchTypes
 {
+	using GameLogic = global::landetor.GameLogic;
 	internal class MatchTypeTL : MatchType
 	{
 		private readonly MatchRules rules = new MatchRules(GameLogic.Board.Unit.UnitForm.Base, GameLogic.Board.Unit.UnitForm.Base, true);

@@ -1,7 +1,6 @@
 using System;
 using Newtonsoft.Json;
 using landetor.Assets.Source.Common;
-using landetor.Core.Serialization;
 using landetor.Game.Behavior;
 using landetor.Game.Skills.Logic.SkillBehaviors;
 using landetor.GameLogic.Attacks;

@@ -7,28 +7,14 @@ using landetor.Game.Skills;
 using landetor.GameLogic.Attacks;
 using landetor.GameLogic.Board;
 using landetor.GameLogic.Core;
-using landetor.GameLogic.Skills;
-using landetor.GameLogic.Skills.Behaviors;
-using landetor.GameLogic.Skills.Triggers;
-using landetor.GameLogic.Group;
 using landetor.GameLogic.Board.Definition;
 using landetor.GameLogic.Board.Unit;
-using landetor.GameLogic.Skills.Logic;
-using landetor.GameLogic.Skills.Logic.Conditions;
-using landetor.GameLogic.Skills.Logic.Effeects;
 
 using System;
 using landetor.Game.Skills.Logic;
 using landetor.Game.Skills.Logic.SkillBehaviors;
 using UnityEngine;
 using Object = UnityEngine.Object;
-using landetor.GameLogic.Skills.Logic.SkillBehaviors;
-using landetor.Game.Skills.Logic.Triggers;
-using landetor.Game.Skills.Logic.ActionProcessor;
-using landetor.Game.Skills.Logic.Effeects;
-using landetor.Game.Skills.Logic.Conditions;
-using landetor.Game.Skills.Logic.Types;
-using landetor.Game.Skills.Selectors;
 
 namespace landetor.GameLogic.UnitBehavior.Behaviors
 {
@@ -211,7 +197,7 @@ namespace landetor.GameLogic.UnitBehavior.Behaviors
                         // Rank 1 uses rank2IceWallStrength and rank 2 uses rank3IceWallStrength;
                         // e.g. rank 2 on hard gives 3 + 2 = 5.
                         int strengthBonus = (rank == 1) ? definition.rank2IceWallStrength : definition.rank3IceWallStrength;
-                        strengthBonus = (myBoard.GetDifficulty() != Difficulty.Normal) ? strengthBonus + definition.hardLevelIceWallBonus : strengthBonus;
+                        strengthBonus = (myBoard.GetDifficulty() != Difficulty.Easy) ? strengthBonus + definition.hardLevelIceWallBonus : strengthBonus;
                         var pos = parentUnit.GetPosition();
                         // Walls go one row below the boss, at its x and x+1; an occupied cell is
                         // skipped, not replaced.

@@ -10,7 +10,6 @@ using landetor.Game.Skills.Logic;
 using landetor.Game.Behavior;
 using landetor.Game.Skills.Logic.SkillBehaviors;
 using landetor.GameLogic.UnitBehavior;
-using System.Ext;
 using UnityEngine;
 using landetor.Assets.Source.Common;
 

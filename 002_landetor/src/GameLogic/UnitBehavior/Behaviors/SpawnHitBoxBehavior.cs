@@ -9,6 +9,7 @@ using UnityEngine;
 
 namespace landetor.GameLogic.UnitBehavior.Behaviors
 {
+    using Unit = global::landetor.GameLogic.Board.Unit;
     /// <summary>
     /// Spawns a helper hit-box unit at a fixed offset and forwards damage from that hit box, tagged
     /// with this behavior's source hash, to the parent unit.

@@ -4,6 +4,7 @@ using landetor.Game.Behavior;
 
 namespace landetor.GameLogic.UnitBehavior.Behaviors
 {
+    using Unit = global::landetor.GameLogic.Board.Unit;
     /// <summary>
     /// Spawns one unit at a fixed offset from the parent whenever the configured event arrives.
     /// </summary>

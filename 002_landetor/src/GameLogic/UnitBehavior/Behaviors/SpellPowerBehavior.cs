@@ -6,6 +6,7 @@ using landetor.Game.Skills.Logic.SkillBehaviors;
 
 namespace landetor.GameLogic.UnitBehavior.Behaviors
 {
+    using Unit = global::landetor.GameLogic.Board.Unit;
     /// <summary>
     /// Tracks the unit's spell power as a counter that damage can drain, shown in the unit status
     /// display.

@@ -6,28 +6,14 @@ using landetor.GameLogic.Attacks;
 using landetor.GameLogic.Board;
 using landetor.GameLogic.Board.Unit;
 using landetor.GameLogic.Core;
-using landetor.GameLogic.Skills;
-using landetor.GameLogic.Skills.Behaviors;
-using landetor.GameLogic.Skills.Triggers;
-using landetor.GameLogic.Group;
 using landetor.Game.Events;
 using landetor.GameLogic.Board.Definition;
-using landetor.GameLogic.Skills.Logic;
-using landetor.GameLogic.Skills.Logic.Conditions;
-using landetor.GameLogic.Skills.Logic.Effeects;
 
 using System;
 using landetor.Game.Skills.Logic;
 using landetor.Game.Skills.Logic.SkillBehaviors;
 using UnityEngine;
 using Object = UnityEngine.Object;
-using landetor.GameLogic.Skills.Logic.SkillBehaviors;
-using landetor.Game.Skills.Logic.Triggers;
-using landetor.Game.Skills.Logic.ActionProcessor;
-using landetor.Game.Skills.Logic.Effeects;
-using landetor.Game.Skills.Logic.Conditions;
-using landetor.Game.Skills.Logic.Types;
-using landetor.GameLogic.Skills.Behaviors.Views;
 
 namespace landetor.GameLogic.UnitBehavior.Behaviors
 {

@@ -1,4 +1,3 @@
-using UnityEngine.Assertions;
 using
 
         landetor.Game.Behavior;
@@ -8,7 +7,6 @@ using landetor.GameLogic.Board;
 using landetor.GameLogic.Core;
 using landetor.Game.Skills;
 using landetor.Game.Skills.Logic;
-using landetor.Game.Skills.Logic.Types;
 using landetor.GameLogic.Board.Unit;
 using landetor.GameLogic.UnitBehavior;
 using landetor.Game.Skills.Logic.SkillBehaviors;
@@ -16,11 +14,10 @@ using landetor.Game.Skills.Logic.SkillBehaviors;
 using System.Linq;
 using TeltaRex.Core.Logging;
 using landetor.GameLogic.Board.Definition;
-using landetor.GameLogic.Behaviors;
-using landetor.GameLogic.Tests;
 
 namespace landetor.GameLogic.UnitBehavior.Behaviors
 {
+    using Unit = global::landetor.GameLogic.Board.Unit;
     /// <summary>
     /// Boss that takes its damage through two side hit boxes, fires mini skills on a cycle of
     /// attackDelay + 1 turns and regenerates at the end of each cycle.

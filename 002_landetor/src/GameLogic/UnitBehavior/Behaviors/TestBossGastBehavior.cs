@@ -1,4 +1,3 @@
-using UnityEngine.Assertions;
 using
 
         landetor.Game.Behavior;
@@ -8,20 +7,18 @@ using landetor.GameLogic.Board;
 using landetor.GameLogic.Core;
 using landetor.Game.Skills;
 using landetor.Game.Skills.Logic;
-using landetor.Game.Skills.Logic.Types;
 using landetor.GameLogic.Board.Unit;
 using landetor.GameLogic.UnitBehavior;
 using landetor.Game.Skills.Logic.SkillBehaviors;
 using System.Collections.Generic;
 using System.Linq;
 using landetor.GameLogic.Board.Definition;
-using landetor.GameLogic.Tests;
 using TeltaRex.Core;
 using TeltaRex.Core.Logging;
-using landetor.GameLogic.Behaviors;
 
 namespace landetor.GameLogic.UnitBehavior.Behaviors
 {
+    using Unit = global::landetor.GameLogic.Board.Unit;
     /// <summary>
     /// Boss that is pushed back by hits on its front box and, when attacks land, spawns enemy
     /// copies of the player units hit.

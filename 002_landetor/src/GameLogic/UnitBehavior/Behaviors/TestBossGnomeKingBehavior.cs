@@ -7,14 +7,15 @@ using landetor.Game.Behavior;
 using landetor.Game.Events;
 using landetor.Game.Skills;
 using landetor.Game.Skills.Logic;
+using landetor.Game.Skills.Logic.SkillBehaviors;
 using landetor.GameLogic.Attacks;
 using landetor.GameLogic.Board;
 using landetor.GameLogic.Board.Unit;
 using landetor.GameLogic.Core;
-using landetor.GameLogic.Tests;
 
 namespace landetor.GameLogic.UnitBehavior.Behaviors
 {
+    using Unit = global::landetor.GameLogic.Board.Unit;
     /// <summary>
     /// Boss that turns player column roots to stone, from rank 1 breaks walls and at rank 2 turns
     /// front-row tiles into void.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CenterSpace.Free;
-using landetor.Assets.Source.Events;
 using landetor.Common;
 using landetor.Game;
 using landetor.Game.Behavior;

@@ -7,6 +7,7 @@ using UnityEngine;
 
 namespace landetor.GameLogic.UnitBehavior.Behaviors
 {
+    using Unit = global::landetor.GameLogic.Board.Unit;
     /// <summary>
     /// Counts fixed-step time while running and not paused, and sends onTimerEvent when endTime is
     /// reached.

@@ -8,6 +8,7 @@ using landetor.Game.Skills.Logic.SkillBehaviors;
 
 namespace landetor.GameLogic.UnitBehavior.Behaviors
 {
+    using Unit = global::landetor.GameLogic.Board.Unit;
     /// <summary>
     /// Kills the unit and plays its hit animation shortly after creation.
     /// </summary>

@@ -8,6 +8,7 @@ using landetor.Game.Skills.Logic;
 
 namespace landetor.GameLogic.UnitBehavior.Behaviors
 {
+    using Unit = global::landetor.GameLogic.Board.Unit;
     /// <summary>
     /// Creates a configured skill on damage, on a named event, or when the unit takes a chosen
     /// form.

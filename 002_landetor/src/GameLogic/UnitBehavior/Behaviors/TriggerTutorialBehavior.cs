@@ -7,6 +7,7 @@ using landetor.Game.Events;
 
 namespace landetor.GameLogic.UnitBehavior.Behaviors
 {
+    using Unit = global::landetor.GameLogic.Board.Unit;
     /// <summary>
     /// Starts a named tutorial when the configured event arrives.
     /// </summary>

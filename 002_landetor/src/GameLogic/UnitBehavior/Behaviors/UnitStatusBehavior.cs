@@ -7,6 +7,7 @@ using landetor.Game.Board;
 
 namespace landetor.GameLogic.UnitBehavior.Behaviors
 {
+    using Unit = global::landetor.GameLogic.Board.Unit;
     /// <summary>
     /// Switches the unit's status display mode from the definition, at creation or on an event.
     /// </summary>

@@ -10,6 +10,7 @@ using UnityEngine;
 
 namespace landetor.GameLogic.UnitBehavior.Behaviors
 {
+    using Unit = global::landetor.GameLogic.Board.Unit;
     /// <summary>
     /// Wall target that spawns a reward on a random empty cell for each hit and adds the hit's
     /// damage to its strength.

@@ -6,6 +6,7 @@ using UnityEngine;
 
 namespace landetor.GameLogic.UnitBehavior.Behaviors
 {
+    using Unit = global::landetor.GameLogic.Board.Unit;
     /// <summary>
     /// Weak spot that scales incoming board damage by a multiplier and shows that multiplier on the
     /// unit.

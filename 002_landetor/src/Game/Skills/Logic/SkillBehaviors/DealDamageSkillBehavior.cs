@@ -10,6 +10,7 @@ using UnityEngine;
 
 namespace landetor.Game.Skills.Logic.SkillBehaviors
 {
+	using Board = global::landetor.GameLogic.Board.Board;
 	public class DealDamageSkillBehavior : SkillBehavior
 	{
 		private int totalDamageUsed;

@@ -6,6 +6,7 @@ using landetor.GameLogic.Core;
 
 namespace landetor.Game.Skills.Logic.SkillBehaviors
 {
+	using Board = global::landetor.GameLogic.Board.Board;
 	public class ReplaceUnitSkillBehavior : SkillBehavior
 	{
 		public ReplaceUnitSkillBehavior(ReplaceUnitSkillBehaviorDefinition definition, SkillInstance skill) : base(definition)

@@ -5,6 +5,7 @@ using landetor.GameLogic.Core;
 
 namespace landetor.Game.Skills.Logic.SkillBehaviors
 {
+	using Board = global::landetor.GameLogic.Board.Board;
 	public class SilentKillSkillBehavior : SkillBehavior
 	{
 		public SilentKillSkillBehavior(SilentKillSkillBehaviorDefinition definition, SkillInstance skill) : base(definition)

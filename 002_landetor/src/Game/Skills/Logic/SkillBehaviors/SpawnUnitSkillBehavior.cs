@@ -6,6 +6,7 @@ using landetor.GameLogic.Core;
 
 namespace landetor.Game.Skills.Logic.SkillBehaviors
 {
+	using Board = global::landetor.GameLogic.Board.Board;
 	public class SpawnUnitSkillBehavior : SkillBehavior
 	{
 		public SpawnUnitSkillBehavior(SpawnUnitSkillBehaviorDefinition definition, SkillInstance skill) : base(definition)

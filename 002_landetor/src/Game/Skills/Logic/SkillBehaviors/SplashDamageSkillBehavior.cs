@@ -7,6 +7,7 @@ using landetor.GameLogic.Core;
 
 namespace landetor.Game.Skills.Logic.SkillBehaviors
 {
+	using Board = global::landetor.GameLogic.Board.Board;
 	public class SplashDamageSkillBehavior : SkillBehavior
 	{
 		public SplashDamageSkillBehavior(SplashDamageSkillBehaviorDefinition definition, SkillInstance skill) : base(definition)

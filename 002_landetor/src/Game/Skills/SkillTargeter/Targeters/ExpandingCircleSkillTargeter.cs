@@ -9,6 +9,7 @@ using landetor.Game.Skills.Logic;
 using UnityEngine;
 
 namespace landetor.Game.Skills.SkillTargeter.Targeters {
+	using Board = global::landetor.GameLogic.Board.Board;
 	/// <summary>
 	/// Hits every cell whose centre falls inside a circle growing by speed each step, each cell and
 	/// unit at most once.

@@ -1,0 +1,10 @@
+namespace TeltaRex.Core.Logging
+{
+    /// <summary>
+    /// Which verbose categories SPLogger writes; the game's Settings implements it.
+    /// </summary>
+    public interface ILoggingSettings
+    {
+        bool ShouldLogForCategory(VerboseLoggingFlags loggingCategory);
+    }
+}

@@ -1,0 +1,65 @@
+using System;
+using System.IO;
+using landetor.Client.Util;
+using TeltaRex.Core.Logging;
+using UnityEngine;
+
+namespace landetor.GameLogic.Services
+{
+    /// <summary>
+    /// The game's logger. SPLogger writes through it to the Unity log, and every line that reaches
+    /// the Unity log, the game's, the SDK's and Unity's own, comes back through
+    /// Application_logMessageReceived. When the build saves logs to disk, those lines go to a file
+    /// in FilePaths.LogsPath(), the folder the log uploads send; the file of the previous run is
+    /// kept beside it. Exceptions are also kept as crash logs for CrashManager to upload.
+    /// </summary>
+    public class LogManager : UnityLogger
+    {
+        private const string logFilename = "log.txt";
+        private const string previousLogFilename = "log_previous.txt";
+
+        private readonly Settings settings;
+        private readonly StreamWriter logWriter;
+
+        public LogManager(Settings settings)
+        {
+            this.settings = settings;
+            if (settings.SaveLogsToDiskEnabled())
+            {
+                string logsPath = FilePaths.LogsPath();
+                Directory.CreateDirectory(logsPath);
+                string logFile = Path.Combine(logsPath, logFilename);
+                // Only one earlier run is kept, so the folder does not grow from run to run.
+                if (File.Exists(logFile))
+                {
+                    File.Copy(logFile, Path.Combine(logsPath, previousLogFilename), true);
+                }
+                logWriter = new StreamWriter(logFile, false);
+                logWriter.AutoFlush = true;
+            }
+        }
+
+        /// <summary>
+        /// Handler for Application.logMessageReceived. Stack traces are written for errors,
+        /// asserts and exceptions only.
+        /// </summary>
+        public void Application_logMessageReceived(string condition, string stackTrace, LogType type)
+        {
+            string line = DateTime.Now.ToString("HH:mm:ss.fff") + " [" + type + "] " + condition;
+            bool withStackTrace = type == LogType.Error || type == LogType.Assert || type == LogType.Exception;
+            if (logWriter != null)
+            {
+                logWriter.WriteLine(line);
+                if (withStackTrace && !string.IsNullOrEmpty(stackTrace))
+                {
+                    logWriter.WriteLine(stackTrace);
+                }
+            }
+
+            if (type == LogType.Exception && settings.buildSettings.crashReporting)
+            {
+                CrashManager.SaveCrashLog(line + Environment.NewLine + stackTrace);
+            }
+        }
+    }
+}

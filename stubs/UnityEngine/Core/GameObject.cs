@@ -1,0 +1,199 @@
+// Stand-in for the Unity engine (UnityEngine.GameObject): holds components and a Transform, has active state,
+// layer, tag, and finds objects by name.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        [NonSerialized] internal string m_Name;
+        [NonSerialized] internal readonly List<Component> m_Components = new List<Component>();
+        [NonSerialized] internal readonly RectTransform m_Transform;
+        [NonSerialized] internal bool m_ActiveSelf = true;
+        // A prefab-like object: it lives outside every scene and gets no lifecycle until it is instantiated.
+        [NonSerialized] internal bool m_IsAsset;
+        [NonSerialized] internal int m_Scene;
+        [NonSerialized] private int m_Layer;
+        [NonSerialized] private string m_Tag = "Untagged";
+
+        public GameObject() : this("New Game Object") { }
+
+        public GameObject(string name) : this(name, false) { }
+
+        public GameObject(string name, params Type[] components) : this(name, false)
+        {
+            foreach (Type type in components) AddComponent(type);
+        }
+
+        internal GameObject(string name, bool asset)
+        {
+            m_Name = name;
+            m_IsAsset = asset;
+            m_Transform = new RectTransform();
+            m_Transform.m_GameObject = this;
+            m_Components.Add(m_Transform);
+            Engine.Register(this);
+        }
+
+        public Transform transform { get { return m_Transform; } }
+
+        public GameObject gameObject { get { return this; } }
+
+        public bool activeSelf { get { return m_ActiveSelf; } }
+
+        public bool activeInHierarchy
+        {
+            get
+            {
+                if (m_IsAsset || m_Destroyed) return false;
+                for (Transform t = m_Transform; t != null; t = t.m_Parent)
+                {
+                    if (!t.m_GameObject.m_ActiveSelf) return false;
+                }
+                return true;
+            }
+        }
+
+        public int layer
+        {
+            get { return m_Layer; }
+            set { m_Layer = value; }
+        }
+
+        public string tag
+        {
+            get { return m_Tag; }
+            set { m_Tag = value; }
+        }
+
+        public void SetActive(bool value)
+        {
+            if (m_ActiveSelf == value || m_Destroyed) return;
+            bool wasActive = activeInHierarchy;
+            m_ActiveSelf = value;
+            Engine.OnActiveInHierarchyChanged(this, wasActive);
+        }
+
+        public T AddComponent<T>() where T : Component
+        {
+            return (T)AddComponent(typeof(T));
+        }
+
+        public Component AddComponent(Type componentType)
+        {
+            return Engine.AddComponent(this, componentType, true);
+        }
+
+        public T GetComponent<T>()
+        {
+            return (T)(object)GetComponent(typeof(T));
+        }
+
+        public Component GetComponent(Type type)
+        {
+            foreach (Component component in m_Components)
+            {
+                if (!component.m_Destroyed && type.IsInstanceOfType(component)) return component;
+            }
+            return null;
+        }
+
+        public T[] GetComponents<T>()
+        {
+            var result = new List<T>();
+            CollectComponents(typeof(T), result);
+            return result.ToArray();
+        }
+
+        public T GetComponentInChildren<T>()
+        {
+            return GetComponentInChildren<T>(false);
+        }
+
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
+        }
+
+        public Component GetComponentInChildren(Type type)
+        {
+            return GetComponentInChildren(type, false);
+        }
+
+        public Component GetComponentInChildren(Type type, bool includeInactive)
+        {
+            if (!includeInactive && !activeInHierarchy) return null;
+            Component own = GetComponent(type);
+            if (own != null) return own;
+            foreach (Transform child in m_Transform.m_Children)
+            {
+                Component found = child.m_GameObject.GetComponentInChildren(type, includeInactive);
+                if (found != null) return found;
+            }
+            return null;
+        }
+
+        public T[] GetComponentsInChildren<T>()
+        {
+            return GetComponentsInChildren<T>(false);
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            var result = new List<T>();
+            CollectInChildren(typeof(T), includeInactive, result);
+            return result.ToArray();
+        }
+
+        public T GetComponentInParent<T>()
+        {
+            for (Transform t = m_Transform; t != null; t = t.m_Parent)
+            {
+                if (!t.m_GameObject.activeInHierarchy) continue;
+                Component found = t.m_GameObject.GetComponent(typeof(T));
+                if (found != null) return (T)(object)found;
+            }
+            return default(T);
+        }
+
+        internal void CollectComponents<T>(Type type, List<T> result)
+        {
+            foreach (Component component in m_Components)
+            {
+                if (!component.m_Destroyed && type.IsInstanceOfType(component)) result.Add((T)(object)component);
+            }
+        }
+
+        internal void CollectInChildren<T>(Type type, bool includeInactive, List<T> result)
+        {
+            if (!includeInactive && !activeInHierarchy) return;
+            CollectComponents(type, result);
+            foreach (Transform child in m_Transform.m_Children)
+            {
+                child.m_GameObject.CollectInChildren(type, includeInactive, result);
+            }
+        }
+
+        // Finds an active object in the loaded scenes by name, or by a "parent/child" path.
+        public static GameObject Find(string name)
+        {
+            if (name == null) return null;
+            bool rooted = name.StartsWith("/", StringComparison.Ordinal);
+            string[] parts = name.TrimStart('/').Split('/');
+            foreach (GameObject go in Engine.SceneObjects())
+            {
+                if (!go.activeInHierarchy) continue;
+                Transform t = go.m_Transform;
+                int i = parts.Length - 1;
+                while (i >= 0 && t != null && t.m_GameObject.m_Name == parts[i])
+                {
+                    t = t.m_Parent;
+                    i--;
+                }
+                if (i < 0 && (!rooted || t == null)) return go;
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,204 @@
+// Stand-in for the Unity engine: what the scenes and prefabs (which are not written) would have put into serialized
+// fields. A reference to a prefab or scene object that nothing set is a blank placeholder: a new GameObject carrying
+// the component the field's type names (an empty one for a GameObject field), whose own such references are
+// placeholders in turn (a type already on the chain is not repeated); a missing or empty list/array of them gets one.
+// Placeholders of a scene component are children of its GameObject (fields named "...prefab..." get a prefab-like
+// object outside the scene instead); placeholders inside data assets are prefab-like objects with no lifecycle until
+// instantiated. Sprites, textures, materials, clips and meshes get blank ones. As Unity's serializer does, unset
+// strings become "", unset arrays and lists empty ones, and unset serializable classes new instances.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    internal static class Placeholders
+    {
+        private const int MaxPlaceholdersPerFill = 400;
+        private const int MaxDepth = 7;
+
+        private sealed class FillState
+        {
+            public int created;
+            public readonly HashSet<object> visited = new HashSet<object>(new ReferenceComparer());
+        }
+
+        private sealed class ReferenceComparer : IEqualityComparer<object>
+        {
+            public new bool Equals(object x, object y) { return ReferenceEquals(x, y); }
+            public int GetHashCode(object obj) { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(obj); }
+        }
+
+        [ThreadStatic] private static FillState s_Current;
+
+        // Fills a MonoBehaviour just added to an object (by AddComponent, a scene or a placeholder).
+        internal static void Fill(MonoBehaviour behaviour, List<Type> chain)
+        {
+            if (behaviour.GetType().Assembly == FieldRules.EngineAssembly) return;
+            bool outermost = s_Current == null;
+            if (outermost) s_Current = new FillState();
+            try
+            {
+                var nextChain = new List<Type>(chain);
+                if (!nextChain.Contains(behaviour.GetType())) nextChain.Add(behaviour.GetType());
+                FillFields(behaviour, behaviour.m_GameObject, nextChain, 0);
+            }
+            finally
+            {
+                if (outermost) s_Current = null;
+            }
+        }
+
+        // Fills a data asset (what Resources.Load built) and everything it holds.
+        internal static void FillAsset(object root)
+        {
+            bool outermost = s_Current == null;
+            if (outermost) s_Current = new FillState();
+            try
+            {
+                FillFields(root, null, new List<Type>(), 0);
+            }
+            finally
+            {
+                if (outermost) s_Current = null;
+            }
+        }
+
+        // owner: the GameObject whose children scene placeholders become; null inside data assets.
+        private static void FillFields(object target, GameObject owner, List<Type> chain, int depth)
+        {
+            if (target == null || depth > MaxDepth || !s_Current.visited.Add(target)) return;
+            foreach (FieldInfo field in FieldRules.SerializedFields(target.GetType()))
+            {
+                object value = field.GetValue(target);
+                Type type = field.FieldType;
+                if (value == null)
+                {
+                    object made = Make(type, field.Name, owner, chain, depth);
+                    if (made != null) field.SetValue(target, made);
+                    continue;
+                }
+                var asset = value as ScriptableObject;
+                if ((object)asset != null)
+                {
+                    FillFields(asset, null, chain, depth + 1);
+                    continue;
+                }
+                if (value is Object || value is string || type.IsPrimitive || type.IsEnum) continue;
+                var list = value as IList;
+                if (list != null)
+                {
+                    Type elementType = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+                    if (list.Count == 0 && IsSceneReference(elementType))
+                    {
+                        object element = MakeReference(elementType, field.Name, owner, chain);
+                        if (element != null)
+                        {
+                            if (type.IsArray)
+                            {
+                                Array array = Array.CreateInstance(elementType, 1);
+                                array.SetValue(element, 0);
+                                field.SetValue(target, array);
+                            }
+                            else
+                            {
+                                list.Add(element);
+                            }
+                        }
+                        continue;
+                    }
+                    foreach (object item in list)
+                    {
+                        if (item is ScriptableObject) FillFields(item, null, chain, depth + 1);
+                        else if (item != null && FieldRules.IsSerializableClass(item.GetType())) FillFields(item, owner, chain, depth + 1);
+                    }
+                    continue;
+                }
+                if (FieldRules.IsSerializableClass(value.GetType())) FillFields(value, owner, chain, depth + 1);
+            }
+        }
+
+        private static object Make(Type type, string fieldName, GameObject owner, List<Type> chain, int depth)
+        {
+            if (type == typeof(string)) return string.Empty;
+            if (IsSceneReference(type)) return MakeReference(type, fieldName, owner, chain);
+            if (IsBlankAsset(type)) return Blank(type);
+            if (type.IsArray)
+            {
+                Type elementType = type.GetElementType();
+                if (IsSceneReference(elementType))
+                {
+                    object element = MakeReference(elementType, fieldName, owner, chain);
+                    Array array = Array.CreateInstance(elementType, element == null ? 0 : 1);
+                    if (element != null) array.SetValue(element, 0);
+                    return array;
+                }
+                return Array.CreateInstance(elementType, 0);
+            }
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                var list = (IList)Activator.CreateInstance(type);
+                Type elementType = type.GetGenericArguments()[0];
+                if (IsSceneReference(elementType))
+                {
+                    object element = MakeReference(elementType, fieldName, owner, chain);
+                    if (element != null) list.Add(element);
+                }
+                return list;
+            }
+            if (FieldRules.IsSerializableClass(type) && depth < MaxDepth)
+            {
+                object instance = FieldRules.NewInstance(type);
+                FillFields(instance, owner, chain, depth + 1);
+                return instance;
+            }
+            return null;
+        }
+
+        private static bool IsSceneReference(Type type)
+        {
+            return type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
+        }
+
+        private static bool IsBlankAsset(Type type)
+        {
+            return type == typeof(Sprite) || type == typeof(Texture) || type == typeof(Texture2D) || type == typeof(Material)
+                || type == typeof(AudioClip) || type == typeof(Mesh) || type == typeof(AnimationClip)
+                || type == typeof(Audio.AudioMixer) || type == typeof(Audio.AudioMixerSnapshot);
+        }
+
+        private static object Blank(Type type)
+        {
+            if (type == typeof(Texture) || type == typeof(Texture2D)) return new Texture2D(2, 2) { name = string.Empty };
+            var blank = (Object)Activator.CreateInstance(type, true);
+            blank.name = string.Empty;
+            return blank;
+        }
+
+        private static object MakeReference(Type type, string fieldName, GameObject owner, List<Type> chain)
+        {
+            if (type.IsAbstract || type.IsInterface || type.ContainsGenericParameters) return null;
+            if (chain.Contains(type)) return null;
+            if (s_Current.created >= MaxPlaceholdersPerFill) return null;
+            s_Current.created++;
+
+            bool prefab = fieldName.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+            bool child = owner != null && !prefab;
+            var go = new GameObject(fieldName, !child || owner.m_IsAsset);
+            if (child)
+            {
+                // a part of the owner's object: it lives and is cloned with it
+                go.m_Transform.m_Parent = owner.m_Transform;
+                owner.m_Transform.m_Children.Add(go.m_Transform);
+                go.m_Scene = owner.m_Scene;
+            }
+
+            if (type == typeof(GameObject)) return go;
+            if (typeof(Transform).IsAssignableFrom(type)) return go.m_Transform;
+            var nextChain = new List<Type>(chain);
+            nextChain.Add(type);
+            return Engine.AddComponent(go, type, nextChain);
+        }
+    }
+}
