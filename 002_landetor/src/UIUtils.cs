@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using landetor.Common;
 using landetor.Content;
 using landetor.Game.Loot;
-using landetor.GameLogic.Board.Definition;
 using landetor.Menu;
 using landetor.UserProgress;
 using UnityEngine;

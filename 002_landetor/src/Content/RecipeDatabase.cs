@@ -44,11 +44,12 @@ namespace landetor.Content
         }
 
         /// <summary>
-        /// The database's own list, in universe order: callers must not change it.
+        /// The recipes by id, in universe order. This is the database's own dictionary: callers
+        /// must not change it.
         /// </summary>
-        public List<Recipe> GetAllRecipes()
+        public Dictionary<string, Recipe> GetAllRecipes()
         {
-            return recipes;
+            return recipesById;
         }
 
         /// <summary>

@@ -1,6 +1,6 @@
 using System;
 using landetor.Content;
-using landetor.GameLogic.Board.Definition;
+using landetor.Game.Loot;
 using landetor.UserProgress;
 using UnityEngine;
 

@@ -36,7 +36,7 @@ namespace landetor.Menu
 		/// The first child of iconRoot is destroyed and a new icon is instantiated, so iconRoot
 		/// must always have at least one child.
 		/// </summary>
-		public void Show(GameObject itemIconPrefab, GameObject iconPrefab, bool unlocked, string header, string description, Location tryLocation, UnitType unitType, UnitProfileMenu unitProfileMenu, bool forceClick)
+		public void Show(ItemIcon itemIconPrefab, GameObject iconPrefab, bool unlocked, string header, string description, Location tryLocation, UnitType unitType, UnitProfileMenu unitProfileMenu, bool forceClick)
 		{
 			this.tryLocation = tryLocation;
 			this.unitType = unitType;

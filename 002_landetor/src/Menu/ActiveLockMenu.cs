@@ -87,7 +87,7 @@ namespace landetor.Menu
 
             // Shown without hiding the previous modal and without queueing, so the world map stays
             // visible underneath.
-            this.menuSystems.modalManager.Show(this, 0, forward: false, updatePreviousModalDepth: true, updateModalQ: false, hidePrevious: false);
+            this.menuSystems.modalManager.Show(this, 0, forward: false);
 
             // This dereferences the location before the null check below, so the location must not
             // be null here.

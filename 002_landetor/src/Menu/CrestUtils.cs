@@ -7,7 +7,7 @@ namespace landetor.Menu {
 		/// In dungeons, only the dwarven dwellings location gets the Bonus crest. Outside dungeons
 		/// the crest follows the encounter type, and any unlisted type falls through to Boss.
 		/// </summary>
-		public static CrestType GetCrestType(Universe universe, Game.Location location, bool isDungeon) {
+		public static CrestType GetCrestType(Universe universe, Game.Location location, bool isDungeon = false) {
 			if (isDungeon) {
 				if (location == universe.standardLocations.dwarvenDwellingsLocation) {
 					return CrestType.Bonus;

@@ -189,9 +189,7 @@ namespace landetor.Menu
             {
                 this.onClose = onClose;
             }
-			// A background is added only when a new callback is given, so reopening from a
-			// sub-menu does not add a second one.
-			menuSystems.modalManager.Show(this, addBackground: onClose != null);
+			menuSystems.modalManager.Show(this);
             UpdateSoundSettings();
             cheatsToggle.isOn = settings.IsCheatMode();
             worldLocationNamesToggle.isOn = settings.GetShowWorldLocationNames();

@@ -322,7 +322,7 @@ namespace landetor.Menu
 		private void OnHeroAbilityClicked(SkillDefinition skill)
 		{
 			var skillMetadata = skill.skillRanks[0].metadata;
-			abilityCard.Show(menuSetup.icon, skillMetadata.iconPrefab, true, skill.GetDisplayName(), skillMetadata.GetDescription(), isHero: false);
+			abilityCard.Show(menuSetup.icon, skillMetadata.iconPrefab, true, skill.GetDisplayName(), skillMetadata.GetDescription(), null, null, null, false);
 		}
 
 		#endregion

@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
 using landetor.Assets.Source.Ui;
+using landetor.Common;
 using landetor.Content;
 using landetor.Game;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using landetor.Game;
 using landetor.Game.Loot;
-using landetor.GameLogic.Board.Definition;
 using landetor.UserProgress;
 
 namespace landetor.Menu

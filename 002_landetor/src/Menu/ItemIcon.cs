@@ -41,7 +41,7 @@ namespace landetor.Menu
 		bool isAnimating = false;
 		MenuSetup menuSetup;
 
-		public void Init (Item item, MenuSetup menuSetup, bool useFrame, int amount = 0)
+		public void Init (Item item, MenuSetup menuSetup, bool useFrame = true, int amount = 0)
 		{
 			this.item = item;
 			this.menuSetup = menuSetup;

@@ -1,7 +1,6 @@
 using landetor.Common;
 using landetor.Game;
 using landetor.Game.Loot;
-using landetor.GameLogic.Board.Definition;
 using UnityEngine;
 using UnityEngine.UI;
 

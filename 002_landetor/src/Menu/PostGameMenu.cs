@@ -188,7 +188,7 @@ namespace landetor.Menu
         {
             var item = Globals.Get().itemDatabase.GetItem(phatLoot.item.id);
             var lootObject = RenderUtil.InstantiatePrefab<ItemIcon>( Globals.Get().menuSetup.icon, loot.transform );
-            lootObject.Init(item, menuSetup, enableItemCard : true, amount : phatLoot.amount);
+            lootObject.Init(item, menuSetup, useFrame : true, amount : phatLoot.amount);
             lootObject.InitItemCard(Globals.Get().menuSystems.ItemCardPopup);
             // Creature stones get a red-dot marker.
             if( item.category == ItemCategory.CreatureStone )

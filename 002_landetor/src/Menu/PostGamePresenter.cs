@@ -187,7 +187,7 @@ namespace landetor.Menu
             {
                 // OnGameEnd runs only when the offer is closed; continuing the game does nothing
                 // here.
-                menuSystems.EndGameSwipe.Show( data.freeEgp ? universe.products.freeEndGamePurchase : universe.products.endGamePurchase, onContinue: () => {}, onClose : () =>
+                menuSystems.EndGameSwipe.Show( data.freeEgp ? universe.products.freeEndGamePurchase : universe.products.endGamePurchase, onPlayOn: () => {}, onDismiss : () =>
                 {
                     OnGameEnd( data );
                 });

@@ -215,7 +215,7 @@ namespace landetor.Menu
       this.Show(location, isDungeon, onPlayCallback, onHideCallback, wasRetry, bounty);
     }
 
-    public void Show(Location location, bool isDungeon, OnPlayCallback onPlayCallback, VoidFunction onHideCallback, bool wasRetry, Bounty bounty = null)
+    public void Show(Location location, bool isDungeon, OnPlayCallback onPlayCallback, VoidFunction onHideCallback = null, bool wasRetry = false, Bounty bounty = null)
     {
       // The highlight is refreshed even when the menu is already open, so this runs before the
       // early return.

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using landetor.Common;
 using landetor.Content;
 using UnityEngine;
 using UnityEngine.UI;

@@ -56,7 +56,7 @@ namespace landetor.Menu
 		public int GetRuneAmount(string itemId)
 		{
 			int amount = 0;
-			foreach (Recipe recipe in recipeDatabase.GetAllRecipes())
+			foreach (Recipe recipe in recipeDatabase.GetAllRecipes().Values)
 			{
 				if (recipe.components.Exists(c => c.item != null && c.item.id == itemId) && userProgression.itemProgression.CanCraft(recipe))
 				{

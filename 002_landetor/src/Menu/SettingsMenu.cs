@@ -45,7 +45,7 @@ namespace landetor.Menu
 			swipeToClose.onClose = OnBackButton;
 		}
 
-		public void Open (VoidFunction onClose)
+		public void Open (VoidFunction onClose = null)
 		{
 			this.onClose = onClose;
 			Show ();

@@ -225,7 +225,7 @@ namespace landetor.Menu
             int playerLevel = userProgression.heroProgression.GetPlayerLevel();
             // XP is shown relative to the current level's threshold. Example: threshold 100, total
             // XP 130, max XP 200 gives 30 of 100 on the circle.
-            int playerLevelXp = Globals.Globals.Get().universe.playerLevelXpTable.data.GetXp(playerLevel);
+            int playerLevelXp = landetor.Globals.Get().universe.playerLevelXpTable.data.GetXp(playerLevel);
             int playerCurrXp = userProgression.heroProgression.GetPlayerXp() - playerLevelXp;
             int playerNextXp = userProgression.heroProgression.GetPlayerMaxXp() - playerLevelXp;
             

@@ -989,7 +989,7 @@ namespace landetor.Menu {
             }
 
             this.unitType = unitType;
-            unitView = RenderUtil.InstantiatePrefab(unitType.unitPrefabs[0], modelRoot.transform);
+            unitView = RenderUtil.InstantiatePrefab<UnitViewDefinition>(unitType.unitPrefabs[0], modelRoot.transform);
             unitView.SetMenu(owns);
             unitView.transform.localPosition = Vector3.zero;
             unitLock.Init(userProgression, itemDatabase, menuSetup, unitType,

@@ -3,7 +3,6 @@ using landetor.Client.Services;
 using landetor.Content;
 using landetor.Game;
 using landetor.Menu;
-using landetor.UI;
 
 namespace landetor.UserProgress
 {

@@ -284,7 +284,7 @@ namespace landetor.UserProgress
 				// Cheat completions record version -1 instead of asking the experiment level for
 				// its version.
 				var levelVersion = cheat ? -1 : location.GetExperimentLevel().GetCurrentVersion();
-				userProgressionData.SetLocationCompleted(location, difficulty, levelVersion, wasStarted: false);
+				userProgressionData.SetLocationCompleted(location, difficulty, levelVersion, save: false);
 			}
 
 			var reward = location.GetReward(difficulty);
@@ -653,7 +653,7 @@ namespace landetor.UserProgress
 					if (DelegateHelper.IsValidCallback(startLocationCompletedCallback))
 					{
 						// The location is only marked as started when a valid callback exists.
-						userProgressionData.StartLocation(location.id, serverNow, isTrainingLevel, levelVersion, wasCompletedOutsideGame: false);
+						userProgressionData.StartLocation(location.id, serverNow, isTrainingLevel, levelVersion, save: false);
 						startLocationCompletedCallback(startLocationResponse, failure);
 					}
 					if (!ignoreSave)
@@ -664,7 +664,7 @@ namespace landetor.UserProgress
 			}
 			else
 			{
-				userProgressionData.StartLocation(location.id, serverNow, isTrainingLevel, levelVersion, wasCompletedOutsideGame: false);
+				userProgressionData.StartLocation(location.id, serverNow, isTrainingLevel, levelVersion, save: false);
 				gameEventService.StartLocation(location.id, levelId, difficulty, levelVersion, cheat, gameRoundId, unityRandomSeed, webBaseRandomSeed, playOnline, ToStartLocationInfoDto(startLocationInfo));
 				if (DelegateHelper.IsValidCallback(startLocationCompletedCallback))
 				{

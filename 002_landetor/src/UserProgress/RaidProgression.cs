@@ -49,7 +49,7 @@ namespace landetor.UserProgress {
 			
 			bool hasEnoughTickets = userProgression.itemProgression.GetAmountOf(raidTicketItem.id) >= energyPerRaidAttempt;
 			if (!hasEnoughTickets && !settings.IsCheatMode()) {
-				raidLocationCallback(0, new GameEventFailure("TOO_FEW_ITEMS"));
+				raidLocationCallback(0, new GameEventFailure("TOO_FEW_ITEMS", null));
 				return RaidLocationResult.NotEnoughRaidTickets;
 			}
 
@@ -57,7 +57,7 @@ namespace landetor.UserProgress {
 
 			bool hasEnoughEnergy = userProgression.energyProgression.CanSpendEnergy(levelEnergyCost, clientNow);
 			if (!hasEnoughEnergy && !settings.IsCheatMode()) {
-				raidLocationCallback(0, new GameEventFailure("NOT_ENOUGH_ENERGY"));
+				raidLocationCallback(0, new GameEventFailure("NOT_ENOUGH_ENERGY", null));
 				return RaidLocationResult.NotEnoughEnergy;
 			}
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using landetor.Client;
 using landetor.Client.Services;
 using landetor.Content;
+using landetor.Game;
 using landetor.Game.Loot;
 using landetor.UserProgress.Data;
 using TeltaRex.Client.API.DataTypes;

@@ -1,28 +1,54 @@
-// Stand-in for the Unity engine (UnityEngine.Animation): the legacy animation component. It holds the clips a prefab
-// gave it (none here) and keeps the one it was told to play; nothing is played.
+// Stand-in for the Unity engine (UnityEngine.Animation, UnityEngine.AnimationState): the legacy animation component.
+// It holds the clips a prefab gave it (none here), a state per clip, and keeps the one it was told to play; nothing is
+// played.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
+    public sealed class AnimationState
+    {
+        private float m_Speed = 1f;
+
+        internal AnimationState(AnimationClip clip) { this.clip = clip; }
+
+        internal AnimationClip clip { get; private set; }
+
+        public float speed { get { return m_Speed; } set { m_Speed = value; } }
+    }
+
     public class Animation : Behaviour
     {
-        private readonly List<AnimationClip> m_Clips = new List<AnimationClip>();
-        private string m_Playing;
+        private readonly List<AnimationState> m_States = new List<AnimationState>();
+        private AnimationState m_Playing;
 
-        // The clip of the given name, or null when the component holds none by that name.
+        // The state of the clip of that name, or null when the component holds none by that name.
+        public AnimationState this[string name]
+        {
+            get
+            {
+                foreach (AnimationState state in m_States)
+                {
+                    if (state.clip != null && state.clip.name == name) return state;
+                }
+                return null;
+            }
+        }
+
         public AnimationClip GetClip(string name)
         {
-            foreach (AnimationClip clip in m_Clips)
-            {
-                if (clip != null && clip.name == name) return clip;
-            }
-            return null;
+            AnimationState state = this[name];
+            return state != null ? state.clip : null;
         }
 
         public bool Play(string animation)
         {
-            if (GetClip(animation) == null) return false;
-            m_Playing = animation;
+            AnimationState state = this[animation];
+            if (state == null)
+            {
+                Debug.LogWarning("The animation state " + animation + " could not be played because it couldn't be found!");
+                return false;
+            }
+            m_Playing = state;
             return true;
         }
     }

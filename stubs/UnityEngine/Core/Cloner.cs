@@ -78,6 +78,7 @@ namespace UnityEngine
         {
             var clone = new GameObject(source.m_Name, true);
             clone.m_ActiveSelf = source.m_ActiveSelf;
+            clone.m_IsPlaceholder = source.m_IsPlaceholder;
             clone.layer = source.layer;
             clone.tag = source.tag;
             map[source] = clone;

@@ -196,6 +196,7 @@ namespace UnityEngine
                     }
                     IEnumerator top = c.m_Stack[c.m_Stack.Count - 1];
                     bool more;
+                    Engine.s_ScriptDepth++;
                     try
                     {
                         more = top.MoveNext();
@@ -204,6 +205,10 @@ namespace UnityEngine
                     {
                         Debug.LogException(e);
                         break;
+                    }
+                    finally
+                    {
+                        Engine.s_ScriptDepth--;
                     }
                     if (c.m_Done) return;
                     if (!more)

@@ -21,6 +21,28 @@ namespace UnityEngine
 
         internal static bool s_InFrame;
 
+        // How many script messages/coroutines are running (nested). Components added by what a scene holds (the
+        // host's scene content, not scripts it wakes up) are filled with placeholders, as serialized scene data
+        // would be; a component a script adds at run time has no serialized data, as in Unity.
+        internal static int s_ScriptDepth;
+        internal static int s_SceneContentDepth = -1;
+
+        internal static bool InSceneContent { get { return s_SceneContentDepth == s_ScriptDepth; } }
+
+        internal static void RunSceneContent(Action content)
+        {
+            int saved = s_SceneContentDepth;
+            s_SceneContentDepth = s_ScriptDepth;
+            try
+            {
+                content();
+            }
+            finally
+            {
+                s_SceneContentDepth = saved;
+            }
+        }
+
         private struct PendingInvoke
         {
             public MonoBehaviour owner;
@@ -47,6 +69,8 @@ namespace UnityEngine
             s_Invokes.Clear();
             Coroutines.Reset();
             s_InFrame = false;
+            s_ScriptDepth = 0;
+            s_SceneContentDepth = -1;
         }
 
         internal static void Register(GameObject go)
@@ -102,6 +126,7 @@ namespace UnityEngine
         private static object Call(MonoBehaviour behaviour, MethodInfo method, params object[] args)
         {
             if (method == null) return null;
+            s_ScriptDepth++;
             try
             {
                 return method.Invoke(behaviour, args.Length == 0 ? null : args);
@@ -114,6 +139,10 @@ namespace UnityEngine
             {
                 Debug.LogException(e);
             }
+            finally
+            {
+                s_ScriptDepth--;
+            }
             return null;
         }
 
@@ -121,6 +150,8 @@ namespace UnityEngine
 
         internal static Component AddComponent(GameObject go, Type type, bool fillPlaceholders)
         {
+            // an object of a scene's content stands for an unwritten scene object, as a placeholder does
+            if (fillPlaceholders) go.m_IsPlaceholder = true;
             return AddComponent(go, type, fillPlaceholders ? new List<Type>() : null);
         }
 
@@ -136,7 +167,7 @@ namespace UnityEngine
             {
                 foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
                 {
-                    if (required != null && go.GetComponent(required) == null) AddComponent(go, required, placeholderChain);
+                    if (required != null && go.m_Components.Find(c => !c.m_Destroyed && required.IsInstanceOfType(c)) == null) AddComponent(go, required, placeholderChain);
                 }
             }
             var component = (Component)Activator.CreateInstance(type, true);

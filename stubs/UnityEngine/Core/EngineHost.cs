@@ -56,6 +56,22 @@ namespace UnityEngine
         public static void RegisterScene(string sceneName, Action content) { SceneManagement.SceneManager.Register(sceneName, content); }
         public static void SetSceneFallback(Func<string, Action> fallback) { SceneManagement.SceneManager.SetFallback(fallback); }
 
+        // Loads a scene at once, as SceneManager.LoadScene would at the end of the frame.
+        public static void LoadScene(string sceneName)
+        {
+            SceneManagement.SceneManager.LoadScene(sceneName);
+            SceneManagement.SceneManager.ProcessLoads();
+        }
+
+        // A GameObject with the component T as a scene would hold it: its unset prefab and scene references get
+        // placeholders (a component added by a script at run time gets none).
+        public static T CreateSceneObject<T>(string name) where T : Component
+        {
+            T component = null;
+            Engine.RunSceneContent(() => component = new GameObject(name).AddComponent<T>());
+            return component;
+        }
+
         // The name of the scene last loaded in Single mode.
         public static string ActiveSceneName { get { return SceneManagement.SceneManager.ActiveSceneName; } }
 

@@ -14,17 +14,14 @@ namespace UnityEngine
         // A prefab-like object: it lives outside every scene and gets no lifecycle until it is instantiated.
         [NonSerialized] internal bool m_IsAsset;
         [NonSerialized] internal int m_Scene;
+        // A blank placeholder for an unwritten prefab or scene object (see Placeholders), or a copy of one.
+        [NonSerialized] internal bool m_IsPlaceholder;
         [NonSerialized] private int m_Layer;
         [NonSerialized] private string m_Tag = "Untagged";
 
         public GameObject() : this("New Game Object") { }
 
         public GameObject(string name) : this(name, false) { }
-
-        public GameObject(string name, params Type[] components) : this(name, false)
-        {
-            foreach (Type type in components) AddComponent(type);
-        }
 
         internal GameObject(string name, bool asset)
         {
@@ -82,7 +79,7 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType)
         {
-            return Engine.AddComponent(this, componentType, true);
+            return Engine.AddComponent(this, componentType, Engine.InSceneContent);
         }
 
         public T GetComponent<T>()
@@ -91,6 +88,13 @@ namespace UnityEngine
         }
 
         public Component GetComponent(Type type)
+        {
+            Component found = FindComponent(type);
+            if (found == null && m_IsPlaceholder) found = Placeholders.BlankPart(this, type);
+            return found;
+        }
+
+        private Component FindComponent(Type type)
         {
             foreach (Component component in m_Components)
             {
@@ -123,12 +127,19 @@ namespace UnityEngine
 
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
+            Component found = FindInChildren(type, includeInactive);
+            if (found == null && m_IsPlaceholder && (includeInactive || activeInHierarchy)) found = Placeholders.BlankPart(this, type);
+            return found;
+        }
+
+        private Component FindInChildren(Type type, bool includeInactive)
+        {
             if (!includeInactive && !activeInHierarchy) return null;
-            Component own = GetComponent(type);
+            Component own = FindComponent(type);
             if (own != null) return own;
             foreach (Transform child in m_Transform.m_Children)
             {
-                Component found = child.m_GameObject.GetComponentInChildren(type, includeInactive);
+                Component found = child.m_GameObject.FindInChildren(type, includeInactive);
                 if (found != null) return found;
             }
             return null;
@@ -146,16 +157,6 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = m_Transform; t != null; t = t.m_Parent)
-            {
-                if (!t.m_GameObject.activeInHierarchy) continue;
-                Component found = t.m_GameObject.GetComponent(typeof(T));
-                if (found != null) return (T)(object)found;
-            }
-            return default(T);
-        }
 
         internal void CollectComponents<T>(Type type, List<T> result)
         {

@@ -18,17 +18,21 @@ namespace UnityEngine
         private int m_FingerId;
         private Vector2 m_Position;
         private TouchPhase m_Phase;
+        private float m_Pressure;
 
-        public Touch(int fingerId, Vector2 position, TouchPhase phase)
+        // A touch as the host reports it; a screen without pressure sensing reports 1.
+        public Touch(int fingerId, Vector2 position, TouchPhase phase, float pressure = 1f)
         {
             m_FingerId = fingerId;
             m_Position = position;
             m_Phase = phase;
+            m_Pressure = pressure;
         }
 
         public int fingerId { get { return m_FingerId; } set { m_FingerId = value; } }
         public Vector2 position { get { return m_Position; } set { m_Position = value; } }
         public TouchPhase phase { get { return m_Phase; } set { m_Phase = value; } }
+        public float pressure { get { return m_Pressure; } set { m_Pressure = value; } }
     }
 
     public static class Input

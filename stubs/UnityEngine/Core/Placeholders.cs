@@ -1,11 +1,15 @@
 // Stand-in for the Unity engine: what the scenes and prefabs (which are not written) would have put into serialized
-// fields. A reference to a prefab or scene object that nothing set is a blank placeholder: a new GameObject carrying
-// the component the field's type names (an empty one for a GameObject field), whose own such references are
-// placeholders in turn (a type already on the chain is not repeated); a missing or empty list/array of them gets one.
-// Placeholders of a scene component are children of its GameObject (fields named "...prefab..." get a prefab-like
-// object outside the scene instead); placeholders inside data assets are prefab-like objects with no lifecycle until
-// instantiated. Sprites, textures, materials, clips and meshes get blank ones. As Unity's serializer does, unset
-// strings become "", unset arrays and lists empty ones, and unset serializable classes new instances.
+// fields, for the components a scene holds (see Engine.InSceneContent), their placeholders and the data assets.
+// A reference to a prefab or scene object that nothing set is a blank placeholder: a new GameObject carrying the
+// component the field's type names (an empty one for a GameObject field), whose own such references are placeholders
+// in turn (a type already on the chain is not repeated); a missing list/array of them (or an empty one named for
+// prefabs) gets one. Placeholders of a scene component are children of its GameObject (fields named "...prefab..."
+// get a prefab-like object outside the scene instead); placeholders inside data assets are prefab-like objects with
+// no lifecycle until instantiated. Asked for a component it lacks (GetComponent, GetComponentInChildren), a
+// placeholder (or a scene's object) gets it, as the object it stands for would have had it. Sprites,
+// textures, materials, clips, meshes and mixers get blank ones; an unset animation curve goes straight from 0 to 1
+// over one second. As Unity's serializer does, unset strings become "", unset arrays and lists empty ones, and unset
+// serializable classes new instances.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,12 +19,14 @@ namespace UnityEngine
 {
     internal static class Placeholders
     {
-        private const int MaxPlaceholdersPerFill = 400;
+        private const int MaxPlaceholdersPerFill = 20000;
         private const int MaxDepth = 7;
 
         private sealed class FillState
         {
             public int created;
+            // prefab-like placeholders are shared per type within one fill (they are only ever cloned)
+            public readonly Dictionary<Type, object> prefabs = new Dictionary<Type, object>();
             public readonly HashSet<object> visited = new HashSet<object>(new ReferenceComparer());
         }
 
@@ -65,7 +71,8 @@ namespace UnityEngine
             }
         }
 
-        // owner: the GameObject whose children scene placeholders become; null inside data assets.
+        // owner: the GameObject whose children scene placeholders become; null inside data assets. depth counts nested
+        // serializable classes (each ScriptableObject is an asset of its own and starts again at 0).
         private static void FillFields(object target, GameObject owner, List<Type> chain, int depth)
         {
             if (target == null || depth > MaxDepth || !s_Current.visited.Add(target)) return;
@@ -82,7 +89,7 @@ namespace UnityEngine
                 var asset = value as ScriptableObject;
                 if ((object)asset != null)
                 {
-                    FillFields(asset, null, chain, depth + 1);
+                    FillFields(asset, null, chain, 0);
                     continue;
                 }
                 if (value is Object || value is string || type.IsPrimitive || type.IsEnum) continue;
@@ -90,7 +97,9 @@ namespace UnityEngine
                 if (list != null)
                 {
                     Type elementType = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
-                    if (list.Count == 0 && IsSceneReference(elementType))
+                    // an empty list counts as unset when it is named for prefabs; other empty lists are the
+                    // script's own runtime lists
+                    if (list.Count == 0 && IsSceneReference(elementType) && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
                     {
                         object element = MakeReference(elementType, field.Name, owner, chain);
                         if (element != null)
@@ -110,7 +119,7 @@ namespace UnityEngine
                     }
                     foreach (object item in list)
                     {
-                        if (item is ScriptableObject) FillFields(item, null, chain, depth + 1);
+                        if (item is ScriptableObject) FillFields(item, null, chain, 0);
                         else if (item != null && FieldRules.IsSerializableClass(item.GetType())) FillFields(item, owner, chain, depth + 1);
                     }
                     continue;
@@ -124,6 +133,11 @@ namespace UnityEngine
             if (type == typeof(string)) return string.Empty;
             if (IsSceneReference(type)) return MakeReference(type, fieldName, owner, chain);
             if (IsBlankAsset(type)) return Blank(type);
+            if (type == typeof(AnimationCurve))
+            {
+                // the blank curve: straight from 0 to 1 over one second
+                return new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
+            }
             if (type.IsArray)
             {
                 Type elementType = type.GetElementType();
@@ -156,6 +170,16 @@ namespace UnityEngine
             return null;
         }
 
+        // The prefab or scene object a placeholder stands for carried the parts its scripts look up (an Animator, a
+        // Text, the script a GameObject-typed prefab field was meant to hold, ...): asked for one it lacks, a
+        // placeholder gets it, a script with placeholders of its own.
+        internal static Component BlankPart(GameObject placeholder, Type type)
+        {
+            if (type.IsAbstract || type.IsInterface || !typeof(Component).IsAssignableFrom(type) || type.ContainsGenericParameters) return null;
+            bool script = typeof(MonoBehaviour).IsAssignableFrom(type) && type.Assembly != FieldRules.EngineAssembly;
+            return Engine.AddComponent(placeholder, type, script ? new List<Type>() : null);
+        }
+
         private static bool IsSceneReference(Type type)
         {
             return type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
@@ -180,12 +204,18 @@ namespace UnityEngine
         {
             if (type.IsAbstract || type.IsInterface || type.ContainsGenericParameters) return null;
             if (chain.Contains(type)) return null;
-            if (s_Current.created >= MaxPlaceholdersPerFill) return null;
-            s_Current.created++;
-
             bool prefab = fieldName.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
             bool child = owner != null && !prefab;
+            object shared;
+            if (!child && s_Current.prefabs.TryGetValue(type, out shared)) return shared;
+            if (s_Current.created >= MaxPlaceholdersPerFill)
+            {
+                if (s_Current.created++ == MaxPlaceholdersPerFill) Debug.LogWarning("Too many placeholders in one object; the rest stay unset.");
+                return null;
+            }
+            s_Current.created++;
             var go = new GameObject(fieldName, !child || owner.m_IsAsset);
+            go.m_IsPlaceholder = true;
             if (child)
             {
                 // a part of the owner's object: it lives and is cloned with it
@@ -194,11 +224,18 @@ namespace UnityEngine
                 go.m_Scene = owner.m_Scene;
             }
 
-            if (type == typeof(GameObject)) return go;
-            if (typeof(Transform).IsAssignableFrom(type)) return go.m_Transform;
-            var nextChain = new List<Type>(chain);
-            nextChain.Add(type);
-            return Engine.AddComponent(go, type, nextChain);
+            object made;
+            if (type == typeof(GameObject)) made = go;
+            else if (typeof(Transform).IsAssignableFrom(type)) made = go.m_Transform;
+            else
+            {
+                if (!child) s_Current.prefabs[type] = null;
+                var nextChain = new List<Type>(chain);
+                nextChain.Add(type);
+                made = Engine.AddComponent(go, type, nextChain);
+            }
+            if (!child) s_Current.prefabs[type] = made;
+            return made;
         }
     }
 }

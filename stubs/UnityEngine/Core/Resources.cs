@@ -58,6 +58,7 @@ namespace UnityEngine
             {
                 PreserveReferencesHandling = PreserveReferencesHandling.Objects,
                 TypeNameHandling = TypeNameHandling.Auto,
+                ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
                 ContractResolver = new UnityContractResolver(),
             };
             var asset = (Object)JsonConvert.DeserializeObject(File.ReadAllText(jsonFile), systemTypeInstance, settings);

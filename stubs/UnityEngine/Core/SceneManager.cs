@@ -158,7 +158,7 @@ namespace UnityEngine.SceneManagement
             s_LoadingScene = handle;
             try
             {
-                load.content();
+                Engine.RunSceneContent(load.content);
             }
             catch (Exception e)
             {

@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         private static readonly HttpClient s_Client = new HttpClient { Timeout = TimeSpan.FromMinutes(5) };
 
@@ -20,14 +20,6 @@ namespace UnityEngine
         private string m_Error;
         private byte[] m_Bytes = new byte[0];
         private Texture2D m_Texture;
-
-        public WWW(string url) : this(url, null, null)
-        {
-        }
-
-        public WWW(string url, byte[] postData) : this(url, postData, null)
-        {
-        }
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
@@ -143,10 +135,6 @@ namespace UnityEngine
                 }
                 return m_Texture;
             }
-        }
-
-        public void Dispose()
-        {
         }
     }
 }

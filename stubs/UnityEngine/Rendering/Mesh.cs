@@ -53,7 +53,9 @@ namespace UnityEngine
 
         private static T[] Copy<T>(T[] value) { return value == null ? new T[0] : (T[])value.Clone(); }
 
-        public void Clear()
+        public void Clear() { Clear(true); }
+
+        public void Clear(bool keepVertexLayout)
         {
             m_Vertices = new Vector3[0];
             m_Normals = new Vector3[0];

@@ -39,9 +39,5 @@ namespace UnityEngine
             return true;
         }
 
-        public byte[] EncodeToPNG()
-        {
-            return m_Encoded;
-        }
     }
 }

@@ -305,7 +305,7 @@ namespace landetor.Client.Services
         /// purchases, the retry timers are never reset here. The offline seeds let play begin
         /// before the server replies.
         /// </summary>
-        public void StartLocation(string locationId, string levelId, Difficulty difficulty, int lastPlayedVersion, bool cheat, string gameRoundId, int? offlineGamePlaySeed, int? offlineUnitLootSeed, bool online, StartLocationEventData.StartLocationInfoDto startLocationInfo, StartLocationCompleted startLocationCallback)
+        public void StartLocation(string locationId, string levelId, Difficulty difficulty, int lastPlayedVersion, bool cheat, string gameRoundId, int? offlineGamePlaySeed, int? offlineUnitLootSeed, bool online, StartLocationEventData.StartLocationInfoDto startLocationInfo = null, StartLocationCompleted startLocationCallback = null)
         {
             if (online && IsWaitingForGameEvent())
             {
@@ -358,7 +358,7 @@ namespace landetor.Client.Services
         /// Completion is never gated and never recorded as pending, so it is queued even while
         /// another online event is waiting.
         /// </summary>
-        public void CompleteLocation(string locationId, LevelPlayData levelPlayData, List<EnemyKilledData> enemiesKilled, int? offlineRewardSeed, bool cheat, string gameRoundId, CompleteLocationCompleted completeLocationCallback)
+        public void CompleteLocation(string locationId, LevelPlayData levelPlayData, List<EnemyKilledData> enemiesKilled, int? offlineRewardSeed, bool cheat, string gameRoundId, CompleteLocationCompleted completeLocationCallback = null)
         {
             var levelPlayDataDto = ToLevelPlayDataDto(levelPlayData);
             var lootDataDto = ToLootData(enemiesKilled, offlineRewardSeed);

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using landetor.Common;
+using landetor.Scripts;
 using landetor.GameLogic.Board;
 using landetor.GameLogic.Board.Definition;
 using landetor.GameLogic.Core;

@@ -1,4 +1,3 @@
-using landetor.GameLogic.Board.Definition;
 
 namespace landetor.Game.Loot
 {

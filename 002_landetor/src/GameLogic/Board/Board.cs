@@ -544,8 +544,8 @@ namespace landetor.GameLogic.Board
 		}
 
 		/// <summary>
-		/// Charging units standing side by side in the same row with the same countdown attack
-		/// together and get their linked bonus. The enemy links only when the config allows it.
+		/// Charging units of one element standing side by side in the same row with the same
+		/// countdown attack together and get their linked bonus. The enemy links only when the config allows it.
 		/// </summary>
 		public void UpdateLinkedAttacks()
 		{
@@ -569,7 +569,8 @@ namespace landetor.GameLogic.Board
 						continue;
 					}
 					Vector2i otherPosition = other.GetPosition();
-					if (otherPosition.y == position.y && otherPosition.x == position.x + unit.size.x && other.GetAttackDelay() == unit.GetAttackDelay())
+					if (otherPosition.y == position.y && otherPosition.x == position.x + unit.size.x
+						&& other.unitState.element == unit.unitState.element && other.GetAttackDelay() == unit.GetAttackDelay())
 					{
 						unit.AddLinkedUnit(other);
 						other.AddLinkedUnit(unit);

@@ -92,14 +92,16 @@ namespace landetor.GameLogic.Board
 			}
 
 			Vector2i position = unitGridSlot.position;
-			Vector2i size = UnitCalculator.GetSize(pick.unitType, pick.unitForm == Unit.UnitForm.Base ? pick.unitType.data.startingForm : pick.unitForm);
+			// A Base entry spawns in the type's starting form, as wave items do.
+			Unit.UnitForm form = pick.unitForm == Unit.UnitForm.Base ? pick.unitType.data.startingForm : pick.unitForm;
+			Vector2i size = UnitCalculator.GetSize(pick.unitType, form);
 			// The cell (and the rest of the footprint) must be free; a blocked spawner waits.
 			if (!WaveSpawner.CanFitUnit(position.x, position.y, size, board))
 			{
 				return false;
 			}
 
-			spawnedUnit = board.SpawnUnit(position, pick.unitType, board.GetSpawnLevel(pick.unitType), null, false, false, 0f, pick.unitForm, null, pick.instanceData);
+			spawnedUnit = board.SpawnUnit(position, pick.unitType, board.GetSpawnLevel(pick.unitType), null, false, false, 0f, form, null, pick.instanceData);
 			spawnedUnit.onDie += OnSpawnedUnitDied;
 
 			spawnerState.spawnedUnits++;

@@ -19,7 +19,7 @@ namespace landetor.GameLogic.Services
         private const string previousLogFilename = "log_previous.txt";
 
         private readonly Settings settings;
-        private readonly StreamWriter logWriter;
+        private readonly string logFile;
 
         public LogManager(Settings settings)
         {
@@ -28,37 +28,38 @@ namespace landetor.GameLogic.Services
             {
                 string logsPath = FilePaths.LogsPath();
                 Directory.CreateDirectory(logsPath);
-                string logFile = Path.Combine(logsPath, logFilename);
+                logFile = Path.Combine(logsPath, logFilename);
                 // Only one earlier run is kept, so the folder does not grow from run to run.
                 if (File.Exists(logFile))
                 {
                     File.Copy(logFile, Path.Combine(logsPath, previousLogFilename), true);
+                    File.Delete(logFile);
                 }
-                logWriter = new StreamWriter(logFile, false);
-                logWriter.AutoFlush = true;
             }
         }
 
         /// <summary>
         /// Handler for Application.logMessageReceived. Stack traces are written for errors,
-        /// asserts and exceptions only.
+        /// asserts and exceptions only. The file is not held open, so an upload can read it at
+        /// any time.
         /// </summary>
         public void Application_logMessageReceived(string condition, string stackTrace, LogType type)
         {
-            string line = DateTime.Now.ToString("HH:mm:ss.fff") + " [" + type + "] " + condition;
+            string entry = DateTime.Now.ToString("HH:mm:ss.fff") + " [" + type + "] " + condition;
             bool withStackTrace = type == LogType.Error || type == LogType.Assert || type == LogType.Exception;
-            if (logWriter != null)
+            if (withStackTrace && !string.IsNullOrEmpty(stackTrace))
             {
-                logWriter.WriteLine(line);
-                if (withStackTrace && !string.IsNullOrEmpty(stackTrace))
-                {
-                    logWriter.WriteLine(stackTrace);
-                }
+                entry += Environment.NewLine + stackTrace.TrimEnd();
+            }
+
+            if (logFile != null)
+            {
+                File.AppendAllText(logFile, entry + Environment.NewLine);
             }
 
             if (type == LogType.Exception && settings.buildSettings.crashReporting)
             {
-                CrashManager.SaveCrashLog(line + Environment.NewLine + stackTrace);
+                CrashManager.SaveCrashLog(entry);
             }
         }
     }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using landetor.Game;
 using UnityEngine;
 using landetor.GameLogic.Board;
-using landetor.UI;
 using landetor.Client;
 using landetor.Game.Events;
 using landetor.UserProgress.Data;
@@ -264,7 +263,7 @@ namespace landetor.UserProgress.Data
 				var state = locationStateResolver.GetLocationState(location);
 				// Resolves the same location twice, so both states come from one query.
 				var stateAfterCompletion = locationStateResolver.GetLocationState(location);
-				if (state.reached && stateAfterCompletion.timedLocationState == landetor.Game.Timed.TimedState.NONE)
+				if (state.reached && stateAfterCompletion.timedLocationState == LocationStateResolver.LocationState.TimedLocationState.NotStarted)
 					return true;
 			}
 			return false;

@@ -37,7 +37,7 @@ namespace landetor.Assets.Source.Menu
 
         StringReplaceParameters localizationParameters;
 
-        public BasicPopupContainer(MetaTutorial metaTutorial, MenuSystems menuSystems, string tutorialPopupId, StringReplaceParameters localizationParameters = null)
+        public BasicPopupContainer(MetaTutorial metaTutorial, MenuSystems menuSystems, string tutorialPopupId = null, StringReplaceParameters localizationParameters = null)
         {
             this.modalManager = menuSystems.modalManager;
             this.tutorialPopupId = tutorialPopupId;

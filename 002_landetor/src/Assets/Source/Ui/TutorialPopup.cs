@@ -1,4 +1,5 @@
 using System;
+using landetor.Common;
 using System.Collections.Generic;
 using TeltaRex.Core;
 using UnityEngine;

@@ -9,7 +9,6 @@ using landetor.Game.Loot;
 using landetor.GameLogic;
 using landetor.GameLogic.Board.Definition;
 using static landetor.GameLogic.LevelData;
-using landetor.GameLogic.Unit;
 using landetor.Products;
 using landetor.UserProgress;
 using UnityEngine;

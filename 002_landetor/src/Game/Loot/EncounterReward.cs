@@ -1,7 +1,6 @@
 using System;
-using landetor.Game.Loot;
 
-namespace landetor.GameLogic.Board.Definition
+namespace landetor.Game.Loot
 {
 	/// <summary>
 	/// What winning an encounter gives: the loot on every win, extra loot on the first win, and

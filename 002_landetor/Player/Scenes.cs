@@ -1,0 +1,68 @@
+// The start's part of the Unity player: what each scene the code loads holds. Scenes are not written out; each one
+// holds the entry component that the game's code expects there, and the Unity stand-in fills its unset prefab and
+// scene references with blank placeholders.
+using System;
+using System.Linq;
+using landetor.Menu;
+using UnityEngine;
+
+namespace landetor.Player
+{
+    public static class Scenes
+    {
+        /// <summary>
+        /// Registers every scene name the code loads. A name that no scene below has is either a MonoBehaviour type of
+        /// the game (that component alone, as opening such a scene in the editor would give) or a level scene (Main).
+        /// </summary>
+        public static void Register()
+        {
+            EngineHost.RegisterScene("Loader", () =>
+            {
+                CreateGlobalDataHolder();
+                new GameObject("Loader").AddComponent<Loader>();
+            });
+            EngineHost.RegisterScene("Empty", () => { });
+            EngineHost.RegisterScene("World", () => new GameObject("WorldMap").AddComponent<WorldMap>());
+            foreach (string area in Loader.worldScenes)
+            {
+                EngineHost.RegisterScene(area, () => { });
+            }
+            EngineHost.RegisterScene("Intro_01", () => new GameObject("IntroMain").AddComponent<IntroMain>());
+            EngineHost.RegisterScene("Intro_02", () => new GameObject("IntroMain2").AddComponent<IntroMain2>());
+            EngineHost.RegisterScene("Intro_03", () => new GameObject("IntroMain2").AddComponent<IntroMain2>());
+            EngineHost.SetSceneFallback(SceneOf);
+        }
+
+        /// <summary>
+        /// Opens the first scene as the player does: the boot scene "Loader" unless another is named. Every first
+        /// scene holds the "GlobalDataHolder" that Globals reads.
+        /// </summary>
+        public static void Start(string firstScene)
+        {
+            if (firstScene != "Loader")
+            {
+                CreateGlobalDataHolder();
+            }
+            EngineHost.LoadScene(firstScene);
+        }
+
+        private static void CreateGlobalDataHolder()
+        {
+            if (GameObject.Find("GlobalDataHolder") == null)
+            {
+                new GameObject("GlobalDataHolder").AddComponent<GlobalDataHolder>().globalData = GlobalData.Load();
+            }
+        }
+
+        private static Action SceneOf(string sceneName)
+        {
+            Type type = typeof(Globals).Assembly.GetTypes()
+                .FirstOrDefault(t => t.Name == sceneName && typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract);
+            if (type != null)
+            {
+                return () => new GameObject(sceneName).AddComponent(type);
+            }
+            return () => new GameObject("Main").AddComponent<Main>();
+        }
+    }
+}
