@@ -214,7 +214,9 @@ namespace UnityEngine
                 return null;
             }
             s_Current.created++;
-            var go = new GameObject(fieldName, !child || owner.m_IsAsset);
+            // named as a scene names its objects: the field "gameCamera" stands for the object "GameCamera"
+            string objectName = fieldName.Length > 0 ? char.ToUpperInvariant(fieldName[0]) + fieldName.Substring(1) : fieldName;
+            var go = new GameObject(objectName, !child || owner.m_IsAsset);
             go.m_IsPlaceholder = true;
             if (child)
             {

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.Camera, CameraClearFlags, GeometryUtility): cameras keep their settings
-// and do the real projection math (perspective or orthographic, viewport rect on the stand-in's screen); nothing is
+// and do the real projection math (perspective, viewport rect on the stand-in's screen); nothing is
 // rendered.
 using System;
 using System.Collections.Generic;
@@ -19,7 +19,6 @@ namespace UnityEngine
     {
         private float m_FieldOfView = 60f;
         private float m_OrthographicSize = 5f;
-        private bool m_Orthographic;
         private float m_NearClipPlane = 0.3f;
         private float m_FarClipPlane = 1000f;
         private float m_Aspect = -1f;
@@ -61,9 +60,6 @@ namespace UnityEngine
 
         public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
         public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
-        public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
-        public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
-        public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
         public Rect rect { get { return m_Rect; } set { m_Rect = value; } }
         public Color backgroundColor { get { return m_BackgroundColor; } set { m_BackgroundColor = value; } }
         public int cullingMask { get { return m_CullingMask; } set { m_CullingMask = value; } }
@@ -96,7 +92,7 @@ namespace UnityEngine
         // Half the height of the view at the given depth.
         private float HalfHeight(float depth)
         {
-            return m_Orthographic ? m_OrthographicSize : (float)Math.Tan(m_FieldOfView * 0.5f * Mathf.Deg2Rad) * depth;
+            return (float)Math.Tan(m_FieldOfView * 0.5f * Mathf.Deg2Rad) * depth;
         }
 
         public Vector3 WorldToViewportPoint(Vector3 position)
@@ -108,7 +104,7 @@ namespace UnityEngine
             return new Vector3((local.x / halfWidth + 1f) * 0.5f, (local.y / halfHeight + 1f) * 0.5f, local.z);
         }
 
-        public Vector3 ViewportToWorldPoint(Vector3 position)
+        private Vector3 ViewportToWorldPoint(Vector3 position)
         {
             float halfHeight = HalfHeight(position.z);
             float halfWidth = halfHeight * aspect;
@@ -134,7 +130,6 @@ namespace UnityEngine
         public Ray ScreenPointToRay(Vector3 position)
         {
             Vector3 near = ScreenToWorldPoint(new Vector3(position.x, position.y, m_NearClipPlane));
-            if (m_Orthographic) return new Ray(near, transform.forward);
             Vector3 far = ScreenToWorldPoint(new Vector3(position.x, position.y, m_NearClipPlane + 1f));
             return new Ray(near, far - near);
         }
@@ -147,26 +142,12 @@ namespace UnityEngine
             Vector3 position = t.position;
             Vector3 forward = rotation * Vector3.forward;
             var planes = new Plane[6];
-            if (m_Orthographic)
-            {
-                Vector3 right = rotation * Vector3.right;
-                Vector3 up = rotation * Vector3.up;
-                float halfHeight = m_OrthographicSize;
-                float halfWidth = halfHeight * aspect;
-                planes[0] = new Plane(right, position - right * halfWidth);
-                planes[1] = new Plane(-right, position + right * halfWidth);
-                planes[2] = new Plane(up, position - up * halfHeight);
-                planes[3] = new Plane(-up, position + up * halfHeight);
-            }
-            else
-            {
-                float halfV = m_FieldOfView * 0.5f * Mathf.Deg2Rad;
-                float halfH = (float)Math.Atan(Math.Tan(halfV) * aspect);
-                planes[0] = new Plane(rotation * new Vector3((float)Math.Cos(halfH), 0f, (float)Math.Sin(halfH)), position);
-                planes[1] = new Plane(rotation * new Vector3(-(float)Math.Cos(halfH), 0f, (float)Math.Sin(halfH)), position);
-                planes[2] = new Plane(rotation * new Vector3(0f, (float)Math.Cos(halfV), (float)Math.Sin(halfV)), position);
-                planes[3] = new Plane(rotation * new Vector3(0f, -(float)Math.Cos(halfV), (float)Math.Sin(halfV)), position);
-            }
+            float halfV = m_FieldOfView * 0.5f * Mathf.Deg2Rad;
+            float halfH = (float)Math.Atan(Math.Tan(halfV) * aspect);
+            planes[0] = new Plane(rotation * new Vector3((float)Math.Cos(halfH), 0f, (float)Math.Sin(halfH)), position);
+            planes[1] = new Plane(rotation * new Vector3(-(float)Math.Cos(halfH), 0f, (float)Math.Sin(halfH)), position);
+            planes[2] = new Plane(rotation * new Vector3(0f, (float)Math.Cos(halfV), (float)Math.Sin(halfV)), position);
+            planes[3] = new Plane(rotation * new Vector3(0f, -(float)Math.Cos(halfV), (float)Math.Sin(halfV)), position);
             planes[4] = new Plane(forward, position + forward * m_NearClipPlane);
             planes[5] = new Plane(-forward, position + forward * m_FarClipPlane);
             return planes;

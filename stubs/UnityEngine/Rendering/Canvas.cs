@@ -48,10 +48,8 @@ namespace UnityEngine
     {
         private float m_Alpha = 1f;
         private bool m_Interactable = true;
-        private bool m_BlocksRaycasts = true;
 
         public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
     }
 }

@@ -9,9 +9,7 @@ namespace UnityEngine
     public struct UIVertex
     {
         public Vector3 position;
-        public Vector3 normal;
         public Color32 color;
-        public Vector2 uv0;
     }
 }
 
@@ -21,8 +19,6 @@ namespace UnityEngine.UI
     {
         private readonly List<UIVertex> m_Vertices = new List<UIVertex>();
         private readonly List<int> m_Indices = new List<int>();
-
-        public int currentVertCount { get { return m_Vertices.Count; } }
 
         public void Clear()
         {
@@ -57,10 +53,9 @@ namespace UnityEngine.UI
     public class Shadow : BaseMeshEffect
     {
         [SerializeField] private Color m_EffectColor = new Color(0f, 0f, 0f, 0.5f);
-        [SerializeField] private Vector2 m_EffectDistance = new Vector2(1f, -1f);
+        [SerializeField] internal Vector2 m_EffectDistance = new Vector2(1f, -1f);
 
         public Color effectColor { get { return m_EffectColor; } set { m_EffectColor = value; } }
-        public Vector2 effectDistance { get { return m_EffectDistance; } set { m_EffectDistance = value; } }
 
         // Puts a copy of the vertices, moved and recoloured, under the originals.
         protected void ApplyShadow(List<UIVertex> verts, Color32 color, int start, int end, float x, float y)
@@ -96,13 +91,13 @@ namespace UnityEngine.UI
             vh.GetUIVertexStream(verts);
             int start = 0;
             int end = verts.Count;
-            ApplyShadow(verts, effectColor, start, end, effectDistance.x, effectDistance.y);
+            ApplyShadow(verts, effectColor, start, end, m_EffectDistance.x, m_EffectDistance.y);
             start = end; end = verts.Count;
-            ApplyShadow(verts, effectColor, start, end, effectDistance.x, -effectDistance.y);
+            ApplyShadow(verts, effectColor, start, end, m_EffectDistance.x, -m_EffectDistance.y);
             start = end; end = verts.Count;
-            ApplyShadow(verts, effectColor, start, end, -effectDistance.x, effectDistance.y);
+            ApplyShadow(verts, effectColor, start, end, -m_EffectDistance.x, m_EffectDistance.y);
             start = end; end = verts.Count;
-            ApplyShadow(verts, effectColor, start, end, -effectDistance.x, -effectDistance.y);
+            ApplyShadow(verts, effectColor, start, end, -m_EffectDistance.x, -m_EffectDistance.y);
             vh.Clear();
             vh.AddUIVertexTriangleStream(verts);
         }
