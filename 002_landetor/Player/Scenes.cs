@@ -41,17 +41,21 @@ namespace landetor.Player
         {
             if (firstScene != "Loader")
             {
-                CreateGlobalDataHolder();
+                // Made before the scene loads, so kept through that load.
+                UnityEngine.Object.DontDestroyOnLoad(CreateGlobalDataHolder());
             }
             EngineHost.LoadScene(firstScene);
         }
 
-        private static void CreateGlobalDataHolder()
+        private static GameObject CreateGlobalDataHolder()
         {
-            if (GameObject.Find("GlobalDataHolder") == null)
+            GameObject holder = GameObject.Find("GlobalDataHolder");
+            if (holder == null)
             {
-                new GameObject("GlobalDataHolder").AddComponent<GlobalDataHolder>().globalData = GlobalData.Load();
+                holder = new GameObject("GlobalDataHolder");
+                holder.AddComponent<GlobalDataHolder>().globalData = GlobalData.Load();
             }
+            return holder;
         }
 
         private static Action SceneOf(string sceneName)

@@ -18,8 +18,8 @@ namespace landetor
 	public static class UIUtils
 	{
 		/// <summary>
-		/// Side a menu enters from or leaves to. Animated menus get the trigger "Show" or "Hide"
-		/// followed by the direction, e.g. "ShowUp" or "HideDown".
+		/// Side a menu enters from. An animated menu gets the trigger "Show" followed by the
+		/// direction, e.g. "ShowUp".
 		/// </summary>
 		public enum Direction
 		{
@@ -50,8 +50,7 @@ namespace landetor
 		public static void Show(IModal modal, Direction direction)
 		{
 			modal.gameObject.SetActive(true);
-			Animator animator = modal.GetComponent<Animator>();
-			if (animator)
+			foreach (Animator animator in modal.GetComponents<Animator>())
 			{
 				animator.SetTrigger("Show" + direction);
 			}
@@ -63,20 +62,18 @@ namespace landetor
 		}
 
 		/// <summary>
-		/// A menu whose SwipeToClose is sliding it out is left active; the swipe deactivates it
-		/// when the slide ends. updateModalQ drops the closed modal from the modal stack at once
-		/// instead of on the next fixed update.
+		/// The menu goes at once, whatever the direction, unless its own SwipeToClose is sliding
+		/// it out; the swipe deactivates it when the slide ends. updateModalQ drops the closed
+		/// modal from the modal stack at once instead of on the next fixed update.
 		/// </summary>
 		public static void Hide(IModal modal, Direction direction, bool updateModalQ = false)
 		{
-			Animator animator = modal.GetComponent<Animator>();
-			if (animator && modal.gameObject.activeInHierarchy)
+			bool slidingOut = false;
+			foreach (SwipeToClose swipeToClose in modal.GetComponents<SwipeToClose>())
 			{
-				animator.SetTrigger("Hide" + direction);
+				slidingOut |= swipeToClose.IsHiding();
 			}
-
-			SwipeToClose swipeToClose = modal.GetComponent<SwipeToClose>();
-			if (!swipeToClose || !swipeToClose.IsHiding())
+			if (!slidingOut)
 			{
 				modal.gameObject.SetActive(false);
 			}

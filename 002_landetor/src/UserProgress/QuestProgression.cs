@@ -515,7 +515,7 @@ namespace landetor.UserProgress {
 			SchedulerSlot? currentSchedulerSlot =
 				SchedulerTools.GetActiveLocationSchedulerSlot(serverNow, schedulerSlots);
 
-			return SchedulerTools.IsBothInSchedulerSlot(currentSchedulerSlot, serverNow,
+			return currentSchedulerSlot.IsBothInSchedulerSlot(serverNow,
 				questProgress == null ? (DateTime?) null : TimeManager.ConvertToServerTime(questProgress.lastCompletedOn));
 		}
 

@@ -1,4 +1,3 @@
-
 namespace landetor.Game.Loot
 {
     /// <summary>
