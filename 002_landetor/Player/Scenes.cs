@@ -3,6 +3,7 @@
 // scene references with blank placeholders.
 using System;
 using System.Linq;
+using landetor.Game;
 using landetor.Menu;
 using UnityEngine;
 
@@ -22,7 +23,7 @@ namespace landetor.Player
                 new GameObject("Loader").AddComponent<Loader>();
             });
             EngineHost.RegisterScene("Empty", () => { });
-            EngineHost.RegisterScene("World", () => new GameObject("WorldMap").AddComponent<WorldMap>());
+            EngineHost.RegisterScene("World", CreateWorld);
             foreach (string area in Loader.worldScenes)
             {
                 EngineHost.RegisterScene(area, () => { });
@@ -56,6 +57,30 @@ namespace landetor.Player
                 holder.AddComponent<GlobalDataHolder>().globalData = GlobalData.Load();
             }
             return holder;
+        }
+
+        /// <summary>
+        /// The world map with the assets its scene refers to, and a location marker for each location that has one,
+        /// under the world's or the dungeons' marker container.
+        /// </summary>
+        private static void CreateWorld()
+        {
+            GlobalData globalData = Globals.GetDontCreate() ? Globals.GetDontCreate().globalData : GlobalDataHolder.GetGlobalData();
+            var worldMap = new GameObject("WorldMap").AddComponent<WorldMap>();
+            worldMap.universe = globalData.universe;
+            worldMap.menuSetup = globalData.menuSetup;
+            worldMap.raycastableLayers = globalData.raycastableLayers;
+            foreach (Location location in globalData.universe.locations)
+            {
+                if (string.IsNullOrEmpty(location.locationMarkerId))
+                {
+                    continue;
+                }
+                var marker = new GameObject(location.locationMarkerId).AddComponent<LocationMarkerHolder>();
+                marker.id = location.locationMarkerId;
+                GameObject container = location.IsLocationInDungeon() ? worldMap.dungeonLocations : worldMap.worldLocations;
+                marker.transform.SetParent(container.transform, false);
+            }
         }
 
         private static Action SceneOf(string sceneName)

@@ -91,10 +91,10 @@ namespace landetor
 		{
 			for (Transform t = transform; t != null; t = t.parent)
 			{
-				T component = t.GetComponent<T>();
-				if (component)
+				T[] components = t.GetComponents<T>();
+				if (components.Length > 0)
 				{
-					return component;
+					return components[0];
 				}
 			}
 			return null;

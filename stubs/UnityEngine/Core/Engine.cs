@@ -29,10 +29,17 @@ namespace UnityEngine
 
         internal static bool InSceneContent { get { return s_SceneContentDepth == s_ScriptDepth; } }
 
+        // Behaviours of a scene's content wake up (Awake, OnEnable) once the whole content is made and its fields set,
+        // as a loaded scene's objects do.
+        private static List<MonoBehaviour> s_DeferredWake;
+
         internal static void RunSceneContent(Action content)
         {
             int saved = s_SceneContentDepth;
+            List<MonoBehaviour> savedDeferred = s_DeferredWake;
+            var deferred = new List<MonoBehaviour>();
             s_SceneContentDepth = s_ScriptDepth;
+            s_DeferredWake = deferred;
             try
             {
                 content();
@@ -40,6 +47,11 @@ namespace UnityEngine
             finally
             {
                 s_SceneContentDepth = saved;
+                s_DeferredWake = savedDeferred;
+            }
+            foreach (MonoBehaviour behaviour in deferred)
+            {
+                if (behaviour.m_GameObject.activeInHierarchy) Activate(behaviour);
             }
         }
 
@@ -71,6 +83,7 @@ namespace UnityEngine
             s_InFrame = false;
             s_ScriptDepth = 0;
             s_SceneContentDepth = -1;
+            s_DeferredWake = null;
         }
 
         internal static void Register(GameObject go)
@@ -178,7 +191,8 @@ namespace UnityEngine
             {
                 s_Behaviours.Add(behaviour);
                 if (placeholderChain != null) Placeholders.Fill(behaviour, placeholderChain);
-                if (go.activeInHierarchy) Activate(behaviour);
+                if (s_DeferredWake != null && InSceneContent) s_DeferredWake.Add(behaviour);
+                else if (go.activeInHierarchy) Activate(behaviour);
             }
             return component;
         }

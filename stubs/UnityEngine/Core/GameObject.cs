@@ -154,6 +154,11 @@ namespace UnityEngine
         {
             var result = new List<T>();
             CollectInChildren(typeof(T), includeInactive, result);
+            if (result.Count == 0 && m_IsPlaceholder && (includeInactive || activeInHierarchy))
+            {
+                Component part = Placeholders.BlankPart(this, typeof(T));
+                if (part != null) result.Add((T)(object)part);
+            }
             return result.ToArray();
         }
 

@@ -56,6 +56,31 @@ namespace UnityEngine
             }
         }
 
+        // The prefabs a data file describes while it is read, filled once the whole file is read.
+        [ThreadStatic] internal static List<Component> s_Described;
+
+        // A prefab that a data file describes: a prefab-like object carrying the component (or the GameObject itself).
+        internal static object Described(Type type)
+        {
+            var go = new GameObject(type.Name, true);
+            go.m_IsPlaceholder = true;
+            if (type == typeof(GameObject)) return go;
+            if (typeof(Transform).IsAssignableFrom(type)) return go.m_Transform;
+            Component component = Engine.AddComponent(go, type, (List<Type>)null);
+            if (s_Described != null) s_Described.Add(component);
+            return component;
+        }
+
+        // The references a described prefab's file left unset get placeholders, as any prefab's do.
+        internal static void FillDescribed(List<Component> described)
+        {
+            foreach (Component component in described)
+            {
+                var behaviour = component as MonoBehaviour;
+                if ((object)behaviour != null) Fill(behaviour, new List<Type>());
+            }
+        }
+
         // Fills a data asset (what Resources.Load built) and everything it holds.
         internal static void FillAsset(object root)
         {

@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine.Resources, UnityEngine.TextAsset): assets are files in the "Resources"
 // folder next to the running program. Load<T>(path) reads Resources/<path>.json with Newtonsoft.Json into a new T
 // (ScriptableObjects through ScriptableObject.CreateInstance; shared objects use $id/$ref, subclasses $type), then
-// gives its unset scene/prefab references placeholders. A TextAsset is the raw file.
+// gives its unset scene/prefab references placeholders. A prefab that the file describes (an object written for a
+// GameObject or component field) is a prefab-like object with the fields the file sets. A TextAsset is the raw file.
 using System;
 using System.IO;
 using System.Reflection;
@@ -61,10 +62,21 @@ namespace UnityEngine
                 ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
                 ContractResolver = new UnityContractResolver(),
             };
-            var asset = (Object)JsonConvert.DeserializeObject(File.ReadAllText(jsonFile), systemTypeInstance, settings);
+            var described = new System.Collections.Generic.List<Component>();
+            Placeholders.s_Described = described;
+            Object asset;
+            try
+            {
+                asset = (Object)JsonConvert.DeserializeObject(File.ReadAllText(jsonFile), systemTypeInstance, settings);
+            }
+            finally
+            {
+                Placeholders.s_Described = null;
+            }
             if ((object)asset == null) return null;
             if (string.IsNullOrEmpty(asset.name)) asset.name = Path.GetFileName(path);
             Placeholders.FillAsset(asset);
+            Placeholders.FillDescribed(described);
             return asset;
         }
 
@@ -90,6 +102,10 @@ namespace UnityEngine
                 if (typeof(ScriptableObject).IsAssignableFrom(objectType) && !objectType.IsAbstract)
                 {
                     contract.DefaultCreator = () => ScriptableObject.CreateInstance(objectType);
+                }
+                else if ((objectType == typeof(GameObject) || typeof(Component).IsAssignableFrom(objectType)) && !objectType.IsAbstract)
+                {
+                    contract.DefaultCreator = () => Placeholders.Described(objectType);
                 }
                 return contract;
             }

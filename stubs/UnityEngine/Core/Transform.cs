@@ -204,7 +204,7 @@ namespace UnityEngine
             return m_Children[index];
         }
 
-        // Finds a direct child by name, or a descendant by a "child/grandchild" path.
+        // Finds a direct child by name, or a descendant by a "child/grandchild" path; a placeholder gets a blank one.
         public Transform Find(string n)
         {
             if (n == null) return null;
@@ -215,6 +215,16 @@ namespace UnityEngine
                 foreach (Transform child in current.m_Children)
                 {
                     if (child.m_GameObject.m_Name == part) { next = child; break; }
+                }
+                if ((object)next == null && current.m_GameObject.m_IsPlaceholder)
+                {
+                    // a placeholder stands for an unwritten object that would have had the child asked for
+                    var made = new GameObject(part, current.m_GameObject.m_IsAsset);
+                    made.m_IsPlaceholder = true;
+                    made.m_Transform.m_Parent = current;
+                    current.m_Children.Add(made.m_Transform);
+                    made.m_Scene = current.m_GameObject.m_Scene;
+                    next = made.m_Transform;
                 }
                 if ((object)next == null) return null;
                 current = next;
