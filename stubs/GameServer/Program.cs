@@ -2,7 +2,9 @@
 // It answers each request the client SDK and the game send, from memory, on loopback:
 //   dotnet run --project stubs/GameServer -- --urls http://127.0.0.1:5080
 // Optional settings: --MinAppVersion 1.2 (older clients are told to update), --RecommendedAppVersion 1.3,
-// --CustomMessage "text". No game rules are rebuilt here: seeds are fresh random numbers, counters count what was sent.
+// --CustomMessage "text". No game rules are rebuilt here: seeds are fresh random numbers, counters count what was sent,
+// and a player's state is the hero a player template put there (none at first, so a full sync changes only the time).
+// The one check on game events: a location is completed or failed only in a game round that START_LOCATION began.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,11 +22,19 @@ namespace GameServer
     {
         public static void Main(string[] args)
         {
+            Build(args).Run();
+        }
+
+        /// <summary>
+        /// The server on the given arguments (--urls and the settings above), to run, or to start in-process.
+        /// </summary>
+        public static WebApplication Build(string[] args)
+        {
             var builder = WebApplication.CreateBuilder(args);
             var app = builder.Build();
             var server = new Server(app.Configuration);
             app.Run(server.Handle);
-            app.Run();
+            return app;
         }
     }
 
@@ -62,8 +72,7 @@ namespace GameServer
         public JToken hero;
         public Dictionary<string, int> claimedRewards = new Dictionary<string, int>();
         public Dictionary<string, JObject> raidStates = new Dictionary<string, JObject>();
-        public string lastStartedLocation;
-        public string lastCompletedLocation;
+        public HashSet<string> startedRounds = new HashSet<string>();
     }
 
     public class Server
@@ -244,11 +253,11 @@ namespace GameServer
             return Reply.Json(new { eventResult = new { eventResultType = "SUCCESS", eventType = eventType, eventResponseData = responseData } });
         }
 
-        private Reply Connected(User user)
+        private Reply Connected(User user, string eventType)
         {
             string sessionId = Guid.NewGuid().ToString("N");
             sessions[sessionId] = user.userId;
-            return PlayerEventResult("CONNECT", new { type = "ConnectResponse", userData = new { userId = user.userId, sessionId = sessionId } });
+            return PlayerEventResult(eventType, new { type = "ConnectResponse", userData = new { userId = user.userId, sessionId = sessionId } });
         }
 
         private Reply OpenPlayerEvent(JObject envelope)
@@ -258,7 +267,7 @@ namespace GameServer
             if (type != "REGISTER_USER") return Reply.Error(400, "unknown_player_event", type);
             var user = new User { userId = Guid.NewGuid().ToString("N"), secret = (string)playerEvent["playerEventData"]["clientSecret"] };
             users[user.userId] = user;
-            return Connected(user);
+            return Connected(user, type);
         }
 
         private Reply NonSessionPlayerEvent(string userId, JObject envelope)
@@ -269,7 +278,7 @@ namespace GameServer
             User user;
             if (!users.TryGetValue(userId, out user)) return Reply.Error(404, "no_such_user", userId);
             if (user.secret != (string)playerEvent["playerEventData"]["clientSecret"]) return Reply.Error(403, "wrong_client_secret", userId);
-            return Connected(user);
+            return Connected(user, type);
         }
 
         private Reply WithSession(string userId, string sessionId, Func<User, Reply> handler)
@@ -298,21 +307,13 @@ namespace GameServer
                     if (!users.TryGetValue((string)data["requestedUserId"] ?? "", out requested)) return Reply.Error(404, "no_such_user", (string)data["requestedUserId"]);
                     return PlayerEventResult(type, new { type = "PlayerInfoResponse", heroInfo = HeroInfo(requested) });
                 default:
-                    // Listings of other players (co-presence and the like): every other known player.
-                    var others = users.Values.Where(u => u != user).Select(u => new
-                    {
-                        userId = u.userId,
-                        displayName = u.name,
-                        avatarUnitId = u.avatar,
-                        lastPlayedLocation = u.lastStartedLocation,
-                        playerLevel = 1
-                    }).ToList();
-                    return PlayerEventResult(type, new { type = type, content = others });
+                    return Reply.Error(400, "unknown_player_event", type);
             }
         }
 
         private static object HeroInfo(User user)
         {
+            // The server keeps no experience table, so every player shows the first level.
             return new
             {
                 level = 1,
@@ -340,10 +341,26 @@ namespace GameServer
         private Reply GameEventBatch(User user, JObject queue)
         {
             var results = new List<object>();
+            var types = new List<string>();
             foreach (JObject gameEvent in queue["gameEvents"] ?? new JArray())
             {
                 string type = (string)gameEvent["gameEventType"];
                 var data = gameEvent["eventData"] as JObject ?? new JObject();
+                types.Add(type);
+                if ((type == "COMPLETE_LOCATION" || type == "FAIL_LOCATION") && !user.startedRounds.Contains((string)data["gameRoundId"] ?? ""))
+                {
+                    results.Add(new
+                    {
+                        eventId = (string)gameEvent["eventId"],
+                        eventResultType = "FAILURE",
+                        failure = new
+                        {
+                            failureType = "UNKNOWN_GAME_ROUND",
+                            failureData = new { type = "UnknownGameRound", message = "No START_LOCATION began this game round.", debugMessage = (string)data["gameRoundId"] }
+                        }
+                    });
+                    continue;
+                }
                 results.Add(new
                 {
                     eventId = (string)gameEvent["eventId"],
@@ -351,6 +368,7 @@ namespace GameServer
                     eventResponseData = ApplyGameEvent(user, type, data)
                 });
             }
+            Console.WriteLine("  game events: " + string.Join(", ", types));
             return Reply.Json(new { eventResults = results, events = new object[0], player = (object)null });
         }
 
@@ -361,12 +379,11 @@ namespace GameServer
             switch (type)
             {
                 case "START_LOCATION":
-                    user.lastStartedLocation = (string)data["locationId"];
+                    user.startedRounds.Add((string)data["gameRoundId"] ?? "");
                     response["gameplaySeed"] = Seed();
                     response["unitLootSeed"] = Seed();
                     break;
                 case "COMPLETE_LOCATION":
-                    user.lastCompletedLocation = (string)data["locationId"];
                     response["rewardSeed"] = Seed();
                     break;
                 case "PURCHASE_PRODUCT":
@@ -387,7 +404,6 @@ namespace GameServer
                     response["lastClaimedOn"] = Now();
                     break;
                 case "RAID_LOCATION":
-                case "RESTART_RAID":
                     string locationId = (string)data["locationId"] ?? "";
                     JObject raidState;
                     if (!user.raidStates.TryGetValue(locationId, out raidState))
@@ -395,8 +411,7 @@ namespace GameServer
                         raidState = new JObject { ["numRaids"] = 0, ["numRestarts"] = 0, ["firstRaidedOn"] = Now() };
                         user.raidStates[locationId] = raidState;
                     }
-                    if (type == "RAID_LOCATION") raidState["numRaids"] = (int)raidState["numRaids"] + 1;
-                    else raidState["numRestarts"] = (int)raidState["numRestarts"] + 1;
+                    raidState["numRaids"] = (int)raidState["numRaids"] + 1;
                     response["raidState"] = raidState.DeepClone();
                     response["rewardSeed"] = Seed();
                     break;
@@ -411,6 +426,9 @@ namespace GameServer
                     user.name = (string)data["name"];
                     user.avatar = (string)data["avatar"];
                     break;
+                case "CHEAT__RESET_ALL":
+                    user.hero = null;
+                    break;
             }
             return response;
         }
@@ -423,14 +441,22 @@ namespace GameServer
                 return Reply.Error(409, "template_exists", templateId);
             }
             User user;
-            users.TryGetValue((string)request["userId"] ?? "", out user);
+            if (!users.TryGetValue((string)request["userId"] ?? "", out user)) return Reply.Error(404, "no_such_user", (string)request["userId"]);
+            // A player whose state no template set is saved as a hero with what the server was told: name and avatar.
+            JToken hero = user.hero != null ? user.hero.DeepClone() : new JObject
+            {
+                ["name"] = user.name,
+                ["avatar"] = user.avatar,
+                ["experience"] = 0,
+                ["lineup"] = new JObject()
+            };
             templates[templateId] = new JObject
             {
                 ["playerTemplateId"] = templateId,
                 ["description"] = request["description"],
                 ["lastUpdatedOn"] = Now(),
                 ["universeVersion"] = request["universeVersion"],
-                ["hero"] = user != null && user.hero != null ? user.hero.DeepClone() : null
+                ["hero"] = hero
             };
             return Reply.Text("saved");
         }
@@ -441,7 +467,7 @@ namespace GameServer
             JObject template;
             if (!users.TryGetValue(userId, out user)) return Reply.Error(404, "no_such_user", userId);
             if (!templates.TryGetValue(templateId, out template)) return Reply.Error(404, "no_such_template", templateId);
-            user.hero = template["hero"] != null && template["hero"].Type != JTokenType.Null ? template["hero"].DeepClone() : null;
+            user.hero = template["hero"].DeepClone();
             return Reply.Text("loaded");
         }
     }

@@ -96,6 +96,13 @@ namespace UnityEngine
         // ScriptableObjects are made through ScriptableObject.CreateInstance.
         private sealed class UnityContractResolver : DefaultContractResolver
         {
+            // A Transform (which lists its children) is read as an object, as the other components are.
+            protected override JsonContract CreateContract(Type objectType)
+            {
+                if (typeof(Component).IsAssignableFrom(objectType)) return CreateObjectContract(objectType);
+                return base.CreateContract(objectType);
+            }
+
             protected override JsonObjectContract CreateObjectContract(Type objectType)
             {
                 JsonObjectContract contract = base.CreateObjectContract(objectType);

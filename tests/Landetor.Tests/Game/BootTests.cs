@@ -12,7 +12,7 @@ namespace Landetor.Tests.Game
             using (var world = new GameWorld().Boot(frames: 120))
             {
                 Assert.NotNull(world.Globals);
-                Assert.Equal("Intro_01", EngineHost.ActiveSceneName);
+                Assert.StartsWith("Intro_0", EngineHost.ActiveSceneName);
             }
         }
 

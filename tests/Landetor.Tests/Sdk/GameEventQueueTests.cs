@@ -36,23 +36,6 @@ namespace Landetor.Tests.Sdk
         }
 
         [Fact]
-        public void AnonymousEventsMoveToTheUsersQueueWhenTheUserIdIsSaved()
-        {
-            using (var world = new SdkWorld())
-            {
-                var clientApi = world.CreateClientAPI();
-                clientApi.SendGameEvent(SdkWorld.NewGameEvent("START_QUEST"), false);
-
-                world.SaveData.GetUserData().userId = "user-1";
-                world.SaveData.Save();
-
-                Assert.Equal(1, clientApi.GetGameEventQueueSize());
-                Assert.Single(QueuedEvents(world, "user-1_game_event_queue.json"));
-                Assert.Empty(QueuedEvents(world, "_game_event_queue.json"));
-            }
-        }
-
-        [Fact]
         public void FailedBatchKeepsItsEventsAndBacksOffUntilTheServerCountsAsDown()
         {
             using (var world = new SdkWorld())

@@ -28,8 +28,6 @@ namespace Landetor.Tests.Sdk
         public readonly EnvironmentData EnvironmentData = new EnvironmentData(Environment);
         public readonly RecordingGameState GameState = new RecordingGameState();
         public CoroutineHost Host { get; private set; }
-        public Omniata Omniata { get; private set; }
-        public ClientSaveData SaveData { get; private set; }
 
         public SdkWorld()
         {
@@ -51,7 +49,7 @@ namespace Landetor.Tests.Sdk
             TimeManager.SetServerTime(now, now);
             FB.LogOut();
             var globals = new GameObject("Globals");
-            Omniata = globals.AddComponent<Omniata>();
+            globals.AddComponent<Omniata>();
             Host = globals.AddComponent<CoroutineHost>();
         }
 
@@ -62,10 +60,10 @@ namespace Landetor.Tests.Sdk
         {
             var webSender = new WebSender(Host);
             var serviceEndpointData = new ServiceEndpointData(EnvironmentData);
-            SaveData = new ClientSaveData(EnvironmentData);
-            var playerEventSender = new PlayerEventSender(webSender, serviceEndpointData, SaveData);
+            var saveData = new ClientSaveData(EnvironmentData);
+            var playerEventSender = new PlayerEventSender(webSender, serviceEndpointData, saveData);
             return new ClientAPI(Host, GameState, new IgnoringBatchResponseProcesser(), EnvironmentData, playerEventSender,
-                SaveData, "facebook-app-id", "1.0", "built-in-universe", "tracking-key");
+                saveData, "facebook-app-id", "1.0", "built-in-universe", "tracking-key");
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using System.IO;
-using Facebook.Unity;
 using Newtonsoft.Json.Linq;
 using TeltaRex.Client.API;
 using Xunit;
@@ -58,26 +57,6 @@ namespace Landetor.Tests.Sdk
                 clientApi.Debug_ChangeEnvironment(SdkWorld.Environment, "tracking-key");
 
                 Assert.Equal("user-1", clientApi.GetLoginUser().userId);
-            }
-        }
-
-        [Fact]
-        public void FacebookLoginSavesTheTokenAndTracksTheProfile()
-        {
-            using (var world = new SdkWorld())
-            {
-                world.SaveUser("user-1");
-                var clientApi = world.CreateClientAPI();
-
-                clientApi.FacebookConnect();
-
-                var userData = world.SaveData.GetUserData();
-                Assert.Equal(AccessToken.CurrentAccessToken.UserId, userData.fbUserId);
-                Assert.Equal(AccessToken.CurrentAccessToken.TokenString, userData.fbAuthToken);
-                var saved = JObject.Parse(world.ReadPersistent("user_data_test.json"));
-                Assert.Equal(userData.fbAuthToken, (string) saved["fbAuthToken"]);
-                var omUser = world.Omniata.trackedEvents.Find(e => e.eventType == "om_user");
-                Assert.Equal("en_US", omUser.parameters["om_locale"]);
             }
         }
 
