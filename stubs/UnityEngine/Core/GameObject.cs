@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.GameObject): holds components and a Transform, has active state,
-// layer, tag, and finds objects by name.
+// layer, tag, and finds objects by name. A data file describing a prefab may list its children.
 using System;
 using System.Collections.Generic;
 
@@ -62,6 +62,18 @@ namespace UnityEngine
         {
             get { return m_Tag; }
             set { m_Tag = value; }
+        }
+
+        // A data file describing a prefab may list the objects under it, each written as the component it carries
+        // (e.g. "children": [{"$type": "UnityEngine.UI.Text, UnityEngine"}]).
+        [Newtonsoft.Json.JsonProperty("children")]
+        private List<Component> DescribedChildren
+        {
+            get { return null; }
+            set
+            {
+                foreach (Component child in value) child.transform.SetParent(m_Transform, false);
+            }
         }
 
         public void SetActive(bool value)

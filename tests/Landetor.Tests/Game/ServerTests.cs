@@ -9,10 +9,8 @@ using landetor.Client.Data;
 using landetor.GameLogic.Replay;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.Hosting;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using OmniataSDK;
-using TeltaRex.Client.API.DataTypes;
 using TeltaRex.Client.Session;
 using TeltaRex.Core;
 using TeltaRex.Core.SaveLoading;
@@ -176,12 +174,11 @@ namespace Landetor.Tests.Game
         [Fact]
         public void APlayerTheServerDoesNotKnowStartsOverAsANewPlayer()
         {
-            string userId;
             using (var server = new TestServer())
             using (var world = Start(server))
             {
                 Assert.True(Connected(world));
-                userId = world.Globals.gameServices.GetLoginUser().userId;
+                string userId = world.Globals.gameServices.GetLoginUser().userId;
 
                 // A server that lost its players (the stand-in keeps them in memory only).
                 using (var newServer = new TestServer())
