@@ -4,6 +4,7 @@
 using System;
 using System.Linq;
 using landetor.Game;
+using landetor.GameLogic;
 using landetor.Menu;
 using UnityEngine;
 
@@ -28,9 +29,9 @@ namespace landetor.Player
             {
                 EngineHost.RegisterScene(area, () => { });
             }
-            EngineHost.RegisterScene("Intro_01", () => new GameObject("IntroMain").AddComponent<IntroMain>());
-            EngineHost.RegisterScene("Intro_02", () => new GameObject("IntroMain2").AddComponent<IntroMain2>());
-            EngineHost.RegisterScene("Intro_03", () => new GameObject("IntroMain2").AddComponent<IntroMain2>());
+            EngineHost.RegisterScene("Intro_01", CreateIntro);
+            EngineHost.RegisterScene("Intro_02", CreateIntro2);
+            EngineHost.RegisterScene("Intro_03", CreateIntro2);
             EngineHost.SetSceneFallback(SceneOf);
         }
 
@@ -59,13 +60,43 @@ namespace landetor.Player
             return holder;
         }
 
+        private static GlobalData Data()
+        {
+            return Globals.GetDontCreate() ? Globals.GetDontCreate().globalData : GlobalDataHolder.GetGlobalData();
+        }
+
+        /// <summary>
+        /// The story intro: the intro setup's dialogs, and the battle (Main, an object of its own, as IntroMain switches
+        /// its own object off when it enables the battle) switched off until the summons are done.
+        /// </summary>
+        private static void CreateIntro()
+        {
+            var intro = new GameObject("IntroMain").AddComponent<IntroMain>();
+            foreach (IntroSetup.Dialog dialog in Data().universe.introSetup.dialogs)
+            {
+                intro.dialogs.Add(new IntroMain.Dialog { metaTutorial = dialog.metaTutorial, delay = dialog.delay });
+            }
+            var main = new GameObject("Main");
+            main.SetActive(false);
+            intro.main = main.AddComponent<Main>();
+        }
+
+        /// <summary>
+        /// The replayed intro battle; the dialog over the chest opening is an asset of its own.
+        /// </summary>
+        private static void CreateIntro2()
+        {
+            var intro = new GameObject("IntroMain2").AddComponent<IntroMain2>();
+            intro.chestOpeningDialog.metaTutorial = Resources.Load<MetaTutorial>("IntroChestOpeningDialog");
+        }
+
         /// <summary>
         /// The world map with the assets its scene refers to, and a location marker for each location that has one,
         /// under the world's or the dungeons' marker container.
         /// </summary>
         private static void CreateWorld()
         {
-            GlobalData globalData = Globals.GetDontCreate() ? Globals.GetDontCreate().globalData : GlobalDataHolder.GetGlobalData();
+            GlobalData globalData = Data();
             var worldMap = new GameObject("WorldMap").AddComponent<WorldMap>();
             worldMap.universe = globalData.universe;
             worldMap.menuSetup = globalData.menuSetup;

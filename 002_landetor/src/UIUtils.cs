@@ -62,15 +62,20 @@ namespace landetor
 		}
 
 		/// <summary>
-		/// The menu goes at once, whatever the direction, unless its own SwipeToClose is sliding
-		/// it out; the swipe deactivates it when the slide ends. updateModalQ drops the closed
-		/// modal from the modal stack at once instead of on the next fixed update.
+		/// The menu goes at once, whatever the direction, unless it has a SwipeToClose of its own:
+		/// then it slides out (it stays active meanwhile, so its coroutines go on) and the swipe
+		/// deactivates it when the slide ends. updateModalQ drops the closed modal from the modal
+		/// stack at once instead of on the next fixed update.
 		/// </summary>
 		public static void Hide(IModal modal, Direction direction, bool updateModalQ = false)
 		{
 			bool slidingOut = false;
 			foreach (SwipeToClose swipeToClose in modal.GetComponents<SwipeToClose>())
 			{
+				if (modal.gameObject.activeInHierarchy && !swipeToClose.IsHiding())
+				{
+					swipeToClose.Hide();
+				}
 				slidingOut |= swipeToClose.IsHiding();
 			}
 			if (!slidingOut)

@@ -2,8 +2,10 @@
 // It answers each request the client SDK and the game send, from memory, on loopback:
 //   dotnet run --project stubs/GameServer -- --urls http://127.0.0.1:5080
 // Optional settings: --MinAppVersion 1.2 (older clients are told to update), --RecommendedAppVersion 1.3,
-// --CustomMessage "text". No game rules are rebuilt here: seeds are fresh random numbers, counters count what was sent,
-// and a player's state is the hero a player template put there (none at first, so a full sync changes only the time).
+// --CustomMessage "text", --RefuseGameEvents START_LOCATION,RAID_LOCATION (events of these types get a FAILURE
+// result "REFUSED", as a server that disagrees with the player's state answers them). No game rules are rebuilt
+// here: seeds are fresh random numbers, counters count what was sent, and a player's state is the hero a player
+// template put there (none at first, so a full sync changes only the time).
 // The one check on game events: a location is completed or failed only in a game round that START_LOCATION began.
 using System;
 using System.Collections.Generic;
@@ -88,9 +90,12 @@ namespace GameServer
         private readonly List<string> logs = new List<string>();
         private string latestUniverseVersion;
 
+        private readonly HashSet<string> refusedGameEvents;
+
         public Server(IConfiguration configuration)
         {
             this.configuration = configuration;
+            refusedGameEvents = new HashSet<string>((configuration["RefuseGameEvents"] ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
         }
 
         public async Task Handle(HttpContext context)
@@ -347,18 +352,26 @@ namespace GameServer
                 string type = (string)gameEvent["gameEventType"];
                 var data = gameEvent["eventData"] as JObject ?? new JObject();
                 types.Add(type);
-                if ((type == "COMPLETE_LOCATION" || type == "FAIL_LOCATION") && !user.startedRounds.Contains((string)data["gameRoundId"] ?? ""))
+                object failure = null;
+                if (refusedGameEvents.Contains(type))
                 {
-                    results.Add(new
+                    failure = new
                     {
-                        eventId = (string)gameEvent["eventId"],
-                        eventResultType = "FAILURE",
-                        failure = new
-                        {
-                            failureType = "UNKNOWN_GAME_ROUND",
-                            failureData = new { type = "UnknownGameRound", message = "No START_LOCATION began this game round.", debugMessage = (string)data["gameRoundId"] }
-                        }
-                    });
+                        failureType = "REFUSED",
+                        failureData = new { type = "Refused", message = "This server refuses " + type + " events.", debugMessage = type }
+                    };
+                }
+                else if ((type == "COMPLETE_LOCATION" || type == "FAIL_LOCATION") && !user.startedRounds.Contains((string)data["gameRoundId"] ?? ""))
+                {
+                    failure = new
+                    {
+                        failureType = "UNKNOWN_GAME_ROUND",
+                        failureData = new { type = "UnknownGameRound", message = "No START_LOCATION began this game round.", debugMessage = (string)data["gameRoundId"] }
+                    };
+                }
+                if (failure != null)
+                {
+                    results.Add(new { eventId = (string)gameEvent["eventId"], eventResultType = "FAILURE", failure = failure });
                     continue;
                 }
                 results.Add(new

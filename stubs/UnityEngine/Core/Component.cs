@@ -13,6 +13,22 @@ namespace UnityEngine
 
         public Transform transform { get { return (object)m_GameObject != null ? m_GameObject.m_Transform : null; } }
 
+        // The children and the other components of this component's object, as a data file describing a prefab lists
+        // them (see GameObject).
+        [Newtonsoft.Json.JsonProperty("children", NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        private List<Object> DescribedChildren
+        {
+            get { return null; }
+            set { m_GameObject.DescribedChildren = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("components", NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        private List<Component> DescribedComponents
+        {
+            get { return null; }
+            set { m_GameObject.DescribedComponents = value; }
+        }
+
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
         public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(false); }

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.GameObject): holds components and a Transform, has active state,
-// layer, tag, and finds objects by name. A data file describing a prefab may list its children.
+// layer, tag, and finds objects by name. A data file describing a prefab may list its children
+// and its components.
 using System;
 using System.Collections.Generic;
 
@@ -64,15 +65,40 @@ namespace UnityEngine
             set { m_Tag = value; }
         }
 
-        // A data file describing a prefab may list the objects under it, each written as the component it carries
-        // (e.g. "children": [{"$type": "UnityEngine.UI.Text, UnityEngine"}]).
-        [Newtonsoft.Json.JsonProperty("children")]
-        private List<Component> DescribedChildren
+        // A data file describing a prefab may list the objects under it, each written as a GameObject or as the
+        // component it carries (e.g. "children": [{"$type": "UnityEngine.UI.Text, UnityEngine"}]); a described
+        // component lists its object's.
+        [Newtonsoft.Json.JsonProperty("children", NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        internal List<Object> DescribedChildren
         {
             get { return null; }
             set
             {
-                foreach (Component child in value) child.transform.SetParent(m_Transform, false);
+                foreach (Object child in value)
+                {
+                    var go = child as GameObject;
+                    ((object)go != null ? go.m_Transform : ((Component)child).transform).SetParent(m_Transform, false);
+                }
+            }
+        }
+
+        // ...and the other components on it, each written as that component ({"$type": "...", and the fields it sets}).
+        [Newtonsoft.Json.JsonProperty("components", NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        internal List<Component> DescribedComponents
+        {
+            get { return null; }
+            set
+            {
+                foreach (Component component in value)
+                {
+                    // read onto a prefab-like object of its own: the component and what lies under it move here
+                    GameObject read = component.m_GameObject;
+                    read.m_Components.Remove(component);
+                    component.m_GameObject = this;
+                    m_Components.Add(component);
+                    foreach (Transform child in read.m_Transform.m_Children.ToArray()) child.SetParent(m_Transform, false);
+                    Engine.DestroyNow(read);
+                }
             }
         }
 

@@ -198,10 +198,23 @@ namespace UnityEngine
             m_LocalScale = source.m_LocalScale;
         }
 
+        // A placeholder gets blank children up to the one asked for.
         public Transform GetChild(int index)
         {
+            while (index >= m_Children.Count && m_GameObject.m_IsPlaceholder) BlankChild(m_GameObject.m_Name + " " + m_Children.Count);
             if (index < 0 || index >= m_Children.Count) throw new UnityException("Transform child out of bounds");
             return m_Children[index];
+        }
+
+        // a placeholder stands for an unwritten object that would have had the child asked for
+        private Transform BlankChild(string name)
+        {
+            var made = new GameObject(name, m_GameObject.m_IsAsset);
+            made.m_IsPlaceholder = true;
+            made.m_Transform.m_Parent = this;
+            m_Children.Add(made.m_Transform);
+            made.m_Scene = m_GameObject.m_Scene;
+            return made.m_Transform;
         }
 
         // Finds a direct child by name, or a descendant by a "child/grandchild" path; a placeholder gets a blank one.
@@ -216,16 +229,7 @@ namespace UnityEngine
                 {
                     if (child.m_GameObject.m_Name == part) { next = child; break; }
                 }
-                if ((object)next == null && current.m_GameObject.m_IsPlaceholder)
-                {
-                    // a placeholder stands for an unwritten object that would have had the child asked for
-                    var made = new GameObject(part, current.m_GameObject.m_IsAsset);
-                    made.m_IsPlaceholder = true;
-                    made.m_Transform.m_Parent = current;
-                    current.m_Children.Add(made.m_Transform);
-                    made.m_Scene = current.m_GameObject.m_Scene;
-                    next = made.m_Transform;
-                }
+                if ((object)next == null && current.m_GameObject.m_IsPlaceholder) next = current.BlankChild(part);
                 if ((object)next == null) return null;
                 current = next;
             }

@@ -383,19 +383,20 @@ namespace landetor.GameLogic.Board
 		}
 
 		/// <summary>
-		/// The player's delete: the unit leaves the grid now and plays its delete animation,
-		/// after which it destroys itself.
+		/// The player's delete: the unit starts its delete animation from its cell (the view takes
+		/// its start position there), then leaves the grid; it destroys itself once the animation
+		/// is over.
 		/// </summary>
 		public void UserRemoveUnit(Unit.Unit unit)
 		{
 			latestActionColumn = unit.GetPosition().x;
+			unit.Delete();
 			unitGrid.RemoveUnit(unit);
 			population -= unit.GetPopulationCost();
 			if (selection.selectedUnit == unit)
 			{
 				Deselect();
 			}
-			unit.Delete();
 		}
 
 		public void RemoveAll(bool annihilate)
