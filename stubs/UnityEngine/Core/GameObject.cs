@@ -192,7 +192,8 @@ namespace UnityEngine
         {
             var result = new List<T>();
             CollectInChildren(typeof(T), includeInactive, result);
-            if (result.Count == 0 && m_IsPlaceholder && (includeInactive || activeInHierarchy))
+            // a placeholder asked for engine parts it lacks (a renderer, say) gets one, as the object it stands for had
+            if (result.Count == 0 && m_IsPlaceholder && (includeInactive || activeInHierarchy) && typeof(T).Assembly == FieldRules.EngineAssembly)
             {
                 Component part = Placeholders.BlankPart(this, typeof(T));
                 if (part != null) result.Add((T)(object)part);
