@@ -1,9 +1,15 @@
 using landetor;
+using landetor.Content;
+using landetor.Game;
+using landetor.UserProgress;
 using UnityEngine;
 using Xunit;
 
 namespace Landetor.Tests.Game
 {
+    /// <summary>
+    /// Job 1: the boot scene's Loader picks the first scene from the saved progress.
+    /// </summary>
     public class BootTests
     {
         [Fact]
@@ -23,6 +29,75 @@ namespace Landetor.Tests.Game
             {
                 world.Restart(frames: 60);
                 Assert.NotNull(world.Globals);
+            }
+        }
+
+        /// <summary>
+        /// The experiment "Intro" picks the intro scene; the settings' override (the debug menu's experiment toggle)
+        /// puts the player in a group.
+        /// </summary>
+        [Theory]
+        [InlineData(0, "Intro_01")]
+        [InlineData(1, "Intro_02")]
+        [InlineData(2, "Intro_03")]
+        public void TheIntroExperimentGroupPicksTheIntroScene(int group, string scene)
+        {
+            using (var world = new GameWorld().Boot())
+            {
+                world.Globals.settings.SetExperimentOverride(ExperimentId.Intro, group);
+                world.Restart(frames: 60);
+                Assert.Equal(scene, EngineHost.ActiveSceneName);
+            }
+        }
+
+        [Fact]
+        public void APlayerWithTheFirstTwoUnitsStartsTheFirstLevel()
+        {
+            using (var world = new GameWorld().Boot())
+            {
+                SummonTheFirstTwoUnits(world.Globals);
+                world.Restart(frames: 60);
+                Location first = world.Globals.universe.standardLocations.firstLocation;
+                Assert.Equal(first.GetExperimentLevel().levelBackground.levelScene, EngineHost.ActiveSceneName);
+                Assert.Same(first, ApplicationModel.location);
+                Assert.Equal(2, ApplicationModel.playerUnits.Count);
+            }
+        }
+
+        [Fact]
+        public void APlayerWithTheFirstTwoUnitsInIntroGroup2ReplaysIntro3()
+        {
+            using (var world = new GameWorld().Boot())
+            {
+                SummonTheFirstTwoUnits(world.Globals);
+                world.Globals.settings.SetExperimentOverride(ExperimentId.Intro, 2);
+                world.Restart(frames: 60);
+                Assert.Equal("Intro_03", EngineHost.ActiveSceneName);
+            }
+        }
+
+        [Fact]
+        public void APlayerWhoWonTheFirstLocationStartsInTheWorld()
+        {
+            using (var world = new GameWorld().Boot())
+            {
+                SummonTheFirstTwoUnits(world.Globals);
+                world.Globals.userProgression.locationProgression.Cheat_SetLocationStartedAndCompleted(world.Globals.universe.standardLocations.firstLocation, Difficulty.Easy);
+                world.RunSeconds(1);
+                world.Restart(frames: 60);
+                Assert.Equal("World", EngineHost.ActiveSceneName);
+                Assert.NotNull(GameObject.Find("WorldMap"));
+            }
+        }
+
+        private static void SummonTheFirstTwoUnits(Globals globals)
+        {
+            UserProgression progression = globals.userProgression;
+            for (int i = 0; i < 2; i++)
+            {
+                UnitType unit = globals.universe.playerStartState.GetUnit(i);
+                progression.unitProgression.Cheat_SummonUnit(unit.data.id);
+                progression.unitProgression.UpdateLineup(unit.data.element, unit.data.id);
             }
         }
     }

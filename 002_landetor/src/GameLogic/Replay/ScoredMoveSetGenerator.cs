@@ -191,11 +191,9 @@ namespace landetor.GameLogic.Replay
 			bool hadMatches = false;
 			int score = 0;
 
-			int dbgCount = 0;
 			do
 			{
 				List<Match.Match> matches = finder.FindMatches(grid, actionColumn);
-				if (++dbgCount > 200) { var sb = new System.Text.StringBuilder("DBGLOOP\n"); for (int yy = grid.size.y + 4; yy >= 0; yy--) { for (int xx = 0; xx < grid.size.x; xx++) { var mu = grid.matchUnits[xx, yy]; sb.Append(mu.occupied ? (mu.element.ToString().Substring(0,1) + mu.form.ToString().Substring(0,1) + (mu.canMatch?"m":"-") + mu.sortOrder + " ") : " . "); } sb.AppendLine(); } foreach (var mm in matches) { sb.Append(mm.matchType.GetType().Name + " o" + mm.origin + " c"); foreach (var c in mm.coordsInvolved) sb.Append(c); sb.AppendLine(); } throw new System.Exception(sb.ToString()); }
                 
 				hadMatches = matches.Count > 0;
 
