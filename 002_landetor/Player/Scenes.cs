@@ -32,6 +32,12 @@ namespace landetor.Player
             EngineHost.RegisterScene("Intro_01", CreateIntro);
             EngineHost.RegisterScene("Intro_02", CreateIntro2);
             EngineHost.RegisterScene("Intro_03", CreateIntro2);
+            // The unit playground scene holds a battle ("Main") for its sequences to play on.
+            EngineHost.RegisterScene("UnitPlayground", () =>
+            {
+                new GameObject("Main").AddComponent<Main>();
+                new GameObject("UnitPlayground").AddComponent<UnitPlayground>();
+            });
             EngineHost.SetSceneFallback(SceneOf);
         }
 

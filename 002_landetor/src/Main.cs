@@ -122,6 +122,7 @@ namespace landetor
 			gameViews = new GameViews(globals.globalData.gameViewSetup, gameLogic, levelEditorState, globals.MenuCanvas, cameraMover, universe, tweakValues);
 			levelEditorState.gameViews = gameViews;
             levelEditorState.gameLogic = gameLogic;
+			levelEditorState.listener = new LevelEditorWaves(levelEditorState);
 			gameLogic.SetLevelEditorState(levelEditorState);
 
 			replayData = new ReplayData();
@@ -232,11 +233,13 @@ namespace landetor
 
 		/// <summary>
 		/// Replays the last recorded round on the current level without changing ApplicationModel.
+		/// Starting the level saves that recording as the latest level and starts a new one in
+		/// replayData, so the playback is read back from there.
 		/// </summary>
 		public void InstantReplay()
 		{
 			StartLevel(replayData.startState.seed, replayData.startState.seed, true, false, null);
-			replayManager.StartReplay(replayData);
+			replayManager.StartReplay(ReplayManager.LoadReplay("Replays/latestlevel.json"));
 		}
 
 		public ReplayManager GetReplayManager()
@@ -400,6 +403,7 @@ namespace landetor
 			gameViews = new GameViews(globals.globalData.gameViewSetup, gameLogic, levelEditorState, globals.MenuCanvas, cameraMover, universe, tweakValues);
 			levelEditorState.gameViews = gameViews;
             levelEditorState.gameLogic = gameLogic;
+			levelEditorState.listener = new LevelEditorWaves(levelEditorState);
 			gameLogic.SetLevelEditorState(levelEditorState);
 
 		    replayData = new ReplayData();

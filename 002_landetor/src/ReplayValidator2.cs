@@ -35,6 +35,8 @@ namespace landetor
 			done = false;
 			startTime = DateTime.Now.Second * 1000 + DateTime.Now.Millisecond;
 			
+			// Set before the game logic is made, so its matcher takes the replay's unlocks.
+			ApplicationModel.activeReplay = replayData;
 			gameLogic = new GameLogic.GameLogic(globals.gameLogicConfig, globals.userProgression, globals.tweakValues, globals.universe);
 			// The commander records into a fresh ReplayData so the replay being checked is never
 			// written to.
@@ -51,7 +53,6 @@ namespace landetor
 			// Global ApplicationModel state is overwritten from the replay's start state, so the
 			// level rebuilds with the same units, hero progress and difficulty; activeReplay is
 			// cleared again after the loop.
-			ApplicationModel.activeReplay = replayData;
 			ApplicationModel.location = location;
 			ApplicationModel.difficulty = replayData.startState.difficulty;
 			

@@ -1,0 +1,535 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using landetor;
+using landetor.Game;
+using landetor.Game.Events;
+using landetor.GameLogic;
+using landetor.GameLogic.Core;
+using landetor.GameLogic.Replay;
+using landetor.Game.Tutorial;
+using Newtonsoft.Json.Linq;
+using TeltaRex.Core.SaveLoading;
+using UnityEngine;
+using Xunit;
+using Board = landetor.GameLogic.Board.Board;
+using Unit = landetor.GameLogic.Board.Unit.Unit;
+
+namespace Landetor.Tests.Game
+{
+    /// <summary>
+    /// A level played from its start: a player past the intro on the world map starts the first location, and the
+    /// moves go in as the player's clicks make them (GameCommander) or as the bot makes them.
+    /// </summary>
+    public class BattleTests
+    {
+        private readonly List<string> exceptions = new List<string>();
+
+        [Fact]
+        public void APlayedLevelEndsWithItsResultAndLocationEvents()
+        {
+            using (var world = Start(0))
+            {
+                Main main = MainOf();
+                GameEndData end = PlayToTheEnd(main);
+
+                Assert.NotNull(end);
+                Assert.True(end.IsVictory() ? end.enemyHpLeft == 0 : end.playerHpLeft == 0);
+                Assert.True(end.gameStats.numMoves > 0);
+                Assert.NotNull(end.enemiesKilledLoot);
+                Assert.NotEmpty(Queued(world, "START_LOCATION"));
+                Assert.NotEmpty(Queued(world, end.IsVictory() ? "COMPLETE_LOCATION" : "FAIL_LOCATION"));
+                Assert.Empty(exceptions);
+            }
+        }
+
+        [Fact]
+        public void APlayerWhoOnlyEndsTurnsLosesWhenTheBaselineReachesZero()
+        {
+            using (var world = Start(7))
+            {
+                Main main = MainOf();
+                GameEndData end = PlayToTheEnd(main, passOnly: true);
+
+                Assert.False(end.IsVictory());
+                Assert.Equal(0, end.playerHpLeft);
+                Assert.True(end.enemyHpLeft > 0);
+                world.Globals.menuSystems.EndGameSwipe.EndGame();
+                EngineHost.RunFrames(10);
+                Assert.NotEmpty(Queued(world, "FAIL_LOCATION"));
+                Assert.Empty(exceptions);
+            }
+        }
+
+        [Fact]
+        public void AMatchingMoveMakesAChargingUnitThatAttacksTheEnemy()
+        {
+            using (var world = Start(5))
+            {
+                Main main = MainOf();
+                GameLogic game = main.GetGame();
+                int units = game.playerBoard.unitGrid.GetAllUnits().Count;
+                int enemyHp = game.enemyBoard.GetHp();
+
+                Assert.True(PlayerMove(game, Field<GameCommander>(main, "gameCommander"), onlyMatching: true));
+                Assert.True(EngineHost.RunUntil(() => game.IsStable(), 600));
+
+                Unit charging = game.playerBoard.unitGrid.GetAllUnits().Single(u => u.IsChargingAttack());
+                Assert.Equal(units - 2, game.playerBoard.unitGrid.GetAllUnits().Count);
+                Assert.Equal(1, game.gameStats.numMatches);
+                // Charging units move to the front row.
+                Assert.Equal(0, charging.GetPosition().y);
+
+                // Once its countdown is over it attacks: the enemy loses units or hp.
+                Assert.True(PassTurns(main, charging.unitState.stats.attackDelay + 1));
+                Assert.True(game.enemyBoard.GetHp() < enemyHp || game.gameStats.playerStats.numUnitsKilled > 0);
+
+                // The enemy's attacks made room on the player's board: the reinforce button fills it.
+                Assert.True(PassTurns(main, 10, () => game.GetNumberOfReinforcements(Side.Player) > 0));
+                int reinforcements = game.GetNumberOfReinforcements(Side.Player);
+                int spawned = 0;
+                game.gameEvents.onUnitSpawned += unit => spawned++;
+                world.Globals.menuSystems.GameHud.DoReinforce();
+                Assert.True(EngineHost.RunUntil(() => game.IsStable(), 600));
+                Assert.Equal(1, game.gameStats.numReinforcements);
+                Assert.Equal(reinforcements, spawned);
+                Assert.Empty(exceptions);
+            }
+        }
+
+        [Fact]
+        public void TheHerosSpellFromTheHudSpendsManaOnTheEnemy()
+        {
+            using (var world = Start(5))
+            {
+                GameLogic game = MainOf().GetGame();
+                int enemyUnits = game.enemyBoard.unitGrid.GetAllUnits().Count;
+                // A fills the hero's mana (a developer key).
+                PressKey(KeyCode.A);
+                int mana = game.GetMana(Side.Player);
+                Assert.True(game.CanPlayerCastSpell(0));
+
+                var hud = world.Globals.menuSystems.GameHud;
+                hud.GetType().GetMethod("OnHeroAbilityClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(hud, new object[] { 0 });
+                Assert.True(EngineHost.RunUntil(() => game.IsStable(), 600));
+
+                Assert.Equal(mana - game.gameRoundValues.heroStats.skills[0].manaCost, game.GetMana(Side.Player));
+                Assert.Equal(1, game.gameStats.numSpells);
+                Assert.True(game.enemyBoard.unitGrid.GetAllUnits().Count < enemyUnits);
+                Assert.Empty(exceptions);
+            }
+        }
+
+        [Fact]
+        public void TheSameSeedAndMovesGiveTheSameEndAndAChangedMoveFailsValidation()
+        {
+            using (Start(11))
+            {
+                Main main = MainOf();
+                Board board = main.GetGame().playerBoard;
+                Dictionary<int, int> columnOf = board.unitGrid.GetAllUnits().ToDictionary(u => u.id, u => u.GetPosition().x);
+                var freeSlots = new List<Vector2i>();
+                for (int x = 0; x < board.unitGrid.size.x; x++)
+                {
+                    Vector2i slot;
+                    if (board.GetFirstEmptySlotInColumnThatCanFitUnit(x, null, false, out slot)) freeSlots.Add(slot);
+                }
+                GameEndData end = PlayToTheEnd(main);
+                ReplayData record = Copy(Field<ReplayData>(main, "replayData"));
+
+                var validator = new ReplayValidator2();
+                Assert.True(validator.Validate(record));
+                GameEndData replayed = Field<GameEndData>(validator, "result");
+                Assert.Equal(end.IsVictory(), replayed.IsVictory());
+                Assert.Equal(end.playerHpLeft, replayed.playerHpLeft);
+                Assert.Equal(end.enemyHpLeft, replayed.enemyHpLeft);
+
+                // The first unit picked up is dropped in another column.
+                GameAction drop = record.record.First(a => a.type == GameActionType.Drop);
+                int pickedColumn = columnOf[record.record.First(a => a.type == GameActionType.Select).value];
+                drop.target = freeSlots.First(slot => slot.x != drop.target.x && slot.x != pickedColumn);
+                Assert.False(new ReplayValidator2().Validate(record));
+                Assert.Empty(exceptions);
+            }
+        }
+
+        [Fact]
+        public void InstantReplayRunsTheRecordedBattleAgainToTheSameEnd()
+        {
+            using (var world = Start(11))
+            {
+                Main main = MainOf();
+                GameEndData end = PlayToTheEnd(main);
+                int moves = Field<ReplayData>(main, "replayData").record.Count;
+
+                GameEndData again = null;
+                main.GetGame().gameEvents.onGameResultDecided += data => again = data;
+                PressKey(KeyCode.Alpha4);
+                // Watched at four times the speed.
+                PressKey(KeyCode.Period);
+                PressKey(KeyCode.Period);
+                Assert.True(EngineHost.RunUntil(() => again != null, 20000));
+                Assert.Equal(moves, main.GetReplayManager().currentStep);
+                Assert.False(main.GetReplayManager().DidSnapshotsFail());
+                Assert.Equal(end.playerHpLeft, again.playerHpLeft);
+                Assert.Equal(end.enemyHpLeft, again.enemyHpLeft);
+                Assert.True(File.Exists(world.PersistentFile("Replays/latestlevel.json")));
+                Assert.Empty(exceptions);
+            }
+        }
+
+        [Fact]
+        public void TheReplayValidatorScenePlaysARecordedReplayHeadless()
+        {
+            using (var world = Start(7))
+            {
+                GameEndData end = PlayToTheEnd(MainOf(), passOnly: true);
+                // The developer puts the recording where the validator reads it.
+                SaveLoad.SaveJson("Replays/playback.json", Field<ReplayData>(MainOf(), "replayData"));
+
+                var results = new List<string>();
+                world.Restart("ReplayValidator", frames: 1);
+                Application.logMessageReceived += (condition, stack, type) =>
+                {
+                    if (condition.StartsWith("result: ")) results.Add(condition);
+                };
+                var validator = GameObject.Find("ReplayValidator").GetComponent<ReplayValidator>();
+                Assert.False(Field<GameEndData>(validator, "result").IsVictory());
+                Assert.Equal(end.playerHpLeft, Field<GameEndData>(validator, "result").playerHpLeft);
+
+                // R validates the same file again with ReplayValidator2.
+                PressKey(KeyCode.R);
+                Assert.Equal(new[] { "result: LOSS" }, results);
+                Assert.Empty(exceptions);
+            }
+        }
+
+        [Fact]
+        public void TheBotPlaysThePlayersSideToTheEnd()
+        {
+            // The bot is a developer's tool: a player with the first location done (every match type unlocked).
+            using (var world = Start(3, "location_02", firstLocationCompleted: true))
+            {
+                Main main = MainOf();
+                world.Globals.menuSystems.IngameMenu.Bot();
+                GameEndData end = PlayToTheEnd(main, byBot: true);
+
+                Assert.NotNull(end);
+                List<GameAction> moves = Field<ReplayData>(main, "replayData").record;
+                Assert.Contains(moves, a => a.type == GameActionType.Drop);
+                Assert.All(moves, a => Assert.Equal(Side.Player, a.side));
+                Assert.Empty(exceptions);
+            }
+        }
+
+        [Fact]
+        public void InAnAiBattleTheBotPlaysTheEnemySide()
+        {
+            using (Start(4, "location_ai", firstLocationCompleted: true))
+            {
+                Main main = MainOf();
+                // Played at four times the speed.
+                PressKey(KeyCode.Period);
+                PressKey(KeyCode.Period);
+                GameEndData end = PlayToTheEnd(main, maxFrames: 8000);
+
+                Assert.NotNull(end);
+                List<GameAction> moves = Field<ReplayData>(main, "replayData").record;
+                Assert.Contains(moves, a => a.side == Side.Enemy && a.type == GameActionType.Drop);
+                Assert.Contains(moves, a => a.side == Side.Player);
+                Assert.Empty(exceptions);
+            }
+        }
+
+        [Fact]
+        public void TheLevelEditorChangesTheBoardAndTheWavesInMemory()
+        {
+            using (Start(5))
+            {
+                Main main = MainOf();
+                PressKey(KeyCode.F8);
+                EngineHost.RunFrames(10);
+                GameLogic game = main.GetGame();
+                LevelEditorState editor = main.GetEditorState();
+                Assert.True(editor.enabled);
+                Assert.Equal(GameState.State.Editor, game.GetState());
+                List<landetor.GameLogic.Board.Definition.Wave> waves = game.level.enemyGridDefinition.waves;
+                Assert.Equal(waves[0].units_new[0].unitType, game.enemyBoard.GetUnit(0, 0).type);
+
+                // A click on the enemy's first slot selects it; D deletes its unit from the board and the wave.
+                editor.EditorSelect(main.GetGameViews().enemyBoardView.unitSlotViews[0][0].gameObject);
+                PressKey(KeyCode.D);
+                Assert.Null(game.enemyBoard.GetUnit(0, 0));
+                Assert.Null(waves[0].units_new[0]);
+
+                // C copies the next slot's unit, and V pastes it where the arrow key moved the selection.
+                PressKey(KeyCode.RightArrow);
+                PressKey(KeyCode.C);
+                PressKey(KeyCode.LeftArrow);
+                PressKey(KeyCode.V);
+                Assert.Equal(waves[0].units_new[1].unitType, waves[0].units_new[0].unitType);
+                Assert.Equal(waves[0].units_new[1].unitType, game.enemyBoard.GetUnit(0, 0).type);
+
+                // X shows the next wave, Z the edited first one again.
+                PressKey(KeyCode.X);
+                Assert.Equal(1, game.GetTurn());
+                Assert.Null(game.enemyBoard.GetUnit(0, 0));
+                PressKey(KeyCode.Z);
+                Assert.Equal(waves[0].units_new[1].unitType, game.enemyBoard.GetUnit(0, 0).type);
+                Assert.Empty(exceptions);
+            }
+        }
+
+        [Fact]
+        public void TheUnitPlaygroundPlaysItsMatchToAttackSequence()
+        {
+            using (GameWorld world = Watched(new GameWorld()).Boot("UnitPlayground", frames: 120))
+            {
+                var playground = GameObject.Find("UnitPlayground").GetComponent<UnitPlayground>();
+                GameLogic game = MainOf().GetGame();
+                playground.SetConfig(new UnitPlaygroundConfig
+                {
+                    unitType = world.Globals.unitDatabase.GetUnitType("unit_red"),
+                    sequence = UnitPlaygroundConfig.PlaygroundSequence.MatchToAttack,
+                    enemySetup = UnitPlaygroundConfig.PlaygroundEnemySetup.None
+                });
+                EngineHost.RunFrames(60);
+                Unit charging = game.playerBoard.unitGrid.GetAllUnits().Single();
+                Assert.True(charging.IsChargingAttack());
+                int delay = charging.unitState.stats.attackDelay;
+
+                playground.Go();
+                Assert.True(EngineHost.RunUntil(() => game.GetTurn() == 1 && game.IsStable(), 600));
+                Assert.Equal(delay - 1, charging.unitState.stats.attackDelay);
+                Assert.Empty(exceptions);
+            }
+        }
+
+        [Fact]
+        public void TheGameTesterPlaysALevelWithTheBotAndReportsTheResults()
+        {
+            using (GameWorld world = Watched(new GameWorld()).Boot("GameTesterComponent", frames: 1))
+            {
+                var tester = GameObject.Find("GameTesterComponent").GetComponent<GameTesterComponent>();
+                Globals globals = Globals.Get();
+                globals.userProgression.locationProgression.Cheat_SetLocationStartedAndCompleted(globals.universe.standardLocations.firstLocation, Difficulty.Easy);
+                Location location = globals.universe.locations.First(l => l.id == "location_02");
+                List<UnitType> lineup = globals.userProgression.unitProgression.GetUnitLineup(location.GetExperimentLevel().playerUnitColors);
+                foreach (UnitType unit in lineup)
+                {
+                    globals.userProgression.unitProgression.Cheat_SummonUnit(unit.data.id);
+                }
+                // As the developer sets it up in the inspector.
+                tester.config = new GameTesterConfig
+                {
+                    numRuns = 3,
+                    timeoutMs = 20000,
+                    testLocation = location,
+                    difficulty = Difficulty.Easy,
+                    units = lineup.Select(u => globals.userProgression.unitProgression.GetUnitProgress(u.data.id)).ToList(),
+                    heroProgress = globals.userProgression.heroProgression.GetHeroProgress(),
+                    validateReplay = false
+                };
+
+                tester.Go();
+                EngineHost.RunFrames(2);
+
+                GameTesterResults results = tester.results;
+                Assert.Equal(3, results.results.Count);
+                List<GameEndData> ended = results.results.Where(r => r.gameResult != null).Select(r => r.gameResult).ToList();
+                Assert.NotEmpty(ended);
+                Assert.Equal(100, results.winPercent + results.losePercent);
+                Assert.Equal(ended.Count(e => e.IsVictory()) * 100 / ended.Count, results.winPercent);
+                Assert.All(results.results, r => Assert.NotEmpty(r.replay.record));
+                Assert.Empty(exceptions);
+            }
+        }
+
+        // ---------------------------------------------------------------- helpers
+
+        /// <summary>
+        /// Boots a player who is past the intro onto the world map and starts the first location: with seed 0 as the world map's play
+        /// button does (START_LOCATION, then the level scene), otherwise with that gameplay seed.
+        /// </summary>
+        private GameWorld Start(int seed, string locationId = null, bool firstLocationCompleted = false)
+        {
+            GameWorld world = Watched(new GameWorld()).Boot("World", frames: 30);
+            Globals globals = world.Globals;
+            Location location = globals.universe.standardLocations.firstLocation;
+            if (firstLocationCompleted)
+            {
+                globals.userProgression.locationProgression.Cheat_SetLocationStartedAndCompleted(location, Difficulty.Easy);
+            }
+            if (locationId != null)
+            {
+                location = globals.universe.locations.First(l => l.id == locationId);
+            }
+            // Past the intro: the lineup's units are summoned, as the intro's first summons give them.
+            foreach (UnitType unit in globals.userProgression.unitProgression.GetUnitLineup(location.GetExperimentLevel().playerUnitColors))
+            {
+                globals.userProgression.unitProgression.Cheat_SummonUnit(unit.data.id);
+            }
+            if (seed == 0)
+            {
+                Loader.LoadFirstLevel(globals.userProgression, globals.universe);
+            }
+            else
+            {
+                List<UnitType> units = globals.userProgression.unitProgression.GetUnitLineup(location.GetExperimentLevel().playerUnitColors);
+                Main.LoadLevel(location, null, Difficulty.Easy, units, "round-" + seed, seed, seed);
+            }
+            EngineHost.RunUntil(() => GameObject.Find("Main") && MainOf().GetGame() != null && MainOf().GetGame().IsStable(), 600);
+            return world;
+        }
+
+        /// <summary>
+        /// Collects the exceptions the game logs from now on.
+        /// </summary>
+        private GameWorld Watched(GameWorld world)
+        {
+            Application.logMessageReceived += (condition, stack, type) =>
+            {
+                if (type == LogType.Exception) exceptions.Add(condition + "\n" + stack);
+            };
+            return world;
+        }
+
+        private static Main MainOf()
+        {
+            return GameObject.Find("Main").GetComponent<Main>();
+        }
+
+        private static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        /// <summary>
+        /// Plays the player's side until the result is decided and the level has ended: a move that matches if the
+        /// board has one, else any move, else the end-turn button. Tutorial popups are closed as the player taps them.
+        /// </summary>
+        private static GameEndData PlayToTheEnd(Main main, bool passOnly = false, bool byBot = false, int maxFrames = 20000)
+        {
+            GameLogic game = main.GetGame();
+            GameEndData end = null;
+            game.gameEvents.onGameResultDecided += data => end = data;
+            var commander = Field<GameCommander>(main, "gameCommander");
+            int readyFrames = 0;
+            for (int frame = 0; frame < maxFrames && !(end != null && (game.GetState() == GameState.State.GameEnded || game.GetState() == GameState.State.DefeatSequence)); frame++)
+            {
+                EngineHost.RunFrame();
+                CloseTutorialPopups(main);
+                // The player answers a few frames after the boards have settled.
+                readyFrames = game.AcceptsUserInput(Side.Player) && game.IsStable() ? readyFrames + 1 : 0;
+                if (byBot)
+                {
+                    // A bot that stopped on a move it could not make is started again with B.
+                    if (readyFrames == 60)
+                    {
+                        PressKey(KeyCode.B);
+                    }
+                }
+                else if (readyFrames >= 3 && (passOnly || !PlayerMove(game, commander)))
+                {
+                    commander.EndTurn(Side.Player);
+                }
+            }
+            return end;
+        }
+
+        /// <summary>
+        /// One move as the mouse makes it: press on the last unit of a column (select), drag over another column
+        /// (the target slot) and release there (drop).
+        /// </summary>
+        private static bool PlayerMove(GameLogic game, GameCommander commander, bool onlyMatching = false)
+        {
+            Board board = game.playerBoard;
+            for (int pass = 0; pass < (onlyMatching ? 1 : 2); pass++)
+            {
+                for (int x = 0; x < board.unitGrid.size.x; x++)
+                {
+                    Unit unit = board.GetLastUnitInColumn(x);
+                    if (!unit || !unit.IsSelectable())
+                    {
+                        continue;
+                    }
+                    for (int tx = 0; tx < board.unitGrid.size.x; tx++)
+                    {
+                        Vector2i slot;
+                        if (tx == x || !board.GetFirstEmptySlotInColumnThatCanFitUnit(tx, unit, false, out slot)
+                            || (pass == 0 && !game.GetMatcher().WillMatchAfterMove(board, unit.GetPosition(), slot)))
+                        {
+                            continue;
+                        }
+                        commander.Select(unit.id, Side.Player);
+                        game.UpdateSelectionTarget(true, slot);
+                        commander.DropUnit(board.selection.targetUnitGridSlot.position, Side.Player);
+                        return true;
+                    }
+                }
+            }
+            return false;
+        }
+
+        private static void CloseTutorialPopups(Main main)
+        {
+            object tutorialManager = Field<object>(main, "tutorialManager");
+            Component container = tutorialManager == null ? null : Field<Component>(tutorialManager, "tutorialContainer");
+            if (!container)
+            {
+                return;
+            }
+            foreach (var popup in container.GetComponentsInChildren<landetor.Assets.Source.Ui.TutorialPopupPopup>())
+            {
+                if (popup.closeButton && popup.closeButton.gameObject.activeInHierarchy)
+                {
+                    popup.closeButton.onClick.Invoke();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The recording as it is saved and read back (Replays/*.json).
+        /// </summary>
+        private static ReplayData Copy(ReplayData record)
+        {
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<ReplayData>(Newtonsoft.Json.JsonConvert.SerializeObject(record));
+        }
+
+        /// <summary>
+        /// The end-turn button, pressed for the given number of player turns or, with until, until that holds when
+        /// the player can act.
+        /// </summary>
+        private static bool PassTurns(Main main, int turns, Func<bool> until = null)
+        {
+            GameLogic game = main.GetGame();
+            var commander = Field<GameCommander>(main, "gameCommander");
+            int lastTurn = game.GetTurn() + turns;
+            return EngineHost.RunUntil(() =>
+            {
+                bool canAct = game.AcceptsUserInput(Side.Player) && game.IsStable();
+                if (canAct && until != null && until()) return true;
+                if (canAct) commander.EndTurn(Side.Player);
+                return until == null && (game.GetTurn() >= lastTurn || !game.IsGameRunning());
+            }, 6000);
+        }
+
+        private static void PressKey(KeyCode key)
+        {
+            EngineHost.PressKey(key);
+            EngineHost.RunFrame();
+            EngineHost.ReleaseKey(key);
+            EngineHost.RunFrame();
+        }
+
+        private static List<JObject> Queued(GameWorld world, string type)
+        {
+            string file = world.PersistentFile("_game_event_queue.json");
+            if (!File.Exists(file)) return new List<JObject>();
+            return JObject.Parse(File.ReadAllText(file))["gameEvents"]
+                .Where(e => (string)e["gameEventType"] == type).Select(e => (JObject)e["eventData"]).ToList();
+        }
+    }
+}
