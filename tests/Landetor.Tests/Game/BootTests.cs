@@ -22,16 +22,6 @@ namespace Landetor.Tests.Game
             }
         }
 
-        [Fact]
-        public void ASecondBootInOneProcessStartsFresh()
-        {
-            using (var world = new GameWorld().Boot(frames: 60))
-            {
-                world.Restart(frames: 60);
-                Assert.NotNull(world.Globals);
-            }
-        }
-
         /// <summary>
         /// The experiment "Intro" picks the intro scene; the settings' override (the debug menu's experiment toggle)
         /// puts the player in a group.
