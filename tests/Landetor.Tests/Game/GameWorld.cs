@@ -73,7 +73,7 @@ namespace Landetor.Tests.Game
         /// <summary>
         /// Static fields back to what a new process has: cleared, then each type's static initializer run again.
         /// </summary>
-        private static void ResetStatics()
+        internal static void ResetStatics()
         {
             var types = ScriptAssemblies.SelectMany(a => a.GetTypes())
                 .Where(t => !t.Name.Contains("<") && !t.ContainsGenericParameters).ToList();
@@ -81,7 +81,8 @@ namespace Landetor.Tests.Game
             {
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!field.IsLiteral && !field.IsInitOnly && !field.Name.Contains("<"))
+                    // auto-properties' backing fields too (closure caches live in the skipped "<>" types)
+                    if (!field.IsLiteral && !field.IsInitOnly)
                     {
                         field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
                     }

@@ -1,16 +1,15 @@
 using System;
 using System.Collections;
 using System.IO;
-using Facebook.Unity;
 using OmniataSDK;
 using TeltaRex.Client;
 using TeltaRex.Client.API;
 using TeltaRex.Client.API.BatchResponse;
 using TeltaRex.Client.API.DataTypes;
 using TeltaRex.Client.Config;
-using TeltaRex.Client.Session;
 using TeltaRex.Client.Web;
 using TeltaRex.Core;
+using Landetor.Tests.Game;
 using UnityEngine;
 
 namespace Landetor.Tests.Sdk
@@ -24,18 +23,20 @@ namespace Landetor.Tests.Sdk
     {
         public const string Environment = "test";
 
-        public readonly string DataFolder;
+        // The data folder, the closed server address and the reset statics, as a game's test has them.
+        private readonly GameWorld world = new GameWorld();
         public readonly EnvironmentData EnvironmentData = new EnvironmentData(Environment);
         public readonly RecordingGameState GameState = new RecordingGameState();
         public CoroutineHost Host { get; private set; }
 
         public SdkWorld()
         {
-            DataFolder = Path.Combine(Path.GetTempPath(), "landetor-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(DataFolder);
-            System.Environment.SetEnvironmentVariable("LANDETOR_DATA", DataFolder);
-            System.Environment.SetEnvironmentVariable("LANDETOR_SERVER", "http://localhost:9");
-            Restart();
+            AddGlobals();
+        }
+
+        public string DataFolder
+        {
+            get { return world.DataFolder; }
         }
 
         /// <summary>
@@ -44,10 +45,12 @@ namespace Landetor.Tests.Sdk
         public void Restart()
         {
             EngineHost.Reset();
-            SessionHandler.SessionId = null;
-            DateTime now = DateTime.UtcNow;
-            TimeManager.SetServerTime(now, now);
-            FB.LogOut();
+            GameWorld.ResetStatics();
+            AddGlobals();
+        }
+
+        private void AddGlobals()
+        {
             var globals = new GameObject("Globals");
             globals.AddComponent<Omniata>();
             Host = globals.AddComponent<CoroutineHost>();
@@ -85,7 +88,7 @@ namespace Landetor.Tests.Sdk
 
         public string PersistentFile(string name)
         {
-            return Path.Combine(Application.persistentDataPath, name);
+            return world.PersistentFile(name);
         }
 
         public string ReadPersistent(string name)
@@ -95,15 +98,12 @@ namespace Landetor.Tests.Sdk
 
         public void RunSeconds(float seconds)
         {
-            EngineHost.RunFrames((int) Math.Ceiling(seconds * 60f) + 1);
+            world.RunSeconds(seconds);
         }
 
         public void Dispose()
         {
-            EngineHost.Reset();
-            System.Environment.SetEnvironmentVariable("LANDETOR_DATA", null);
-            System.Environment.SetEnvironmentVariable("LANDETOR_SERVER", null);
-            Directory.Delete(DataFolder, true);
+            world.Dispose();
         }
     }
 
