@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.WWW): a real HTTP request (GET without a body, POST with one, with the
-// given headers), started at construction and polled through isDone. error is set on a transport failure or a
+// given headers), started at construction and polled through isDone, which turns true on the frame after the answer
+// came, as the player loop hands it over (never during the frame that made the request). error is set on a transport failure or a
 // non-2xx status; text keeps the body. When the environment variable LANDETOR_SERVER is set (e.g.
 // http://127.0.0.1:5080) every request goes to that address instead of the URL's scheme and host, path and query kept.
 using System;
@@ -17,6 +18,7 @@ namespace UnityEngine
         private readonly string m_Url;
         private readonly object m_Lock = new object();
         private volatile bool m_Done;
+        private int m_DoneFrame;
         private string m_Error;
         private byte[] m_Bytes = new byte[0];
         private Texture2D m_Texture;
@@ -86,21 +88,22 @@ namespace UnityEngine
             {
                 m_Error = error;
                 m_Bytes = body ?? new byte[0];
+                m_DoneFrame = Time.frameCount;
             }
             m_Done = true;
         }
 
         public string url { get { return m_Url; } }
 
-        public bool isDone { get { return m_Done; } }
+        public bool isDone { get { return m_Done && Time.frameCount > m_DoneFrame; } }
 
-        public override bool keepWaiting { get { return !m_Done; } }
+        public override bool keepWaiting { get { return !isDone; } }
 
         public string error
         {
             get
             {
-                if (!m_Done) return null;
+                if (!isDone) return null;
                 lock (m_Lock) return m_Error;
             }
         }
@@ -109,7 +112,7 @@ namespace UnityEngine
         {
             get
             {
-                if (!m_Done) return new byte[0];
+                if (!isDone) return new byte[0];
                 lock (m_Lock) return m_Bytes;
             }
         }
@@ -118,7 +121,7 @@ namespace UnityEngine
         {
             get
             {
-                if (!m_Done) return string.Empty;
+                if (!isDone) return string.Empty;
                 lock (m_Lock) return Encoding.UTF8.GetString(m_Bytes);
             }
         }
