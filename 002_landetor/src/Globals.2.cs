@@ -263,9 +263,8 @@ namespace landetor
 
             SPLogger.LogDebug("Menus");
             // The menu canvas is instantiated with no parent, so it is a root object and is not
-            // under the Globals object that DontDestroyOnLoad keeps below; it is kept on its own.
+            // under the Globals object that DontDestroyOnLoad keeps below.
             menuCanvas = RenderUtil.InstantiatePrefab(menuSetup.canvas, null, -1);
-            DontDestroyOnLoad(menuCanvas.gameObject);
             menuSystems = new MenuSystems(menuSetup, menuCanvas, userProgression, universe, universeDatabase, soundManager, settings, universeDatabase.itemDatabase, bountyManager, universeDatabase.recipeDatabase, universeDatabase.unitDatabase, gameServices, activeBuildSettings, buildSettings, globalData.gameViewSetup, tweakValues, soundSetup, publicReplayManager, universeService, debugData);
             
             

@@ -8,22 +8,22 @@ namespace TeltaRex.Core.Logging
     /// </summary>
     public class UnityLogger : ILogger
     {
-        public virtual void LogDebug(string message)
+        public void LogDebug(string message)
         {
             Debug.Log(message);
         }
 
-        public virtual void LogWarning(string message)
+        public void LogWarning(string message)
         {
             Debug.LogWarning(message);
         }
 
-        public virtual void LogError(string message)
+        public void LogError(string message)
         {
             Debug.LogError(message);
         }
 
-        public virtual void LogException(Exception exception)
+        public void LogException(Exception exception)
         {
             Debug.LogException(exception);
         }

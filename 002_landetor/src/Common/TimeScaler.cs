@@ -12,21 +12,12 @@ namespace landetor.Common
 	{
 		private static TimeScaler timeScaler;
 
-		private float baseScale = 1f;
-		private float tweenFrom = 1f;
-		private float tweenTarget = 1f;
-		private float tweenDuration;
-		private float tweenTime;
+		private readonly Tween baseScale = new Tween();
+		private readonly Tween fastForward = new Tween();
 
 		private float slowMoFactor = 1f;
 		private float slowMoDuration;
 		private float slowMoTime;
-
-		private float fastForward = 1f;
-		private float fastForwardFrom = 1f;
-		private float fastForwardTarget = 1f;
-		private float fastForwardDuration;
-		private float fastForwardTime;
 
 		public static TimeScaler Get()
 		{
@@ -44,13 +35,9 @@ namespace landetor.Common
 		/// </summary>
 		public void SetTimeScale(float scale)
 		{
-			baseScale = scale;
-			tweenTarget = scale;
-			tweenDuration = 0;
+			baseScale.To(scale, 0);
 			slowMoDuration = 0;
-			fastForward = 1f;
-			fastForwardTarget = 1f;
-			fastForwardDuration = 0;
+			fastForward.To(1f, 0);
 			Apply();
 		}
 
@@ -59,20 +46,12 @@ namespace landetor.Common
 		/// </summary>
 		public void TweenTo(float target, float duration)
 		{
-			tweenFrom = baseScale;
-			tweenTarget = target;
-			tweenDuration = duration;
-			tweenTime = 0;
-			if (duration <= 0)
-			{
-				baseScale = target;
-			}
+			baseScale.To(target, duration);
 			Apply();
 		}
 
 		/// <summary>
-		/// Drops to factor at once, holds it and eases back to normal over the last quarter of
-		/// duration real seconds.
+		/// Drops to factor at once and holds it for duration real seconds.
 		/// </summary>
 		public void StartSlowMoSequence(float factor, float duration)
 		{
@@ -88,30 +67,15 @@ namespace landetor.Common
 		/// </summary>
 		public void FastForward(float speed, float duration)
 		{
-			fastForwardFrom = fastForward;
-			fastForwardTarget = speed;
-			fastForwardDuration = duration;
-			fastForwardTime = 0;
-			if (duration <= 0)
-			{
-				fastForward = speed;
-			}
+			fastForward.To(speed, duration);
 			Apply();
 		}
 
 		private void Update()
 		{
 			float deltaTime = Time.unscaledDeltaTime;
-
-			if (tweenDuration > 0)
-			{
-				tweenTime += deltaTime;
-				baseScale = Mathf.Lerp(tweenFrom, tweenTarget, tweenTime / tweenDuration);
-				if (tweenTime >= tweenDuration)
-				{
-					tweenDuration = 0;
-				}
-			}
+			baseScale.Step(deltaTime);
+			fastForward.Step(deltaTime);
 
 			if (slowMoDuration > 0)
 			{
@@ -122,36 +86,51 @@ namespace landetor.Common
 				}
 			}
 
-			if (fastForwardDuration > 0)
-			{
-				fastForwardTime += deltaTime;
-				fastForward = Mathf.Lerp(fastForwardFrom, fastForwardTarget, fastForwardTime / fastForwardDuration);
-				if (fastForwardTime >= fastForwardDuration)
-				{
-					fastForwardDuration = 0;
-				}
-			}
-
 			Apply();
-		}
-
-		private float GetSlowMo()
-		{
-			if (slowMoDuration <= 0)
-			{
-				return 1f;
-			}
-			float easeOutStart = slowMoDuration * 0.75f;
-			if (slowMoTime <= easeOutStart)
-			{
-				return slowMoFactor;
-			}
-			return Mathf.Lerp(slowMoFactor, 1f, (slowMoTime - easeOutStart) / (slowMoDuration - easeOutStart));
 		}
 
 		private void Apply()
 		{
-			Time.timeScale = Mathf.Max(0f, baseScale * GetSlowMo() * fastForward);
+			float slowMo = slowMoDuration > 0 ? slowMoFactor : 1f;
+			Time.timeScale = Mathf.Max(0f, baseScale.value * slowMo * fastForward.value);
+		}
+
+		/// <summary>
+		/// A factor eased from its current value to a target over a number of real seconds.
+		/// </summary>
+		private class Tween
+		{
+			public float value = 1f;
+			private float from = 1f;
+			private float target = 1f;
+			private float duration;
+			private float time;
+
+			public void To(float newTarget, float newDuration)
+			{
+				from = value;
+				target = newTarget;
+				duration = newDuration;
+				time = 0;
+				if (newDuration <= 0)
+				{
+					value = newTarget;
+				}
+			}
+
+			public void Step(float deltaTime)
+			{
+				if (duration <= 0)
+				{
+					return;
+				}
+				time += deltaTime;
+				value = Mathf.Lerp(from, target, time / duration);
+				if (time >= duration)
+				{
+					duration = 0;
+				}
+			}
 		}
 	}
 }

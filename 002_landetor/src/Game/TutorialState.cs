@@ -474,7 +474,7 @@ namespace landetor.Game
                     }
                     if (action.type == GameActionType.Drop)
                     {
-                        // A Drop is judged against Drag entries; only the target cell and the cell
+                        // A Drop is judged against Move entries; only the target cell and the cell
                         // recorded at the drag start are compared.
                         var valid = forcedMoves[i].type == ForcedMove.Type.Move && action.target == forcedMoves[i].toPosition;
                         if (valid)

@@ -3,14 +3,19 @@ using UnityEngine;
 namespace landetor.Menu
 {
 	/// <summary>
-	/// Root of the shared menu canvas, built once by Globals. Every menu is placed under canvas;
-	/// uiCamera renders it. "Screen" positions here are canvas positions measured from the
-	/// canvas centre, as tutorial highlights use them.
+	/// Root of the shared menu canvas, built once by Globals and kept across scene loads. Every
+	/// menu is placed under canvas; uiCamera renders it. "Screen" positions here are canvas
+	/// positions measured from the canvas centre, as tutorial highlights use them.
 	/// </summary>
 	public class MenuCanvas : MonoBehaviour
 	{
 		public Canvas canvas;
 		public Camera uiCamera;
+
+		private void Awake()
+		{
+			DontDestroyOnLoad(gameObject);
+		}
 
 		/// <summary>
 		/// A viewport point (0..1 on both axes) to a canvas position; (0.5, 0.5) gives (0, 0).

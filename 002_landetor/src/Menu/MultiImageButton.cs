@@ -3,7 +3,6 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityEngine.Scripting.APIUpdating;
-using UnityEngine.Profiling;
 
 namespace landetor.Menu
 {

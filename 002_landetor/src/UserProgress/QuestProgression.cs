@@ -266,7 +266,7 @@ namespace landetor.UserProgress {
 		}
 
 		/// <summary>
-		/// Only units on the left (enemy) board side count toward kill objectives.
+		/// Only units on the left board side count toward kill objectives.
 		/// </summary>
 		private void OnUnitKilled(landetor.GameLogic.Board.Unit.Unit unit) {
 			bool left = unit.board.side == GameLogic.Side.Enemy;

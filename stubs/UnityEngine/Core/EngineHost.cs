@@ -48,7 +48,6 @@ namespace UnityEngine
         public static void PressMouseButton(int button) { Input.Press(KeyCode.Mouse0 + button); }
         public static void ReleaseMouseButton(int button) { Input.Release(KeyCode.Mouse0 + button); }
         public static void SetMousePosition(Vector3 position) { Input.SetMousePosition(position); }
-        public static void SetAxis(string axisName, float value) { Input.SetAxis(axisName, value); }
         public static void SetTouches(params Touch[] touches) { Input.SetTouches(touches); }
 
         // What a scene holds: the action creates its objects (new GameObject(...).AddComponent<...>()) when the scene
@@ -61,15 +60,6 @@ namespace UnityEngine
         {
             SceneManagement.SceneManager.LoadScene(sceneName);
             SceneManagement.SceneManager.ProcessLoads();
-        }
-
-        // A GameObject with the component T as a scene would hold it: its unset prefab and scene references get
-        // placeholders (a component added by a script at run time gets none).
-        public static T CreateSceneObject<T>(string name) where T : Component
-        {
-            T component = null;
-            Engine.RunSceneContent(() => component = new GameObject(name).AddComponent<T>());
-            return component;
         }
 
         // The name of the scene last loaded in Single mode.

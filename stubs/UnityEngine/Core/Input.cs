@@ -42,7 +42,6 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> s_Up = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> s_PendingDown = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> s_PendingUp = new HashSet<KeyCode>();
-        private static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
         private static readonly List<Touch> s_Touches = new List<Touch>();
         private static Vector3 s_MousePosition;
 
@@ -53,7 +52,6 @@ namespace UnityEngine
             s_Up.Clear();
             s_PendingDown.Clear();
             s_PendingUp.Clear();
-            s_Axes.Clear();
             s_Touches.Clear();
             s_MousePosition = Vector3.zero;
         }
@@ -70,7 +68,6 @@ namespace UnityEngine
 
         internal static void SetMousePosition(Vector3 position) { s_MousePosition = position; }
 
-        internal static void SetAxis(string axisName, float value) { s_Axes[axisName] = value; }
 
         internal static void SetTouches(Touch[] touches)
         {
@@ -105,11 +102,10 @@ namespace UnityEngine
 
         public static Vector3 mousePosition { get { return s_MousePosition; } }
 
-        // An axis or button the host has set; an unset one reads 0.
+        // The host moves no axis: each one reads 0.
         public static float GetAxis(string axisName)
         {
-            float value;
-            return s_Axes.TryGetValue(axisName, out value) ? value : 0f;
+            return 0f;
         }
 
         // Unity's default input settings: "Fire1" is the left mouse button or left control.

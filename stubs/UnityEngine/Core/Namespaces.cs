@@ -21,15 +21,6 @@ namespace UnityEngine.Scripting.APIUpdating
     }
 }
 
-namespace UnityEngine.Profiling
-{
-    public static class Profiler
-    {
-        public static void BeginSample(string name) { }
-        public static void EndSample() { }
-    }
-}
-
 namespace UnityEngine.Serialization
 {
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]

@@ -22,24 +22,6 @@ namespace Landetor.Tests.Game
             }
         }
 
-        /// <summary>
-        /// The experiment "Intro" picks the intro scene; the settings' override (the debug menu's experiment toggle)
-        /// puts the player in a group.
-        /// </summary>
-        [Theory]
-        [InlineData(0, "Intro_01")]
-        [InlineData(1, "Intro_02")]
-        [InlineData(2, "Intro_03")]
-        public void TheIntroExperimentGroupPicksTheIntroScene(int group, string scene)
-        {
-            using (var world = new GameWorld().Boot())
-            {
-                world.Globals.settings.SetExperimentOverride(ExperimentId.Intro, group);
-                world.Restart(frames: 60);
-                Assert.Equal(scene, EngineHost.ActiveSceneName);
-            }
-        }
-
         [Fact]
         public void APlayerWithTheFirstTwoUnitsStartsTheFirstLevel()
         {

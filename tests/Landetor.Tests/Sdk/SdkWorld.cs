@@ -34,11 +34,6 @@ namespace Landetor.Tests.Sdk
             AddGlobals();
         }
 
-        public string DataFolder
-        {
-            get { return world.DataFolder; }
-        }
-
         /// <summary>
         /// Like quitting and starting the app again: the objects are gone, the files stay.
         /// </summary>

@@ -10,13 +10,12 @@ namespace landetor.GameLogic.Services
     /// The game's logger. SPLogger writes through it to the Unity log, and every line that reaches
     /// the Unity log, the game's, the SDK's and Unity's own, comes back through
     /// Application_logMessageReceived. When the build saves logs to disk, those lines go to a file
-    /// in FilePaths.LogsPath(), the folder the log uploads send; the file of the previous run is
-    /// kept beside it. Exceptions are also kept as crash logs for CrashManager to upload.
+    /// in FilePaths.LogsPath(), the folder the log uploads send. Exceptions are also kept as crash
+    /// logs for CrashManager to upload.
     /// </summary>
     public class LogManager : UnityLogger
     {
         private const string logFilename = "log.txt";
-        private const string previousLogFilename = "log_previous.txt";
 
         private readonly Settings settings;
         private readonly string logFile;
@@ -29,12 +28,6 @@ namespace landetor.GameLogic.Services
                 string logsPath = FilePaths.LogsPath();
                 Directory.CreateDirectory(logsPath);
                 logFile = Path.Combine(logsPath, logFilename);
-                // Only one earlier run is kept, so the folder does not grow from run to run.
-                if (File.Exists(logFile))
-                {
-                    File.Copy(logFile, Path.Combine(logsPath, previousLogFilename), true);
-                    File.Delete(logFile);
-                }
             }
         }
 
