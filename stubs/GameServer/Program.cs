@@ -84,6 +84,8 @@ namespace GameServer
         private readonly Random random = new Random();
         private readonly Dictionary<string, User> users = new Dictionary<string, User>();
         private readonly Dictionary<string, string> sessions = new Dictionary<string, string>();
+        private readonly Dictionary<string, (string userId, string password)> userNames = new Dictionary<string, (string userId, string password)>();
+        private readonly Dictionary<string, string> facebookUsers = new Dictionary<string, string>();
         private readonly Dictionary<string, string> universes = new Dictionary<string, string>();
         private readonly Dictionary<string, JObject> replays = new Dictionary<string, JObject>();
         private readonly Dictionary<string, JObject> templates = new Dictionary<string, JObject>();
@@ -142,6 +144,9 @@ namespace GameServer
         private Reply Dispatch(HttpRequest request, string[] s, string body)
         {
             if (Matches(s, "user", "appStart")) return AppStart(JObject.Parse(body));
+            if (Matches(s, "user", "pgRegisterUser")) return PgRegisterUser(JObject.Parse(body));
+            if (Matches(s, "user", "pgConnect")) return PgConnect(JObject.Parse(body));
+            if (Matches(s, "user", "facebookConnect")) return FacebookConnect(JObject.Parse(body));
             if (Matches(s, "player", "player")) return OpenPlayerEvent(JObject.Parse(body));
             if (Matches(s, "player", "player", "userId", "*")) return NonSessionPlayerEvent(s[3], JObject.Parse(body));
             if (Matches(s, "player", "player", "userId", "*", "sessionId", "*"))
@@ -258,11 +263,21 @@ namespace GameServer
             return Reply.Json(new { eventResult = new { eventResultType = "SUCCESS", eventType = eventType, eventResponseData = responseData } });
         }
 
-        private Reply Connected(User user, string eventType)
+        private object NewSession(User user)
         {
             string sessionId = Guid.NewGuid().ToString("N");
             sessions[sessionId] = user.userId;
-            return PlayerEventResult(eventType, new { type = "ConnectResponse", userData = new { userId = user.userId, sessionId = sessionId } });
+            return new { type = "ConnectResponse", userData = new { userId = user.userId, sessionId = sessionId } };
+        }
+
+        /// <summary>
+        /// The calling user, or the error that refuses the call (null when it checks out).
+        /// </summary>
+        private Reply Caller(string userId, string clientSecret, out User user)
+        {
+            if (!users.TryGetValue(userId ?? "", out user)) return Reply.Error(404, "no_such_user", userId);
+            if (user.secret != clientSecret) return Reply.Error(403, "wrong_client_secret", userId);
+            return null;
         }
 
         private Reply OpenPlayerEvent(JObject envelope)
@@ -272,7 +287,7 @@ namespace GameServer
             if (type != "REGISTER_USER") return Reply.Error(400, "unknown_player_event", type);
             var user = new User { userId = Guid.NewGuid().ToString("N"), secret = (string)playerEvent["playerEventData"]["clientSecret"] };
             users[user.userId] = user;
-            return Connected(user, type);
+            return PlayerEventResult(type, NewSession(user));
         }
 
         private Reply NonSessionPlayerEvent(string userId, JObject envelope)
@@ -281,9 +296,42 @@ namespace GameServer
             string type = (string)playerEvent["playerEventType"];
             if (type != "CONNECT") return Reply.Error(400, "unknown_player_event", type);
             User user;
-            if (!users.TryGetValue(userId, out user)) return Reply.Error(404, "no_such_user", userId);
-            if (user.secret != (string)playerEvent["playerEventData"]["clientSecret"]) return Reply.Error(403, "wrong_client_secret", userId);
-            return Connected(user, type);
+            return Caller(userId, (string)playerEvent["playerEventData"]["clientSecret"], out user) ?? PlayerEventResult(type, NewSession(user));
+        }
+
+        // The user service answers a sign-in with the ConnectResponse itself, not inside a player event's result.
+        private Reply PgRegisterUser(JObject request)
+        {
+            User user;
+            Reply refused = Caller((string)request["userId"], (string)request["clientSecret"], out user);
+            if (refused != null) return refused;
+            string username = (string)request["username"] ?? "";
+            (string userId, string password) registered;
+            if (userNames.TryGetValue(username, out registered) && registered.userId != user.userId) return Reply.Error(409, "username_taken", username);
+            userNames[username] = (user.userId, (string)request["pgPassword"]);
+            return Reply.Json(NewSession(user));
+        }
+
+        private Reply PgConnect(JObject request)
+        {
+            string username = (string)request["username"] ?? "";
+            (string userId, string password) registered;
+            if (!userNames.TryGetValue(username, out registered)) return Reply.Error(404, "no_such_user", username);
+            if (registered.password != (string)request["pgPassword"]) return Reply.Error(403, "wrong_password", username);
+            return Reply.Json(NewSession(users[registered.userId]));
+        }
+
+        private Reply FacebookConnect(JObject request)
+        {
+            string fbUserId = (string)request["fbUserId"] ?? "";
+            string userId;
+            User user;
+            if (facebookUsers.TryGetValue(fbUserId, out userId)) return Reply.Json(NewSession(users[userId]));
+            // First use of this Facebook user: it is linked to the calling user.
+            Reply refused = Caller((string)request["userId"], (string)request["clientSecret"], out user);
+            if (refused != null) return refused;
+            facebookUsers[fbUserId] = user.userId;
+            return Reply.Json(NewSession(user));
         }
 
         private Reply WithSession(string userId, string sessionId, Func<User, Reply> handler)

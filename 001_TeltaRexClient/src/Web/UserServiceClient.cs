@@ -152,7 +152,12 @@ namespace TeltaRex.Client.Web
 
         public void PgConnect(string userId, string clientSecret, string username, string pgPassword)
         {
-            SPLogger.LogError("PG CONNECT USER CURRENTLY NOT SUPPORTED. IT SHOULD BE FIXED!");
+            var postData = JsonConvert.SerializeObject(new { userId, clientSecret, username, pgPassword });
+
+            var www = WwwWebHelper.Post(serviceEndpointData.UserService + "/pgConnect", postData, null,
+                "application/json");
+
+            webSender.CallWwwWithTimeout(www, (response) => OnPgConnect(response, username, pgPassword), 8000);
         }
 
         /// <summary>
@@ -178,7 +183,12 @@ namespace TeltaRex.Client.Web
 
         public void PgRegisterUser(string userId, string username, string clientSecret, string pgPassword)
         {
-            SPLogger.LogError("PG REGISTER USER CURRENTLY NOT SUPPORTED. IT SHOULD BE FIXED!");
+            var postData = JsonConvert.SerializeObject(new { userId, username, clientSecret, pgPassword });
+
+            var www = WwwWebHelper.Post(serviceEndpointData.UserService + "/pgRegisterUser", postData, null,
+                "application/json");
+
+            webSender.CallWwwWithTimeout(www, (response) => OnPgRegisterUser(response, username, pgPassword), 8000);
         }
 
         private void OnPgRegisterUser(WwwResponse wwwResponse, string username, string pgPassword)
@@ -186,6 +196,9 @@ namespace TeltaRex.Client.Web
             WwwWebHelper.LogError(wwwResponse);
             if (!wwwResponse.HasError())
             {
+                var connectResponse = JsonConvert.DeserializeObject<ConnectResponse>(wwwResponse.body);
+                onPgRegisterUserCompleted(username, pgPassword, connectResponse.userData.sessionId,
+                    connectResponse.userData.userId);
             }
             else
             {
@@ -262,7 +275,12 @@ namespace TeltaRex.Client.Web
 
         public void FacebookConnect(string userId, string clientSecret, string fbUserId, string fbAccessToken)
         {
-            SPLogger.LogError("FACEBOOK CONNECT CURRENTLY NOT SUPPORTED. IT SHOULD BE FIXED!");
+            var postData = JsonConvert.SerializeObject(new { userId, clientSecret, fbUserId, fbAccessToken });
+
+            var www = WwwWebHelper.Post(serviceEndpointData.UserService + "/facebookConnect", postData, null,
+                "application/json");
+
+            webSender.CallWwwWithTimeout(www, OnFacebookConnect, 8000);
         }
 
         private void OnFacebookConnect(WwwResponse wwwResponse)
@@ -270,6 +288,8 @@ namespace TeltaRex.Client.Web
             WwwWebHelper.LogError(wwwResponse);
             if (!wwwResponse.HasError())
             {
+                var connectResponse = JsonConvert.DeserializeObject<ConnectResponse>(wwwResponse.body);
+                onFacebookConnectCompleted(connectResponse.userData.userId, connectResponse.userData.sessionId);
             }
             else
             {

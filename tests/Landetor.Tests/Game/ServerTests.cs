@@ -11,6 +11,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.Hosting;
 using Newtonsoft.Json.Linq;
 using OmniataSDK;
+using TeltaRex.Client.API;
 using TeltaRex.Client.Session;
 using TeltaRex.Core;
 using TeltaRex.Core.SaveLoading;
@@ -198,21 +199,45 @@ namespace Landetor.Tests.Game
         }
 
         [Fact]
-        public void FacebookSignInSavesTheTokenAndTracksTheProfile()
+        public void SigningInByUserNameOrFacebookConnectsAsTheRightUser()
         {
             using (var server = new TestServer())
             using (var world = Start(server))
             {
                 Assert.True(Connected(world));
+                var services = world.Globals.gameServices;
+                var menu = world.Globals.menuSystems.DebugSettingsMenu;
+                string userId = services.GetLoginUser().userId;
+                Func<UserType, bool> connectedAs = type => Run(() => services.IsConnected() && services.GetLoginUser().userType == type);
 
-                world.Globals.menuSystems.DebugSettingsMenu.OnFbLogin();
-                Run(() => false, 1f);
+                menu.userNameInput.text = "tester";
+                menu.OnRegisterUser();
+                Assert.True(connectedAs(UserType.PG));
+                Assert.Equal(userId, services.GetLoginUser().userId);
 
+                // A Facebook user's first sign-in links it to the calling player.
+                menu.OnFbLogin();
+                Assert.True(connectedAs(UserType.Facebook));
+                Assert.Equal(userId, services.GetLoginUser().userId);
                 var saved = JObject.Parse(File.ReadAllText(world.PersistentFile("user_data_local.json")));
                 Assert.Equal(AccessToken.CurrentAccessToken.TokenString, (string)saved["fbAuthToken"]);
                 Assert.Contains(Omniata.Instance.trackedEvents, e => e.eventType == "om_user");
-                // The first commit's UserServiceClient does not support the Facebook connect itself.
-                Assert.Contains(log, line => line.Contains("NOT SUPPORTED"));
+
+                // As a new player, the user name signs in as the player who registered it.
+                menu.OnNewUser();
+                world.Globals.menuSystems.MessagePopup.OnOk();
+                Assert.True(Run(() => services.IsConnected() && services.GetLoginUser().userId != userId));
+                menu.OnLogin();
+                Assert.True(connectedAs(UserType.PG));
+                Assert.Equal(userId, services.GetLoginUser().userId);
+
+                // The menu sends one fixed test password, so a wrong one goes in where the menu hands it on.
+                var errors = new List<string>();
+                services.onConnectCompleted += error => errors.Add(error == null ? null : error.ErrorCode);
+                services.PgConnect("tester", "not-the-password");
+                Assert.True(Run(() => errors.Count > 0));
+                Assert.Equal("wrong_password", errors[0]);
+                Assert.False(services.IsConnected());
                 NoExceptionLogged();
             }
         }
