@@ -4,8 +4,9 @@
 // Optional settings: --MinAppVersion 1.2 (older clients are told to update), --RecommendedAppVersion 1.3,
 // --CustomMessage "text", --RefuseGameEvents START_LOCATION,RAID_LOCATION (events of these types get a FAILURE
 // result "REFUSED", as a server that disagrees with the player's state answers them). No game rules are rebuilt
-// here: seeds are fresh random numbers, counters count what was sent, and a player's state is the hero a player
-// template put there (none at first, so a full sync changes only the time).
+// here: seeds are fresh random numbers, counters count what was sent, and a player's state is the hero the server
+// holds (name, avatar, lineup, units), sent by a full sync once a player template was loaded (before that, a full
+// sync changes only the time).
 // The one check on game events: a location is completed or failed only in a game round that START_LOCATION began.
 using System;
 using System.Collections.Generic;
@@ -71,7 +72,7 @@ namespace GameServer
         public string avatar;
         public JObject lineup = new JObject();
         public List<string> units = new List<string>();
-        public JToken hero;
+        public bool templateLoaded;
         public Dictionary<string, int> claimedRewards = new Dictionary<string, int>();
         public Dictionary<string, JObject> raidStates = new Dictionary<string, JObject>();
         public HashSet<string> startedRounds = new HashSet<string>();
@@ -358,28 +359,33 @@ namespace GameServer
                 case "GET_PLAYER_INFO":
                     User requested;
                     if (!users.TryGetValue((string)data["requestedUserId"] ?? "", out requested)) return Reply.Error(404, "no_such_user", (string)data["requestedUserId"]);
-                    return PlayerEventResult(type, new { type = "PlayerInfoResponse", heroInfo = HeroInfo(requested) });
+                    return PlayerEventResult(type, new { type = "PlayerInfoResponse", heroInfo = Hero(requested) });
                 default:
                     return Reply.Error(400, "unknown_player_event", type);
             }
         }
 
-        private static object HeroInfo(User user)
+        /// <summary>
+        /// What the server holds of a player's hero. Nothing tells it the hero's experience or a unit's rank, runes or
+        /// statues, so those are left out, but for the rune and statue slots the client reads without a null check: empty.
+        /// </summary>
+        private static JObject Hero(User user)
         {
-            // The server keeps no experience table, so every player shows the first level.
-            return new
+            return new JObject
             {
-                level = 1,
-                name = user.name,
-                avatar = user.avatar,
-                lineup = new { unitLineup = user.lineup },
-                units = new { units = user.units.Select(u => new { unitId = u, rank = 0, filledRuneSlots = new int[0], statues = new { Left = (string)null, Right = (string)null } }).ToList() }
+                ["name"] = user.name,
+                ["avatar"] = user.avatar,
+                ["lineup"] = new JObject { ["unitLineup"] = user.lineup.DeepClone() },
+                ["units"] = new JObject
+                {
+                    ["units"] = new JArray(user.units.Select(u => new JObject { ["unitId"] = u, ["filledRuneSlots"] = new JArray(), ["statues"] = new JObject() }))
+                }
             };
         }
 
         private Reply PlayerState(User user)
         {
-            return Reply.Json(new { timestamp = Now(), hero = user.hero, dungeons = (object)null });
+            return Reply.Json(new { timestamp = Now(), hero = user.templateLoaded ? Hero(user) : null, dungeons = (object)null });
         }
 
         private Reply ResetAll(string userId)
@@ -488,7 +494,7 @@ namespace GameServer
                     user.avatar = (string)data["avatar"];
                     break;
                 case "CHEAT__RESET_ALL":
-                    user.hero = null;
+                    user.templateLoaded = false;
                     break;
             }
             return response;
@@ -503,21 +509,13 @@ namespace GameServer
             }
             User user;
             if (!users.TryGetValue((string)request["userId"] ?? "", out user)) return Reply.Error(404, "no_such_user", (string)request["userId"]);
-            // A player whose state no template set is saved as a hero with what the server was told: name and avatar.
-            JToken hero = user.hero != null ? user.hero.DeepClone() : new JObject
-            {
-                ["name"] = user.name,
-                ["avatar"] = user.avatar,
-                ["experience"] = 0,
-                ["lineup"] = new JObject()
-            };
             templates[templateId] = new JObject
             {
                 ["playerTemplateId"] = templateId,
                 ["description"] = request["description"],
                 ["lastUpdatedOn"] = Now(),
                 ["universeVersion"] = request["universeVersion"],
-                ["hero"] = hero
+                ["hero"] = Hero(user)
             };
             return Reply.Text("saved");
         }
@@ -528,7 +526,12 @@ namespace GameServer
             JObject template;
             if (!users.TryGetValue(userId, out user)) return Reply.Error(404, "no_such_user", userId);
             if (!templates.TryGetValue(templateId, out template)) return Reply.Error(404, "no_such_template", templateId);
-            user.hero = template["hero"].DeepClone();
+            var hero = template["hero"];
+            user.name = (string)hero["name"];
+            user.avatar = (string)hero["avatar"];
+            user.lineup = (JObject)hero["lineup"]["unitLineup"].DeepClone();
+            user.units = hero["units"]["units"].Select(u => (string)u["unitId"]).ToList();
+            user.templateLoaded = true;
             return Reply.Text("loaded");
         }
     }

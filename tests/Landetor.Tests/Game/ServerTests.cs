@@ -6,6 +6,7 @@ using System.Net.Http;
 using System.Text;
 using Facebook.Unity;
 using landetor.Client.Data;
+using landetor.GameLogic.Board.Unit;
 using landetor.GameLogic.Replay;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.Hosting;
@@ -280,16 +281,18 @@ namespace Landetor.Tests.Game
                 server.Admin("/admin/savePlayerTemplate", "{\"userId\":\"" + userId + "\",\"playerTemplateId\":\"fresh\",\"overwrite\":false}");
                 server.Admin("/admin/loadPlayerTemplate/userId/" + userId + "/playerTemplateId/fresh");
 
-                world.Globals.userProgression.questProgression.StartQuest(world.Globals.universe.quests[0]);
+                world.Globals.userProgression.unitProgression.Cheat_SummonUnit("unit_red");
                 Assert.True(Connected(world));
 
-                var hero = world.Globals.userProgression.userProgressionData.heroProgress;
-                hero.xp = 500;
+                // Changed here only: the sync brings back the server's state, with the unit the events told it of.
+                var data = world.Globals.userProgression.userProgressionData;
+                data.heroProgress.xp = 500;
+                data.units.Clear();
                 EngineHost.PressKey(KeyCode.End);
                 EngineHost.RunFrame();
                 EngineHost.ReleaseKey(KeyCode.End);
 
-                Assert.True(Run(() => hero.xp == 0));
+                Assert.True(Run(() => data.heroProgress.xp == 0 && data.units.ContainsKey("unit_red")));
                 NoExceptionLogged();
             }
         }
@@ -417,25 +420,28 @@ namespace Landetor.Tests.Game
             using (var server = new TestServer())
             using (var world = Start(server))
             {
+                var progression = world.Globals.userProgression;
+                progression.unitProgression.Cheat_SummonUnit("unit_red");
+                progression.unitProgression.UpdateLineup(UnitElement.RED, "unit_red");
                 Assert.True(Connected(world));
                 var menu = world.Globals.menuSystems.PlayerTemplatesMenu;
                 menu.Show();
                 Run(() => false, 1f);
 
                 menu.idInputField.text = "start";
-                menu.descriptionInputField.text = "a new player";
+                menu.descriptionInputField.text = "a player with one unit";
                 menu.OnAddButton();
                 Assert.True(Run(() => log.Any(line => line.Contains("Player template saved"))));
                 menu.OnRefresButton();
                 Assert.True(Run(() => menu.grid.transform.childCount == 1 && menu.loadButton.interactable));
 
+                // The load starts this player over here; the full sync after it brings back what was saved.
                 menu.OnLoadButton();
                 Assert.True(Run(() => log.Any(line => line.Contains("Player template start loaded"))));
-                // From now on the server's state of this player is the template's, which a full sync brings back.
-                var hero = world.Globals.userProgression.userProgressionData.heroProgress;
-                hero.xp = 500;
                 world.Globals.menuSystems.DebugSettingsMenu.OnSyncButton();
-                Assert.True(Run(() => hero.xp == 0));
+                var data = progression.userProgressionData;
+                Assert.True(Run(() => data.units.ContainsKey("unit_red")));
+                Assert.Equal("unit_red", data.lineup[UnitElement.RED]);
 
                 menu.Show();
                 Assert.True(Run(() => menu.grid.transform.childCount == 1));
