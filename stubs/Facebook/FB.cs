@@ -103,8 +103,7 @@ namespace Facebook.Unity
                 {
                     {"data", new Dictionary<string, object>
                     {
-                        {"url", "https://graph.facebook.example/" + token.UserId + "/picture.png"},
-                        {"is_silhouette", true}
+                        {"url", "https://graph.facebook.example/" + token.UserId + "/picture.png"}
                     }}
                 });
             }
