@@ -4,8 +4,9 @@
 // Optional settings: --MinAppVersion 1.2 (older clients are told to update), --RecommendedAppVersion 1.3,
 // --CustomMessage "text", --RefuseGameEvents START_LOCATION,RAID_LOCATION (events of these types get a FAILURE
 // result "REFUSED", as a server that disagrees with the player's state answers them). No game rules are rebuilt
-// here: seeds are fresh random numbers, counters count what was sent, and a player's state is the hero a player
-// template put there (none at first, so a full sync changes only the time).
+// here: seeds are fresh random numbers, counters count what was sent, and a player's state is the hero the server
+// holds (name, avatar, lineup, units), sent by a full sync once a player template was loaded (before that, a full
+// sync changes only the time).
 // The one check on game events: a location is completed or failed only in a game round that START_LOCATION began.
 using System;
 using System.Collections.Generic;
@@ -71,7 +72,7 @@ namespace GameServer
         public string avatar;
         public JObject lineup = new JObject();
         public List<string> units = new List<string>();
-        public JToken hero;
+        public bool templateLoaded;
         public Dictionary<string, int> claimedRewards = new Dictionary<string, int>();
         public Dictionary<string, JObject> raidStates = new Dictionary<string, JObject>();
         public HashSet<string> startedRounds = new HashSet<string>();
@@ -84,6 +85,8 @@ namespace GameServer
         private readonly Random random = new Random();
         private readonly Dictionary<string, User> users = new Dictionary<string, User>();
         private readonly Dictionary<string, string> sessions = new Dictionary<string, string>();
+        private readonly Dictionary<string, (string userId, string password)> userNames = new Dictionary<string, (string userId, string password)>();
+        private readonly Dictionary<string, string> facebookUsers = new Dictionary<string, string>();
         private readonly Dictionary<string, string> universes = new Dictionary<string, string>();
         private readonly Dictionary<string, JObject> replays = new Dictionary<string, JObject>();
         private readonly Dictionary<string, JObject> templates = new Dictionary<string, JObject>();
@@ -142,6 +145,9 @@ namespace GameServer
         private Reply Dispatch(HttpRequest request, string[] s, string body)
         {
             if (Matches(s, "user", "appStart")) return AppStart(JObject.Parse(body));
+            if (Matches(s, "user", "pgRegisterUser")) return PgRegisterUser(JObject.Parse(body));
+            if (Matches(s, "user", "pgConnect")) return PgConnect(JObject.Parse(body));
+            if (Matches(s, "user", "facebookConnect")) return FacebookConnect(JObject.Parse(body));
             if (Matches(s, "player", "player")) return OpenPlayerEvent(JObject.Parse(body));
             if (Matches(s, "player", "player", "userId", "*")) return NonSessionPlayerEvent(s[3], JObject.Parse(body));
             if (Matches(s, "player", "player", "userId", "*", "sessionId", "*"))
@@ -258,11 +264,21 @@ namespace GameServer
             return Reply.Json(new { eventResult = new { eventResultType = "SUCCESS", eventType = eventType, eventResponseData = responseData } });
         }
 
-        private Reply Connected(User user, string eventType)
+        private object NewSession(User user)
         {
             string sessionId = Guid.NewGuid().ToString("N");
             sessions[sessionId] = user.userId;
-            return PlayerEventResult(eventType, new { type = "ConnectResponse", userData = new { userId = user.userId, sessionId = sessionId } });
+            return new { type = "ConnectResponse", userData = new { userId = user.userId, sessionId = sessionId } };
+        }
+
+        /// <summary>
+        /// The calling user, or the error that refuses the call (null when it checks out).
+        /// </summary>
+        private Reply Caller(string userId, string clientSecret, out User user)
+        {
+            if (!users.TryGetValue(userId ?? "", out user)) return Reply.Error(404, "no_such_user", userId);
+            if (user.secret != clientSecret) return Reply.Error(403, "wrong_client_secret", userId);
+            return null;
         }
 
         private Reply OpenPlayerEvent(JObject envelope)
@@ -272,7 +288,7 @@ namespace GameServer
             if (type != "REGISTER_USER") return Reply.Error(400, "unknown_player_event", type);
             var user = new User { userId = Guid.NewGuid().ToString("N"), secret = (string)playerEvent["playerEventData"]["clientSecret"] };
             users[user.userId] = user;
-            return Connected(user, type);
+            return PlayerEventResult(type, NewSession(user));
         }
 
         private Reply NonSessionPlayerEvent(string userId, JObject envelope)
@@ -281,9 +297,42 @@ namespace GameServer
             string type = (string)playerEvent["playerEventType"];
             if (type != "CONNECT") return Reply.Error(400, "unknown_player_event", type);
             User user;
-            if (!users.TryGetValue(userId, out user)) return Reply.Error(404, "no_such_user", userId);
-            if (user.secret != (string)playerEvent["playerEventData"]["clientSecret"]) return Reply.Error(403, "wrong_client_secret", userId);
-            return Connected(user, type);
+            return Caller(userId, (string)playerEvent["playerEventData"]["clientSecret"], out user) ?? PlayerEventResult(type, NewSession(user));
+        }
+
+        // The user service answers a sign-in with the ConnectResponse itself, not inside a player event's result.
+        private Reply PgRegisterUser(JObject request)
+        {
+            User user;
+            Reply refused = Caller((string)request["userId"], (string)request["clientSecret"], out user);
+            if (refused != null) return refused;
+            string username = (string)request["username"] ?? "";
+            (string userId, string password) registered;
+            if (userNames.TryGetValue(username, out registered) && registered.userId != user.userId) return Reply.Error(409, "username_taken", username);
+            userNames[username] = (user.userId, (string)request["pgPassword"]);
+            return Reply.Json(NewSession(user));
+        }
+
+        private Reply PgConnect(JObject request)
+        {
+            string username = (string)request["username"] ?? "";
+            (string userId, string password) registered;
+            if (!userNames.TryGetValue(username, out registered)) return Reply.Error(404, "no_such_user", username);
+            if (registered.password != (string)request["pgPassword"]) return Reply.Error(403, "wrong_password", username);
+            return Reply.Json(NewSession(users[registered.userId]));
+        }
+
+        private Reply FacebookConnect(JObject request)
+        {
+            string fbUserId = (string)request["fbUserId"] ?? "";
+            string userId;
+            User user;
+            if (facebookUsers.TryGetValue(fbUserId, out userId)) return Reply.Json(NewSession(users[userId]));
+            // First use of this Facebook user: it is linked to the calling user.
+            Reply refused = Caller((string)request["userId"], (string)request["clientSecret"], out user);
+            if (refused != null) return refused;
+            facebookUsers[fbUserId] = user.userId;
+            return Reply.Json(NewSession(user));
         }
 
         private Reply WithSession(string userId, string sessionId, Func<User, Reply> handler)
@@ -310,28 +359,33 @@ namespace GameServer
                 case "GET_PLAYER_INFO":
                     User requested;
                     if (!users.TryGetValue((string)data["requestedUserId"] ?? "", out requested)) return Reply.Error(404, "no_such_user", (string)data["requestedUserId"]);
-                    return PlayerEventResult(type, new { type = "PlayerInfoResponse", heroInfo = HeroInfo(requested) });
+                    return PlayerEventResult(type, new { type = "PlayerInfoResponse", heroInfo = Hero(requested) });
                 default:
                     return Reply.Error(400, "unknown_player_event", type);
             }
         }
 
-        private static object HeroInfo(User user)
+        /// <summary>
+        /// What the server holds of a player's hero. Nothing tells it the hero's experience or a unit's rank, runes or
+        /// statues, so those are left out, but for the rune and statue slots the client reads without a null check: empty.
+        /// </summary>
+        private static JObject Hero(User user)
         {
-            // The server keeps no experience table, so every player shows the first level.
-            return new
+            return new JObject
             {
-                level = 1,
-                name = user.name,
-                avatar = user.avatar,
-                lineup = new { unitLineup = user.lineup },
-                units = new { units = user.units.Select(u => new { unitId = u, rank = 0, filledRuneSlots = new int[0], statues = new { Left = (string)null, Right = (string)null } }).ToList() }
+                ["name"] = user.name,
+                ["avatar"] = user.avatar,
+                ["lineup"] = new JObject { ["unitLineup"] = user.lineup.DeepClone() },
+                ["units"] = new JObject
+                {
+                    ["units"] = new JArray(user.units.Select(u => new JObject { ["unitId"] = u, ["filledRuneSlots"] = new JArray(), ["statues"] = new JObject() }))
+                }
             };
         }
 
         private Reply PlayerState(User user)
         {
-            return Reply.Json(new { timestamp = Now(), hero = user.hero, dungeons = (object)null });
+            return Reply.Json(new { timestamp = Now(), hero = user.templateLoaded ? Hero(user) : null, dungeons = (object)null });
         }
 
         private Reply ResetAll(string userId)
@@ -440,7 +494,7 @@ namespace GameServer
                     user.avatar = (string)data["avatar"];
                     break;
                 case "CHEAT__RESET_ALL":
-                    user.hero = null;
+                    user.templateLoaded = false;
                     break;
             }
             return response;
@@ -455,21 +509,13 @@ namespace GameServer
             }
             User user;
             if (!users.TryGetValue((string)request["userId"] ?? "", out user)) return Reply.Error(404, "no_such_user", (string)request["userId"]);
-            // A player whose state no template set is saved as a hero with what the server was told: name and avatar.
-            JToken hero = user.hero != null ? user.hero.DeepClone() : new JObject
-            {
-                ["name"] = user.name,
-                ["avatar"] = user.avatar,
-                ["experience"] = 0,
-                ["lineup"] = new JObject()
-            };
             templates[templateId] = new JObject
             {
                 ["playerTemplateId"] = templateId,
                 ["description"] = request["description"],
                 ["lastUpdatedOn"] = Now(),
                 ["universeVersion"] = request["universeVersion"],
-                ["hero"] = hero
+                ["hero"] = Hero(user)
             };
             return Reply.Text("saved");
         }
@@ -480,7 +526,12 @@ namespace GameServer
             JObject template;
             if (!users.TryGetValue(userId, out user)) return Reply.Error(404, "no_such_user", userId);
             if (!templates.TryGetValue(templateId, out template)) return Reply.Error(404, "no_such_template", templateId);
-            user.hero = template["hero"].DeepClone();
+            var hero = template["hero"];
+            user.name = (string)hero["name"];
+            user.avatar = (string)hero["avatar"];
+            user.lineup = (JObject)hero["lineup"]["unitLineup"].DeepClone();
+            user.units = hero["units"]["units"].Select(u => (string)u["unitId"]).ToList();
+            user.templateLoaded = true;
             return Reply.Text("loaded");
         }
     }

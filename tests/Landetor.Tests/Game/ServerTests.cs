@@ -6,11 +6,13 @@ using System.Net.Http;
 using System.Text;
 using Facebook.Unity;
 using landetor.Client.Data;
+using landetor.GameLogic.Board.Unit;
 using landetor.GameLogic.Replay;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.Hosting;
 using Newtonsoft.Json.Linq;
 using OmniataSDK;
+using TeltaRex.Client.API;
 using TeltaRex.Client.Session;
 using TeltaRex.Core;
 using TeltaRex.Core.SaveLoading;
@@ -198,21 +200,45 @@ namespace Landetor.Tests.Game
         }
 
         [Fact]
-        public void FacebookSignInSavesTheTokenAndTracksTheProfile()
+        public void SigningInByUserNameOrFacebookConnectsAsTheRightUser()
         {
             using (var server = new TestServer())
             using (var world = Start(server))
             {
                 Assert.True(Connected(world));
+                var services = world.Globals.gameServices;
+                var menu = world.Globals.menuSystems.DebugSettingsMenu;
+                string userId = services.GetLoginUser().userId;
+                Func<UserType, bool> connectedAs = type => Run(() => services.IsConnected() && services.GetLoginUser().userType == type);
 
-                world.Globals.menuSystems.DebugSettingsMenu.OnFbLogin();
-                Run(() => false, 1f);
+                menu.userNameInput.text = "tester";
+                menu.OnRegisterUser();
+                Assert.True(connectedAs(UserType.PG));
+                Assert.Equal(userId, services.GetLoginUser().userId);
 
+                // A Facebook user's first sign-in links it to the calling player.
+                menu.OnFbLogin();
+                Assert.True(connectedAs(UserType.Facebook));
+                Assert.Equal(userId, services.GetLoginUser().userId);
                 var saved = JObject.Parse(File.ReadAllText(world.PersistentFile("user_data_local.json")));
                 Assert.Equal(AccessToken.CurrentAccessToken.TokenString, (string)saved["fbAuthToken"]);
                 Assert.Contains(Omniata.Instance.trackedEvents, e => e.eventType == "om_user");
-                // The first commit's UserServiceClient does not support the Facebook connect itself.
-                Assert.Contains(log, line => line.Contains("NOT SUPPORTED"));
+
+                // As a new player, the user name signs in as the player who registered it.
+                menu.OnNewUser();
+                world.Globals.menuSystems.MessagePopup.OnOk();
+                Assert.True(Run(() => services.IsConnected() && services.GetLoginUser().userId != userId));
+                menu.OnLogin();
+                Assert.True(connectedAs(UserType.PG));
+                Assert.Equal(userId, services.GetLoginUser().userId);
+
+                // The menu sends one fixed test password, so a wrong one goes in where the menu hands it on.
+                var errors = new List<string>();
+                services.onConnectCompleted += error => errors.Add(error == null ? null : error.ErrorCode);
+                services.PgConnect("tester", "not-the-password");
+                Assert.True(Run(() => errors.Count > 0));
+                Assert.Equal("wrong_password", errors[0]);
+                Assert.False(services.IsConnected());
                 NoExceptionLogged();
             }
         }
@@ -255,16 +281,18 @@ namespace Landetor.Tests.Game
                 server.Admin("/admin/savePlayerTemplate", "{\"userId\":\"" + userId + "\",\"playerTemplateId\":\"fresh\",\"overwrite\":false}");
                 server.Admin("/admin/loadPlayerTemplate/userId/" + userId + "/playerTemplateId/fresh");
 
-                world.Globals.userProgression.questProgression.StartQuest(world.Globals.universe.quests[0]);
+                world.Globals.userProgression.unitProgression.Cheat_SummonUnit("unit_red");
                 Assert.True(Connected(world));
 
-                var hero = world.Globals.userProgression.userProgressionData.heroProgress;
-                hero.xp = 500;
+                // Changed here only: the sync brings back the server's state, with the unit the events told it of.
+                var data = world.Globals.userProgression.userProgressionData;
+                data.heroProgress.xp = 500;
+                data.units.Clear();
                 EngineHost.PressKey(KeyCode.End);
                 EngineHost.RunFrame();
                 EngineHost.ReleaseKey(KeyCode.End);
 
-                Assert.True(Run(() => hero.xp == 0));
+                Assert.True(Run(() => data.heroProgress.xp == 0 && data.units.ContainsKey("unit_red")));
                 NoExceptionLogged();
             }
         }
@@ -392,25 +420,28 @@ namespace Landetor.Tests.Game
             using (var server = new TestServer())
             using (var world = Start(server))
             {
+                var progression = world.Globals.userProgression;
+                progression.unitProgression.Cheat_SummonUnit("unit_red");
+                progression.unitProgression.UpdateLineup(UnitElement.RED, "unit_red");
                 Assert.True(Connected(world));
                 var menu = world.Globals.menuSystems.PlayerTemplatesMenu;
                 menu.Show();
                 Run(() => false, 1f);
 
                 menu.idInputField.text = "start";
-                menu.descriptionInputField.text = "a new player";
+                menu.descriptionInputField.text = "a player with one unit";
                 menu.OnAddButton();
                 Assert.True(Run(() => log.Any(line => line.Contains("Player template saved"))));
                 menu.OnRefresButton();
                 Assert.True(Run(() => menu.grid.transform.childCount == 1 && menu.loadButton.interactable));
 
+                // The load starts this player over here; the full sync after it brings back what was saved.
                 menu.OnLoadButton();
                 Assert.True(Run(() => log.Any(line => line.Contains("Player template start loaded"))));
-                // From now on the server's state of this player is the template's, which a full sync brings back.
-                var hero = world.Globals.userProgression.userProgressionData.heroProgress;
-                hero.xp = 500;
                 world.Globals.menuSystems.DebugSettingsMenu.OnSyncButton();
-                Assert.True(Run(() => hero.xp == 0));
+                var data = progression.userProgressionData;
+                Assert.True(Run(() => data.units.ContainsKey("unit_red")));
+                Assert.Equal("unit_red", data.lineup[UnitElement.RED]);
 
                 menu.Show();
                 Assert.True(Run(() => menu.grid.transform.childCount == 1));
