@@ -204,12 +204,16 @@ namespace Landetor.Tests.Game
         // Job 18
 
         [Fact]
-        public void TheFindButtonOfAUnitLeadsToALocationThatDropsItsStone()
+        public void TheTeamTabShowsEveryPlayerUnitAndTheFindButtonLeadsToALocationThatDropsItsStone()
         {
             using (var world = Start())
             {
                 MenuSystems menus = Menus(world);
-                menus.MainNavigationMenus.ToTeam(world.Globals.universeDatabase.unitDatabase.GetUnitType("unit_green"));
+                Progression(world).unitProgression.Cheat_SummonUnit("unit_red");
+                menus.WorldMenu.ShowTeam();
+                UnitCard[] cards = menus.MainNavigationMenus.collectionMenu.GetComponentsInChildren<UnitCard>();
+                Assert.Equal(world.Globals.unitDatabase.GetAllPlayerUnits().Keys.OrderBy(id => id), cards.Select(card => card.unitType.data.id).OrderBy(id => id));
+                cards.Single(card => card.unitType.data.id == "unit_green").OnClicked();
                 Assert.True(menus.UnitProfileMenu.IsOpen());
 
                 menus.UnitProfileMenu.FindButtonPressed();
@@ -467,6 +471,8 @@ namespace Landetor.Tests.Game
                 CompleteFirstLocation(world);
                 progression.unitProgression.Cheat_SummonUnit("unit_red");
                 progression.unitProgression.UpdateLineup(UnitElement.RED, "unit_red");
+                // The villain's units are shown on the bounty's cards, one of them owned.
+                progression.unitProgression.Cheat_SummonUnit("unit_green");
                 Menus(world).MainNavigationMenus.playMenu.ToBounties();
                 BountyState bounty = world.Globals.bountyManager.GetBounties().Single();
 
