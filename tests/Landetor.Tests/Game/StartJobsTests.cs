@@ -10,6 +10,7 @@ using landetor.Game;
 using landetor.GameLogic.Board.Unit;
 using landetor.Menu;
 using landetor.UserProgress;
+using landetor.UserProgress.Data;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -184,6 +185,36 @@ namespace Landetor.Tests.Game
                 Assert.Equal(Difficulty.Easy, ApplicationModel.difficulty);
                 Assert.Contains(ApplicationModel.playerUnits, unit => unit.data.id == "unit_green");
                 Assert.Equal("unit_green", world.Globals.userProgression.userProgressionData.lineup[UnitElement.GREEN]);
+                NoExceptionLogged();
+            }
+        }
+
+        [Fact]
+        public void TheMapsTutorialsAreClosedAndLeadOnToTheNextLocation()
+        {
+            using (var world = Boot())
+            {
+                // After the first win: the third unit slotted, the bonus location shown and the basics repeated.
+                UserProgression progression = world.Globals.userProgression;
+                SummonAndWin(world.Globals, "location_01");
+                progression.unitProgression.Cheat_SummonUnit("unit_green");
+                progression.unitProgression.UpdateLineup(UnitElement.GREEN, "unit_green");
+                progression.ftueProgression.SetFirstBonusLevelTutorialShown();
+                progression.ftueProgression.SetFtueProgressFlag(FtueProgressionData.Flags.RepeatBasicSkillsPlayed);
+                Restart(world, "World");
+                MenuSystems menus = world.Globals.menuSystems;
+                Func<string, bool> showing = text => menus.canvasTransform.GetComponentsInChildren<Text>().Any(t => t.text == text);
+
+                // The daily quest prompt is closed; the quest button shows the quests' info, closed too, and closes them.
+                Assert.True(EngineHost.RunUntil(() => showing("Start a daily quest."), 120));
+                Assert.True(TapUntil(menus, () => !menus.modalManager.IsModalVisible(), 2));
+                menus.TopBar.OnQuestsButton();
+                Assert.True(EngineHost.RunUntil(() => showing("New daily quests come every day."), 120));
+                Assert.True(TapUntil(menus, () => !showing("New daily quests come every day."), 2));
+                menus.TopBar.OnQuestsButton();
+
+                Assert.True(EngineHost.RunUntil(() => showing("Tap the next location to play it."), 120));
+                world.RunSeconds(1);
                 NoExceptionLogged();
             }
         }
