@@ -96,14 +96,15 @@ namespace Landetor.Tests.Game
         }
 
         /// <summary>
-        /// The pre-game menu a tap on the location's marker opens; the player looks at it for two seconds.
+        /// The pre-game menu a tap on the location's marker opens; the player looks at it for two seconds (or the
+        /// frames given).
         /// </summary>
-        private PreGameMenu OpenPreGame(string locationId, Difficulty? difficulty = null)
+        private PreGameMenu OpenPreGame(string locationId, Difficulty? difficulty = null, int frames = 120)
         {
             var worldMap = GameObject.Find("WorldMap").GetComponent<WorldMap>();
             if (difficulty == null) worldMap.StartLevel(Location(locationId));
             else worldMap.StartLevel(Location(locationId), difficulty.Value);
-            EngineHost.RunFrames(120);
+            EngineHost.RunFrames(frames);
             Assert.True(Menus.PreGameMenu.IsOpen());
             return Menus.PreGameMenu;
         }
@@ -167,7 +168,8 @@ namespace Landetor.Tests.Game
                 Own("unit_red");
                 Player.userProgressionData.SetLocationCompleted(Location("location_01"), Difficulty.Easy);
 
-                Play(OpenPreGame("location_02"));
+                // Play is tapped while the menu still slides in: it slides out again before the level loads.
+                Play(OpenPreGame("location_02", frames: 18));
                 DateTime now = TimeManager.CurrentClientTimeUtc();
 
                 Assert.Equal(Location("location_02").GetExperimentLevel().levelBackground.levelScene, EngineHost.ActiveSceneName);
