@@ -136,8 +136,9 @@ namespace Landetor.Tests.Game
         }
 
         /// <summary>
-        /// After a win: taps through the chest opening, closes the level-up screen, and continues from the summary
-        /// back to the world map. True if the level-up screen was shown.
+        /// After a win: taps through the chest opening (summoning a unit whose stones it completes, then closing its
+        /// profile), closes the level-up screen, and continues from the summary back to the world map. True if the
+        /// level-up screen was shown.
         /// </summary>
         private bool ContinueAfterVictory()
         {
@@ -145,6 +146,8 @@ namespace Landetor.Tests.Game
             Assert.True(EngineHost.RunUntil(() =>
             {
                 if (Menus.LootOpeningMenu.gameObject.activeSelf) Menus.LootOpeningMenu.UserTap();
+                if (Menus.UnitProfileMenu.summonButton.gameObject.activeInHierarchy) Menus.UnitProfileMenu.OnSummonButton();
+                else if (Menus.UnitProfileMenu.IsOpen() && Menus.UnitProfileMenu.uiGroup.activeInHierarchy) Menus.UnitProfileMenu.OnBackButton();
                 if (Menus.LevelUpMenu.IsOpen())
                 {
                     leveledUp = true;
@@ -242,7 +245,7 @@ namespace Landetor.Tests.Game
         {
             using (Start())
             {
-                Own("unit_red", "unit_blue");
+                Own("unit_red", "unit_yellow");
                 Play(OpenPreGame("location_01"));
 
                 // Shift+W wins with the hero 20 xp short of the next level, so this win levels up.

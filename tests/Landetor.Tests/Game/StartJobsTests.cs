@@ -7,6 +7,7 @@ using landetor;
 using landetor.Assets.Source.Ui;
 using landetor.Content;
 using landetor.Game;
+using landetor.GameLogic;
 using landetor.GameLogic.Board.Unit;
 using landetor.Menu;
 using landetor.UserProgress;
@@ -151,6 +152,29 @@ namespace Landetor.Tests.Game
                 Assert.True(main.gameObject.activeInHierarchy);
                 Assert.NotNull(main.GetGame());
                 Assert.Equal(2, globals.userProgression.userProgressionData.lineup.Count);
+                NoExceptionLogged();
+            }
+        }
+
+        [Fact]
+        public void TheFirstWinGivesTheThirdUnitWhichTheChestOpeningSummons()
+        {
+            using (var world = Boot())
+            {
+                Globals globals = world.Globals;
+                MenuSystems menus = globals.menuSystems;
+                Assert.True(TapUntil(menus, () => TheFirstLevelRunsWithTheFirstTwoUnits(globals), 60));
+                Main main = GameObject.Find("IntroMain2").GetComponent<IntroMain2>().main;
+                Assert.True(EngineHost.RunUntil(() => main.GetGame() != null && main.GetGame().GetState() == GameState.State.WaitForInput, 600));
+
+                // W wins; the chest's stones of the unit location_02 needs fill its profile's bar, Summon, then back.
+                EngineHost.PressKey(KeyCode.W);
+                EngineHost.RunFrame();
+                EngineHost.ReleaseKey(KeyCode.W);
+                Assert.True(TapUntil(menus, () => menus.PostGameMenu.gameObject.activeSelf, 60));
+
+                Assert.True(globals.userProgression.unitProgression.HasUnlockedUnit(globals.unitDatabase.GetUnitType("unit_green")));
+                Assert.False(globals.userProgression.ftueProgression.InStoreTutorial());
                 NoExceptionLogged();
             }
         }
