@@ -78,6 +78,8 @@ namespace landetor.Player
         private static void CreateIntro()
         {
             var intro = new GameObject("IntroMain").AddComponent<IntroMain>();
+            // The placeholder its unset main got would be a second, running battle: the scene's own Main replaces it.
+            UnityEngine.Object.DestroyImmediate(intro.main.gameObject);
             foreach (IntroSetup.Dialog dialog in Data().universe.introSetup.dialogs)
             {
                 intro.dialogs.Add(new IntroMain.Dialog { metaTutorial = dialog.metaTutorial, delay = dialog.delay });

@@ -146,6 +146,8 @@ namespace Landetor.Tests.Game
                 Assert.Equal("Intro_01", EngineHost.ActiveSceneName);
                 Globals globals = world.Globals;
                 Main main = GameObject.Find("IntroMain").GetComponent<IntroMain>().main;
+                // No battle runs under the story's dialogs: the scene's own one starts after the summons.
+                Assert.False(globals.menuSystems.GameHud.gameObject.activeSelf);
 
                 Assert.True(TapUntil(globals.menuSystems, () => TheFirstLevelRunsWithTheFirstTwoUnits(globals), 60));
                 world.RunSeconds(2);
