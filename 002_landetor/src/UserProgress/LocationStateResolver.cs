@@ -306,7 +306,7 @@ namespace landetor.UserProgress
 			{
 				// Without saved progress, the lock status comes only from whether the unlock
 				// criteria describe an active lock.
-				locationState.lockStatus = location.unlockCriteria.IsActiveLock() ? UserProgressionData.LockInformation.LockStatus.Unlocked : UserProgressionData.LockInformation.LockStatus.Locked; 
+				locationState.lockStatus = location.unlockCriteria.IsActiveLock() ? UserProgressionData.LockInformation.LockStatus.Locked : UserProgressionData.LockInformation.LockStatus.Unlocked; 
 				locationState.timedLocationState = LocationState.TimedLocationState.NotStarted;
 				locationState.completed = false;
 				locationState.raidUnlocked = false;

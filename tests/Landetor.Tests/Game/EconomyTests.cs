@@ -426,6 +426,10 @@ namespace Landetor.Tests.Game
                 Location dungeon = Location(world, "location_dungeon");
                 Assert.False(Progression(world).locationProgression.IsLocationUnlocked(Location(world, "location_dungeon_01")));
                 Menus(world).WorldMenu.worldMap.ShowActiveUnlockMenu(dungeon);
+                world.RunSeconds(0.1f);
+                // Locked until the key is used: the menu offers Unlock, not Enter.
+                Assert.False(Menus(world).ActiveLockMenu.enterButton.gameObject.activeSelf);
+                Assert.True(Menus(world).ActiveLockMenu.unlockButton.interactable);
 
                 Menus(world).ActiveLockMenu.Unlock();
                 Menus(world).ActiveLockMenu.Enter();
