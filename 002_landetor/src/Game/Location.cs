@@ -35,13 +35,13 @@ namespace landetor.Game
 
         public enum AfterCompleteState
         {
-            Available = 0,
-            Locked = 1,
-            Hidden = 2,
             /// <summary>
-            /// Stays startable after completion.
+            /// Stays startable after completion; StartAgain names the same state.
             /// </summary>
-            StartAgain = 3
+            Available = 0,
+            StartAgain = Available,
+            Locked = 1,
+            Hidden = 2
         }
 
         /// <summary>

@@ -333,15 +333,21 @@ namespace Landetor.Tests.Game
             using (Start())
             {
                 world.Globals.settings.SetDontSync(true);
-                Own("unit_red", "unit_green");
+                // Noon on the server: inside the raid scheduler's open hours.
+                TimeManager.SetServerTime(DateTime.UtcNow.Date.AddHours(12), DateTime.UtcNow);
+                Own("unit_red", "unit_yellow", "unit_green");
                 Player.userProgressionData.SetLocationCompleted(Location("location_01"), Difficulty.Easy);
+                Player.userProgressionData.SetLocationCompleted(Location("location_02"), Difficulty.Easy);
                 Player.userProgressionData.SetLocationCompleted(Location("location_02"), Difficulty.Medium);
                 Player.heroProgression.Cheat_ChangeExperience(100);
                 Player.itemProgression.Cheat_AddItem("item_raid_ticket", 2);
                 Player.itemProgression.Cheat_AddItem("item_hc", 3);
                 int energy = Energy();
                 int xp = Player.heroProgression.GetPlayerXp();
-                PreGameMenu preGameMenu = OpenPreGame("location_02", Difficulty.Medium);
+                // The won location starts again: its menu picks the heroic difficulty, and Play and Raid answer.
+                PreGameMenu preGameMenu = OpenPreGame("location_02");
+                Assert.True(preGameMenu.playButton.button.interactable);
+                Assert.True(preGameMenu.raidButton.button.interactable);
 
                 // The mock answers at once; the count is read before a frame runs, since outside the raid scheduler's open
                 // hours the menu's next frame resets it.
