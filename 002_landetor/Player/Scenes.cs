@@ -32,11 +32,17 @@ namespace landetor.Player
             EngineHost.RegisterScene("Intro_01", CreateIntro);
             EngineHost.RegisterScene("Intro_02", CreateIntro2);
             EngineHost.RegisterScene("Intro_03", CreateIntro2);
-            // The unit playground scene holds a battle ("Main") for its sequences to play on.
+            // The unit playground scene holds a battle ("Main") for its sequences to play on, and the units and location
+            // its inspector names.
             EngineHost.RegisterScene("UnitPlayground", () =>
             {
                 new GameObject("Main").AddComponent<Main>();
-                new GameObject("UnitPlayground").AddComponent<UnitPlayground>();
+                var playground = new GameObject("UnitPlayground").AddComponent<UnitPlayground>();
+                Universe universe = Data().universe;
+                playground.defaultUnit = universe.units.Find(unit => unit.data.id == "unit_red");
+                playground.enemySmall = universe.units.Find(unit => unit.data.id == "unit_small");
+                playground.enemyIndestructible = universe.units.Find(unit => unit.data.id == "unit_indestructible");
+                playground.location = universe.standardLocations.firstLocation;
             });
             EngineHost.SetSceneFallback(SceneOf);
         }

@@ -246,6 +246,25 @@ namespace Landetor.Tests.Game
         }
 
         [Fact]
+        public void TheUnitPlaygroundSetsUpItsDefaultUnitAgainstEachEnemySetup()
+        {
+            using (var world = Boot("UnitPlayground"))
+            {
+                var playground = GameObject.Find("UnitPlayground").GetComponent<UnitPlayground>();
+                landetor.GameLogic.Board.Board enemies = GameObject.Find("Main").GetComponent<Main>().GetGame().enemyBoard;
+
+                // The inspector's first config: the default unit against a wall of small enemies and six more.
+                playground.SetConfig(new UnitPlaygroundConfig { unitType = playground.defaultUnit, sequence = UnitPlaygroundConfig.PlaygroundSequence.IdleToAttack });
+                EngineHost.RunFrames(10);
+                Assert.Equal(enemies.unitGrid.size.x + 6, enemies.unitGrid.GetAllUnits().Count);
+                playground.SetConfig(new UnitPlaygroundConfig { unitType = playground.defaultUnit, enemySetup = UnitPlaygroundConfig.PlaygroundEnemySetup.Indestructible });
+                EngineHost.RunFrames(10);
+                Assert.All(enemies.unitGrid.GetAllUnits(), unit => Assert.True(unit.type.data.doesNotTakeDamage));
+                NoExceptionLogged();
+            }
+        }
+
+        [Fact]
         public void SoundMusicAndAmbienceAreSavedAndTheWebAndFacebookPagesOpen()
         {
             using (var world = Boot())
