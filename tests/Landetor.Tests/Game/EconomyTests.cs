@@ -107,6 +107,14 @@ namespace Landetor.Tests.Game
         }
 
         /// <summary>
+        /// The quest menu's row of a quest, by the name it shows.
+        /// </summary>
+        private static QuestElement QuestRow(GameWorld world, string name)
+        {
+            return Menus(world).QuestMenu.questGrid.GetComponentsInChildren<QuestElement>(true).Single(row => row.header.text == name);
+        }
+
+        /// <summary>
         /// Daily rewards open once the tutorial's daily quest has been claimed.
         /// </summary>
         private static void ClaimDailyQuest(GameWorld world)
@@ -164,18 +172,29 @@ namespace Landetor.Tests.Game
         {
             using (var world = Start())
             {
-                Give(world, "item_wood", 4);
-                Give(world, "item_gold", 20);
+                Give(world, "item_wood", 6);
+                Give(world, "item_gold", 90);
                 Menus(world).MainNavigationMenus.guildMenu.ShowCrafter();
-                CrafterElement element = Menus(world).CrafterMenu.recipeGrid.GetComponentsInChildren<CrafterElement>(true).Single();
+                Func<CrafterElement[]> recipes = () =>
+                {
+                    EngineHost.RunFrame();
+                    return Menus(world).CrafterMenu.recipeGrid.GetComponentsInChildren<CrafterElement>(true);
+                };
+                CrafterElement element = recipes().Single();
                 Assert.True(element.redDot.dot.activeSelf);
 
                 element.Craft();
+                // The rune crafted shows the recipe that takes two of them, after the craftable one.
+                Assert.Equal(2, recipes().Length);
+                recipes()[0].Craft();
+                recipes().Single().Craft();
 
-                Assert.Equal(1, Amount(world, "rune_strength"));
-                Assert.Equal(1, Amount(world, "item_wood"));
+                Assert.Equal(1, Amount(world, "rune_crit"));
+                Assert.Equal(0, Amount(world, "rune_strength"));
+                Assert.Equal(0, Amount(world, "item_wood"));
                 Assert.Equal(0, Amount(world, "item_gold"));
-                Assert.Equal("recipe_rune_strength", (string)Queued(world, "USE_RECIPE").Single()["recipeId"]);
+                Assert.Equal(new[] { "recipe_rune_strength", "recipe_rune_strength", "recipe_rune_crit" },
+                    Queued(world, "USE_RECIPE").Select(e => (string)e["recipeId"]));
                 NoExceptionLogged();
             }
         }
@@ -236,7 +255,7 @@ namespace Landetor.Tests.Game
             using (var world = Start())
             {
                 UserProgression progression = Progression(world);
-                Assert.Equal("quest_daily_01", (string)Queued(world, "START_QUEST").Single()["questId"]);
+                Assert.Equal(new[] { "quest_daily_01", "quest_daily_02" }, Queued(world, "START_QUEST").Select(e => (string)e["questId"]));
                 Assert.False(progression.questProgression.IsQuestStartedAndObjectivesCompleted(DailyQuest(world)));
 
                 WinFirstLocation(world);
@@ -244,7 +263,7 @@ namespace Landetor.Tests.Game
                 int gold = Amount(world, "item_gold");
                 int gems = Amount(world, "item_hc");
                 Menus(world).QuestMenu.Show();
-                Menus(world).QuestMenu.questGrid.GetComponentsInChildren<QuestElement>(true).Single().OnCompleteButton();
+                QuestRow(world, "Daily Battle").OnCompleteButton();
 
                 Assert.True(progression.questProgression.GetQuestProgress("quest_daily_01").completed);
                 Assert.Equal(gold + 50, Amount(world, "item_gold"));
@@ -252,6 +271,16 @@ namespace Landetor.Tests.Game
                 JObject claim = Queued(world, "CLAIM_QUEST").Single();
                 Assert.Equal("quest_daily_01", (string)claim["questId"]);
                 Assert.NotNull((int?)claim["offlineRewardSeed"]);
+
+                // The other daily quest is done by filling a rune slot, and claimed from its own row.
+                progression.unitProgression.Cheat_SummonUnit("unit_red");
+                Give(world, "stone_red", 3);
+                progression.unitProgression.FillRuneSlotOnUnit(world.Globals.unitDatabase.GetUnitType("unit_red"), 0);
+                world.RunSeconds(0.1f);
+                gold = Amount(world, "item_gold");
+                QuestRow(world, "Daily Upgrade").OnCompleteButton();
+                Assert.Equal(gold + 30, Amount(world, "item_gold"));
+                Assert.Equal("quest_daily_02", (string)Queued(world, "CLAIM_QUEST").Last()["questId"]);
                 NoExceptionLogged();
             }
         }
@@ -263,7 +292,7 @@ namespace Landetor.Tests.Game
             {
                 QuestMenu menu = Menus(world).QuestMenu;
                 menu.Show();
-                QuestElement element = menu.questGrid.GetComponentsInChildren<QuestElement>(true).Single();
+                QuestElement element = QuestRow(world, "Daily Battle");
                 Assert.False(element.completeButton.interactable);
                 element.OnCompleteButton();
                 Assert.Empty(Queued(world, "CLAIM_QUEST"));
@@ -272,10 +301,10 @@ namespace Landetor.Tests.Game
 
                 WinFirstLocation(world);
                 menu.Show();
-                menu.questGrid.GetComponentsInChildren<QuestElement>(true).Single().OnCompleteButton();
+                QuestRow(world, "Daily Battle").OnCompleteButton();
                 world.RunSeconds(0.1f);
                 int gold = Amount(world, "item_gold");
-                QuestElement claimed = menu.questGrid.GetComponentsInChildren<QuestElement>(true).Single();
+                QuestElement claimed = QuestRow(world, "Daily Battle");
                 Assert.True(claimed.completed.activeSelf);
                 claimed.OnCompleteButton();
 
@@ -441,6 +470,10 @@ namespace Landetor.Tests.Game
                 Assert.True(Progression(world).locationProgression.IsLocationCompletedOnce(dungeon));
                 Assert.True(Progression(world).locationProgression.IsLocationUnlocked(Location(world, "location_dungeon_01")));
                 Assert.True(Menus(world).PreGameMenu.IsOpen());
+                // The dungeon's first level won opens its second.
+                Assert.False(Progression(world).locationProgression.IsLocationUnlocked(Location(world, "location_dungeon_02")));
+                Progression(world).locationProgression.Cheat_SetLocationStartedAndCompleted(Location(world, "location_dungeon_01"), Difficulty.Easy);
+                Assert.True(Progression(world).locationProgression.IsLocationUnlocked(Location(world, "location_dungeon_02")));
                 NoExceptionLogged();
             }
         }
@@ -575,6 +608,24 @@ namespace Landetor.Tests.Game
                     .Cast<JObject>().Last(e => (string)e["gameEventType"] == "ASSIGN_TO_EXPERIMENT_GROUP");
                 Assert.Equal(other, (int)cheat["eventData"]["groupIndex"]);
                 Assert.True((bool)cheat["cheatData"]["cheatEnabled"]);
+                NoExceptionLogged();
+            }
+        }
+
+        [Fact]
+        public void AGroupsLevelAndLootMappingsChangeWhatItsPlayersSee()
+        {
+            using (var world = Start())
+            {
+                world.Globals.settings.ToggleExperimentOverride(ExperimentId.Intro, 2);
+                CompleteFirstLocation(world);
+
+                Menus(world).WorldMenu.worldMap.StartLevel(Location(world, "location_02"));
+                Assert.Equal("Gather the crystals while the glade is open.", Menus(world).PreGameMenu.missionText.text);
+                Menus(world).MainNavigationMenus.guildMenu.ShowDailyRewardsMenu();
+                string[] rewards = Menus(world).DailyRewardMenu.lootGrid.GetComponentsInChildren<ItemIcon>().Select(icon => icon.GetItem().id).ToArray();
+                Assert.Contains("stone_purple", rewards);
+                Assert.DoesNotContain("stone_green", rewards);
                 NoExceptionLogged();
             }
         }
