@@ -32,11 +32,17 @@ namespace landetor.Player
             EngineHost.RegisterScene("Intro_01", CreateIntro);
             EngineHost.RegisterScene("Intro_02", CreateIntro2);
             EngineHost.RegisterScene("Intro_03", CreateIntro2);
-            // The unit playground scene holds a battle ("Main") for its sequences to play on.
+            // The unit playground scene holds a battle ("Main") for its sequences to play on, and the units and location
+            // its inspector names.
             EngineHost.RegisterScene("UnitPlayground", () =>
             {
                 new GameObject("Main").AddComponent<Main>();
-                new GameObject("UnitPlayground").AddComponent<UnitPlayground>();
+                var playground = new GameObject("UnitPlayground").AddComponent<UnitPlayground>();
+                Universe universe = Data().universe;
+                playground.defaultUnit = universe.units.Find(unit => unit.data.id == "unit_red");
+                playground.enemySmall = universe.units.Find(unit => unit.data.id == "unit_small");
+                playground.enemyIndestructible = universe.units.Find(unit => unit.data.id == "unit_indestructible");
+                playground.location = universe.standardLocations.firstLocation;
             });
             EngineHost.SetSceneFallback(SceneOf);
         }
@@ -78,6 +84,8 @@ namespace landetor.Player
         private static void CreateIntro()
         {
             var intro = new GameObject("IntroMain").AddComponent<IntroMain>();
+            // The placeholder its unset main got would be a second, running battle: the scene's own Main replaces it.
+            UnityEngine.Object.DestroyImmediate(intro.main.gameObject);
             foreach (IntroSetup.Dialog dialog in Data().universe.introSetup.dialogs)
             {
                 intro.dialogs.Add(new IntroMain.Dialog { metaTutorial = dialog.metaTutorial, delay = dialog.delay });

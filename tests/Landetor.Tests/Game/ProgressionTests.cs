@@ -96,14 +96,15 @@ namespace Landetor.Tests.Game
         }
 
         /// <summary>
-        /// The pre-game menu a tap on the location's marker opens; the player looks at it for two seconds.
+        /// The pre-game menu a tap on the location's marker opens; the player looks at it for two seconds (or the
+        /// frames given).
         /// </summary>
-        private PreGameMenu OpenPreGame(string locationId, Difficulty? difficulty = null)
+        private PreGameMenu OpenPreGame(string locationId, Difficulty? difficulty = null, int frames = 120)
         {
             var worldMap = GameObject.Find("WorldMap").GetComponent<WorldMap>();
             if (difficulty == null) worldMap.StartLevel(Location(locationId));
             else worldMap.StartLevel(Location(locationId), difficulty.Value);
-            EngineHost.RunFrames(120);
+            EngineHost.RunFrames(frames);
             Assert.True(Menus.PreGameMenu.IsOpen());
             return Menus.PreGameMenu;
         }
@@ -135,8 +136,9 @@ namespace Landetor.Tests.Game
         }
 
         /// <summary>
-        /// After a win: taps through the chest opening, closes the level-up screen, and continues from the summary
-        /// back to the world map. True if the level-up screen was shown.
+        /// After a win: taps through the chest opening (summoning a unit whose stones it completes, then closing its
+        /// profile), closes the level-up screen, and continues from the summary back to the world map. True if the
+        /// level-up screen was shown.
         /// </summary>
         private bool ContinueAfterVictory()
         {
@@ -144,6 +146,8 @@ namespace Landetor.Tests.Game
             Assert.True(EngineHost.RunUntil(() =>
             {
                 if (Menus.LootOpeningMenu.gameObject.activeSelf) Menus.LootOpeningMenu.UserTap();
+                if (Menus.UnitProfileMenu.summonButton.gameObject.activeInHierarchy) Menus.UnitProfileMenu.OnSummonButton();
+                else if (Menus.UnitProfileMenu.IsOpen() && Menus.UnitProfileMenu.uiGroup.activeInHierarchy) Menus.UnitProfileMenu.OnBackButton();
                 if (Menus.LevelUpMenu.IsOpen())
                 {
                     leveledUp = true;
@@ -167,7 +171,8 @@ namespace Landetor.Tests.Game
                 Own("unit_red");
                 Player.userProgressionData.SetLocationCompleted(Location("location_01"), Difficulty.Easy);
 
-                Play(OpenPreGame("location_02"));
+                // Play is tapped while the menu still slides in: it slides out again before the level loads.
+                Play(OpenPreGame("location_02", frames: 18));
                 DateTime now = TimeManager.CurrentClientTimeUtc();
 
                 Assert.Equal(Location("location_02").GetExperimentLevel().levelBackground.levelScene, EngineHost.ActiveSceneName);
@@ -240,7 +245,7 @@ namespace Landetor.Tests.Game
         {
             using (Start())
             {
-                Own("unit_red", "unit_blue");
+                Own("unit_red", "unit_yellow");
                 Play(OpenPreGame("location_01"));
 
                 // Shift+W wins with the hero 20 xp short of the next level, so this win levels up.
@@ -328,15 +333,21 @@ namespace Landetor.Tests.Game
             using (Start())
             {
                 world.Globals.settings.SetDontSync(true);
-                Own("unit_red", "unit_green");
+                // Noon on the server: inside the raid scheduler's open hours.
+                TimeManager.SetServerTime(DateTime.UtcNow.Date.AddHours(12), DateTime.UtcNow);
+                Own("unit_red", "unit_yellow", "unit_green");
                 Player.userProgressionData.SetLocationCompleted(Location("location_01"), Difficulty.Easy);
+                Player.userProgressionData.SetLocationCompleted(Location("location_02"), Difficulty.Easy);
                 Player.userProgressionData.SetLocationCompleted(Location("location_02"), Difficulty.Medium);
                 Player.heroProgression.Cheat_ChangeExperience(100);
                 Player.itemProgression.Cheat_AddItem("item_raid_ticket", 2);
                 Player.itemProgression.Cheat_AddItem("item_hc", 3);
                 int energy = Energy();
                 int xp = Player.heroProgression.GetPlayerXp();
-                PreGameMenu preGameMenu = OpenPreGame("location_02", Difficulty.Medium);
+                // The won location starts again: its menu picks the heroic difficulty, and Play and Raid answer.
+                PreGameMenu preGameMenu = OpenPreGame("location_02");
+                Assert.True(preGameMenu.playButton.button.interactable);
+                Assert.True(preGameMenu.raidButton.button.interactable);
 
                 // The mock answers at once; the count is read before a frame runs, since outside the raid scheduler's open
                 // hours the menu's next frame resets it.

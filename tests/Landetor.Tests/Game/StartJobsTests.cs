@@ -7,9 +7,11 @@ using landetor;
 using landetor.Assets.Source.Ui;
 using landetor.Content;
 using landetor.Game;
+using landetor.GameLogic;
 using landetor.GameLogic.Board.Unit;
 using landetor.Menu;
 using landetor.UserProgress;
+using landetor.UserProgress.Data;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -144,12 +146,37 @@ namespace Landetor.Tests.Game
                 Assert.Equal("Intro_01", EngineHost.ActiveSceneName);
                 Globals globals = world.Globals;
                 Main main = GameObject.Find("IntroMain").GetComponent<IntroMain>().main;
+                // No battle runs under the story's dialogs: the scene's own one starts after the summons.
+                Assert.False(globals.menuSystems.GameHud.gameObject.activeSelf);
 
                 Assert.True(TapUntil(globals.menuSystems, () => TheFirstLevelRunsWithTheFirstTwoUnits(globals), 60));
                 world.RunSeconds(2);
                 Assert.True(main.gameObject.activeInHierarchy);
                 Assert.NotNull(main.GetGame());
                 Assert.Equal(2, globals.userProgression.userProgressionData.lineup.Count);
+                NoExceptionLogged();
+            }
+        }
+
+        [Fact]
+        public void TheFirstWinGivesTheThirdUnitWhichTheChestOpeningSummons()
+        {
+            using (var world = Boot())
+            {
+                Globals globals = world.Globals;
+                MenuSystems menus = globals.menuSystems;
+                Assert.True(TapUntil(menus, () => TheFirstLevelRunsWithTheFirstTwoUnits(globals), 60));
+                Main main = GameObject.Find("IntroMain2").GetComponent<IntroMain2>().main;
+                Assert.True(EngineHost.RunUntil(() => main.GetGame() != null && main.GetGame().GetState() == GameState.State.WaitForInput, 600));
+
+                // W wins; the chest's stones of the unit location_02 needs fill its profile's bar, Summon, then back.
+                EngineHost.PressKey(KeyCode.W);
+                EngineHost.RunFrame();
+                EngineHost.ReleaseKey(KeyCode.W);
+                Assert.True(TapUntil(menus, () => menus.PostGameMenu.gameObject.activeSelf, 60));
+
+                Assert.True(globals.userProgression.unitProgression.HasUnlockedUnit(globals.unitDatabase.GetUnitType("unit_green")));
+                Assert.False(globals.userProgression.ftueProgression.InStoreTutorial());
                 NoExceptionLogged();
             }
         }
@@ -184,6 +211,55 @@ namespace Landetor.Tests.Game
                 Assert.Equal(Difficulty.Easy, ApplicationModel.difficulty);
                 Assert.Contains(ApplicationModel.playerUnits, unit => unit.data.id == "unit_green");
                 Assert.Equal("unit_green", world.Globals.userProgression.userProgressionData.lineup[UnitElement.GREEN]);
+                NoExceptionLogged();
+            }
+        }
+
+        [Fact]
+        public void TheMapsTutorialsAreClosedAndLeadOnToTheNextLocation()
+        {
+            using (var world = Boot())
+            {
+                // After the first win: the third unit slotted, the bonus location shown and the basics repeated.
+                UserProgression progression = world.Globals.userProgression;
+                SummonAndWin(world.Globals, "location_01");
+                progression.unitProgression.Cheat_SummonUnit("unit_green");
+                progression.unitProgression.UpdateLineup(UnitElement.GREEN, "unit_green");
+                progression.ftueProgression.SetFirstBonusLevelTutorialShown();
+                progression.ftueProgression.SetFtueProgressFlag(FtueProgressionData.Flags.RepeatBasicSkillsPlayed);
+                Restart(world, "World");
+                MenuSystems menus = world.Globals.menuSystems;
+                Func<string, bool> showing = text => menus.canvasTransform.GetComponentsInChildren<Text>().Any(t => t.text == text);
+
+                // The daily quest prompt is closed; the quest button shows the quests' info, closed too, and closes them.
+                Assert.True(EngineHost.RunUntil(() => showing("Start a daily quest."), 120));
+                Assert.True(TapUntil(menus, () => !menus.modalManager.IsModalVisible(), 2));
+                menus.TopBar.OnQuestsButton();
+                Assert.True(EngineHost.RunUntil(() => showing("New daily quests come every day."), 120));
+                Assert.True(TapUntil(menus, () => !showing("New daily quests come every day."), 2));
+                menus.TopBar.OnQuestsButton();
+
+                Assert.True(EngineHost.RunUntil(() => showing("Tap the next location to play it."), 120));
+                world.RunSeconds(1);
+                NoExceptionLogged();
+            }
+        }
+
+        [Fact]
+        public void TheUnitPlaygroundSetsUpItsDefaultUnitAgainstEachEnemySetup()
+        {
+            using (var world = Boot("UnitPlayground"))
+            {
+                var playground = GameObject.Find("UnitPlayground").GetComponent<UnitPlayground>();
+                landetor.GameLogic.Board.Board enemies = GameObject.Find("Main").GetComponent<Main>().GetGame().enemyBoard;
+
+                // The inspector's first config: the default unit against a wall of small enemies and six more.
+                playground.SetConfig(new UnitPlaygroundConfig { unitType = playground.defaultUnit, sequence = UnitPlaygroundConfig.PlaygroundSequence.IdleToAttack });
+                EngineHost.RunFrames(10);
+                Assert.Equal(enemies.unitGrid.size.x + 6, enemies.unitGrid.GetAllUnits().Count);
+                playground.SetConfig(new UnitPlaygroundConfig { unitType = playground.defaultUnit, enemySetup = UnitPlaygroundConfig.PlaygroundEnemySetup.Indestructible });
+                EngineHost.RunFrames(10);
+                Assert.All(enemies.unitGrid.GetAllUnits(), unit => Assert.True(unit.type.data.doesNotTakeDamage));
                 NoExceptionLogged();
             }
         }
