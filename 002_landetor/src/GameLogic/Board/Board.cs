@@ -152,7 +152,7 @@ namespace landetor.GameLogic.Board
 			unitGrid.Destroy();
 		}
 
-		// ---------------------------------------------------------------- units on the grid
+		#region Units on the grid
 
 		/// <summary>
 		/// Null for an empty cell and for a cell outside the grid (rows above the visible ones
@@ -451,8 +451,9 @@ namespace landetor.GameLogic.Board
 		{
 			return new List<Unit.Unit>(unitGrid.GetAllUnits());
 		}
+		#endregion
 
-		// ---------------------------------------------------------------- stability
+		#region Stability
 
 		/// <summary>
 		/// Stable when every unit on the grid is at rest.
@@ -481,8 +482,9 @@ namespace landetor.GameLogic.Board
 			}
 			return IsStable() != wasStable;
 		}
+		#endregion
 
-		// ---------------------------------------------------------------- turn steps
+		#region Turn steps
 
 		public void StepStartTurn()
 		{
@@ -621,8 +623,9 @@ namespace landetor.GameLogic.Board
 		{
 			return unitGrid[position.x, position.y].HasTileEffects();
 		}
+		#endregion
 
-		// ---------------------------------------------------------------- selection
+		#region Selection
 
 		public bool Select(Unit.Unit unit)
 		{
@@ -664,8 +667,9 @@ namespace landetor.GameLogic.Board
 				selection.targetUnitGridSlot = unitGrid[slot.x, slot.y];
 			}
 		}
+		#endregion
 
-		// ---------------------------------------------------------------- hp, baseline, mana
+		#region Hp, baseline, mana
 
 		public int GetHp()
 		{
@@ -737,5 +741,6 @@ namespace landetor.GameLogic.Board
 		{
 			mana = Mathf.Clamp(mana + amount, 0, maxMana);
 		}
+		#endregion
 	}
 }
