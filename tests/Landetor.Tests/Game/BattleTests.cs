@@ -209,8 +209,8 @@ namespace Landetor.Tests.Game
         [Fact]
         public void TheBotPlaysThePlayersSideToTheEnd()
         {
-            // The bot is a developer's tool: a player with the first location done (every match type unlocked).
-            using (var world = Start(3, "location_02", firstLocationCompleted: true))
+            // A new player's first level: Delete is not unlocked yet.
+            using (var world = Start(3))
             {
                 Main main = MainOf();
                 world.Globals.menuSystems.IngameMenu.Bot();

@@ -103,7 +103,8 @@ namespace landetor.GameLogic.Replay
             List<Vector2i> possibleTargets = new List<Vector2i>();
             workGrid.GetAllPossibleMoves(ref possibleMoves, ref possibleTargets);           //Fill lists with all possible moves and targets on it
 
-            List<Vector2i> deletables = workGrid.GetDeletables();       //Find possible deletables for the current board setup
+            // A delete is planned only once the player may delete, as GameLogic.DeleteUnit allows it.
+            List<Vector2i> deletables = gameLogic.CanPlayerDeleteUnit() ? workGrid.GetDeletables() : new List<Vector2i>();       //Find possible deletables for the current board setup
 
 			ScoredMoveSet bestOfLot = null;
 
