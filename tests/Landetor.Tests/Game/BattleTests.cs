@@ -26,6 +26,7 @@ namespace Landetor.Tests.Game
     public class BattleTests
     {
         private readonly List<string> exceptions = new List<string>();
+        private readonly List<string> warnings = new List<string>();
 
         [Fact]
         public void APlayedLevelEndsWithItsResultAndLocationEvents()
@@ -41,6 +42,8 @@ namespace Landetor.Tests.Game
                 Assert.NotNull(end.enemiesKilledLoot);
                 Assert.NotEmpty(Queued(world, "START_LOCATION"));
                 Assert.NotEmpty(Queued(world, end.IsVictory() ? "COMPLETE_LOCATION" : "FAIL_LOCATION"));
+                // Every unit the spawner picked was allowed.
+                Assert.DoesNotContain(warnings, w => w.StartsWith("Could not pick a random unit"));
                 Assert.Empty(exceptions);
             }
         }
@@ -392,6 +395,7 @@ namespace Landetor.Tests.Game
             Application.logMessageReceived += (condition, stack, type) =>
             {
                 if (type == LogType.Exception) exceptions.Add(condition + "\n" + stack);
+                if (type == LogType.Warning) warnings.Add(condition);
             };
             return world;
         }

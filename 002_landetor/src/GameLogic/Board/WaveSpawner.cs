@@ -807,7 +807,7 @@ namespace landetor.GameLogic.Board
 					if(playerUnits.Count > 0) result = playerUnits[order[j]];
 				}
 			}
-			if (j >= count)
+			if (result == null || bannedElements.Contains(result.data.element))
 			{
                 SPLogger.LogWarning("Could not pick a random unit that was not from a banned element, its gonna be impossible to get a stable board");
 			}
