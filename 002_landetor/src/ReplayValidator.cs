@@ -43,6 +43,8 @@ namespace landetor
 			// minute boundary yields a negative or short figure; the value is for log output only.
 			startTime = DateTime.Now.Second * 1000 + DateTime.Now.Millisecond;
 			
+			// Set before the game logic is made, so its matcher takes the replay's unlocks.
+			ApplicationModel.activeReplay = GameLogic.Replay.ReplayManager.LoadReplay("Replays/playback.json");
 			gameLogic = new GameLogic.GameLogic(gameLogicConfig, userProgression, globals.tweakValues, universe);
 			replayData = new GameLogic.Replay.ReplayData();
 			gameCommander = new GameLogic.GameCommander(gameLogic, replayData, false);
@@ -61,11 +63,12 @@ namespace landetor
 		void Validate()
 		{
 			startTime2 = DateTime.Now.Second * 1000 + DateTime.Now.Millisecond;
-			// Steps until the game result is decided; once the replay has stopped playing, at most
-			// 500 further steps are allowed so a replay that never decides a result still ends.
+			// Steps until the game result is decided; once the replay has stopped or paused itself,
+			// at most 500 further steps are allowed so a replay that never decides a result still ends.
 			while (!done && extraSteps < 500)
 				StepLogic();
 
+			ApplicationModel.activeReplay = null;
 			Done();
 		}
 
@@ -98,13 +101,16 @@ namespace landetor
 		
 		void StartReplay()
 		{
-			replayData = GameLogic.Replay.ReplayManager.LoadReplay("Replays/playback.json");
+			replayData = ApplicationModel.activeReplay;
 			if (replayData != null)
 			{
 				var location = universe.GetLocationForLevel(replayData.startState.levelId);
 				ApplicationModel.location = location;
-				ApplicationModel.difficulty = Game.Difficulty.Easy;
-				ApplicationModel.playerUnits = null;
+				// The level is rebuilt from the replay's start state, as ReplayValidator2 does.
+				ApplicationModel.difficulty = replayData.startState.difficulty;
+				ApplicationModel.playerUnits = replayData.startState.units.ConvertAll(unit => globals.unitDatabase.GetUnitType(unit.unitId));
+				ApplicationModel.playerUnitsFixedProgress = replayData.startState.units;
+				ApplicationModel.heroFixedProgress = replayData.startState.hero;
 				
 				// The replay's seed is passed as both the round seed and the unit loot seed.
 				StartLevel(replayData.startState.seed, replayData.startState.seed);
@@ -162,9 +168,9 @@ namespace landetor
 			// before that tick is simulated.
 			replayManager.FixedUpdate();
 			gameLogic.FixedUpdate();
-			// extraSteps only counts ticks after playback has finished, bounding the wait for a
-			// result.
-			if (!replayManager.IsPlaying())
+			// extraSteps only counts ticks after playback has finished or paused, bounding the wait
+			// for a result.
+			if (!replayManager.IsPlaying() || replayManager.IsPaused())
 				extraSteps++;
 		}
 	}

@@ -186,11 +186,13 @@ namespace Landetor.Tests.Game
         [Fact]
         public void TheReplayValidatorScenePlaysARecordedReplayHeadless()
         {
-            using (var world = Start(7))
+            using (var world = Start(7, difficulty: Difficulty.Hard))
             {
-                GameEndData end = PlayToTheEnd(MainOf(), passOnly: true);
-                // The developer puts the recording where the validator reads it.
-                SaveLoad.SaveJson("Replays/playback.json", Field<ReplayData>(MainOf(), "replayData"));
+                GameEndData end = PlayToTheEnd(MainOf());
+                ReplayData record = Field<ReplayData>(MainOf(), "replayData");
+                // The developer puts the recording where the validator reads it; the player has won the location since.
+                SaveLoad.SaveJson("Replays/playback.json", record);
+                world.Globals.userProgression.locationProgression.Cheat_SetLocationStartedAndCompleted(world.Globals.universe.GetLocation("location_01"), Difficulty.Easy);
 
                 var results = new List<string>();
                 world.Restart("ReplayValidator", frames: 1);
@@ -198,13 +200,18 @@ namespace Landetor.Tests.Game
                 {
                     if (condition.StartsWith("result: ")) results.Add(condition);
                 };
-                var validator = GameObject.Find("ReplayValidator").GetComponent<ReplayValidator>();
-                Assert.False(Field<GameEndData>(validator, "result").IsVictory());
-                Assert.Equal(end.playerHpLeft, Field<GameEndData>(validator, "result").playerHpLeft);
+                GameEndData validated = Field<GameEndData>(GameObject.Find("ReplayValidator").GetComponent<ReplayValidator>(), "result");
+                Assert.Equal((end.IsVictory(), end.playerHpLeft, end.enemyHpLeft), (validated.IsVictory(), validated.playerHpLeft, validated.enemyHpLeft));
 
                 // R validates the same file again with ReplayValidator2.
                 PressKey(KeyCode.R);
-                Assert.Equal(new[] { "result: LOSS" }, results);
+                Assert.Equal(new[] { end.IsVictory() ? "result: WIN" : "result: LOSS" }, results);
+
+                // A recording whose first pick-up is dropped back on its own cell pauses itself; the scene still ends.
+                GameAction pickUp = record.record.First(a => a.type == GameActionType.Select);
+                record.record.Insert(record.record.IndexOf(pickUp) + 1, new GameAction(Side.Player, GameActionType.Drop, pickUp.target));
+                SaveLoad.SaveJson("Replays/playback.json", record);
+                Assert.True(System.Threading.Tasks.Task.Run(() => world.Restart("ReplayValidator", frames: 1)).Wait(TimeSpan.FromMinutes(1)));
                 Assert.Empty(exceptions);
             }
         }
@@ -356,7 +363,7 @@ namespace Landetor.Tests.Game
         /// Boots a player who is past the intro onto the world map and starts the first location: with seed 0 as the world map's play
         /// button does (START_LOCATION, then the level scene), otherwise with that gameplay seed.
         /// </summary>
-        private GameWorld Start(int seed, string locationId = null, bool firstLocationCompleted = false)
+        private GameWorld Start(int seed, string locationId = null, bool firstLocationCompleted = false, Difficulty difficulty = Difficulty.Easy)
         {
             GameWorld world = Watched(new GameWorld()).Boot("World", frames: 30);
             Globals globals = world.Globals;
@@ -381,7 +388,7 @@ namespace Landetor.Tests.Game
             else
             {
                 List<UnitType> units = globals.userProgression.unitProgression.GetUnitLineup(location.GetExperimentLevel().playerUnitColors);
-                Main.LoadLevel(location, null, Difficulty.Easy, units, "round-" + seed, seed, seed);
+                Main.LoadLevel(location, null, difficulty, units, "round-" + seed, seed, seed);
             }
             EngineHost.RunUntil(() => GameObject.Find("Main") && MainOf().GetGame() != null && MainOf().GetGame().IsStable(), 600);
             return world;

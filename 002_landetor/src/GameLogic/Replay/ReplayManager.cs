@@ -187,6 +187,11 @@ namespace landetor.GameLogic.Replay
             return playback && currentStep < playback.record.Count;
         }
 
+        public bool IsPaused()
+        {
+            return paused;
+        }
+
         public void SetValidationEnabled(bool validationEnabled)
         {
             validate = validationEnabled;
