@@ -238,6 +238,25 @@ namespace Landetor.Tests.Game
             }
         }
 
+        [Fact]
+        public void TheAiBattleIsPlayedFromItsMarkerOnceDevLocationsAreShown()
+        {
+            using (Start())
+            {
+                Own("unit_red", "unit_yellow", "unit_green");
+                Player.userProgressionData.SetLocationCompleted(Location("location_01"), Difficulty.Easy);
+                DevKey(KeyCode.D);
+
+                var marker = GameObject.Find("marker_ai").GetComponent<LocationMarkerHolder>();
+                Assert.True(marker.locationMarker.gameObject.activeSelf);
+                GameObject.Find("WorldMap").GetComponent<WorldMap>().StartLevel(marker.location);
+                EngineHost.RunFrames(120);
+
+                Assert.True(Play(Menus.PreGameMenu).gameRoundValues.level.data.aiBattle);
+                NoExceptionLogged();
+            }
+        }
+
         // ---- 8: after a game ----
 
         [Fact]
