@@ -347,6 +347,26 @@ namespace Landetor.Tests.Game
             }
         }
 
+        [Theory]
+        [InlineData(0, false)]
+        [InlineData(1, true)]
+        public void AUserPlaysABattleWithTheMouseToAWinAndALoss(int seed, bool passOnly)
+        {
+            using (Start(seed))
+            {
+                Main main = MainOf();
+                GameEndData end = PlayToTheEnd(main, passOnly, byMouse: true);
+
+                List<GameAction> moves = Field<ReplayData>(main, "replayData").record;
+                Assert.NotNull(end);
+                Assert.Equal(!passOnly, end.IsVictory());
+                Assert.Equal(!passOnly, moves.Any(a => a.type == GameActionType.Drop));
+                Assert.Equal(passOnly, moves.Any(a => a.type == GameActionType.EndTurn));
+                Assert.Contains(moves, a => a.type == GameActionType.Reinforce);
+                Assert.Empty(exceptions);
+            }
+        }
+
         // ---------------------------------------------------------------- helpers
 
         /// <summary>
@@ -409,8 +429,9 @@ namespace Landetor.Tests.Game
         /// <summary>
         /// Plays the player's side until the result is decided and the level has ended: a move that matches if the
         /// board has one, else any move, else the end-turn button. Tutorial popups are closed as the player taps them.
+        /// byMouse: the moves and the reinforce object's clicks go through EngineHost's mouse, the end turn through the HUD.
         /// </summary>
-        private static GameEndData PlayToTheEnd(Main main, bool passOnly = false, bool byBot = false, int maxFrames = 20000)
+        private static GameEndData PlayToTheEnd(Main main, bool passOnly = false, bool byBot = false, int maxFrames = 20000, bool byMouse = false)
         {
             GameLogic game = main.GetGame();
             GameEndData end = null;
@@ -431,9 +452,23 @@ namespace Landetor.Tests.Game
                         PressKey(KeyCode.B);
                     }
                 }
-                else if (readyFrames >= 3 && (passOnly || !PlayerMove(game, commander)))
+                else if (readyFrames >= 3 && byMouse && game.CanPressReinforce())
                 {
-                    commander.EndTurn(Side.Player);
+                    // The reinforce object at the player's hero, clicked.
+                    Click(main, main.GetGameViews().playerBoardView.GetBaselinePresenter().GetHero().reinforcementCollider.transform.position);
+                }
+                else if (readyFrames >= 3 && (passOnly || !PlayerMove(game, commander, byMouse: byMouse)))
+                {
+                    if (byMouse)
+                    {
+                        // The HUD's end-turn button, and OK on the popup that asks to be sure.
+                        Globals.Get().menuSystems.GameHud.ResetMoves();
+                        Globals.Get().menuSystems.MessagePopup.OnOk();
+                    }
+                    else
+                    {
+                        commander.EndTurn(Side.Player);
+                    }
                 }
             }
             return end;
@@ -443,7 +478,7 @@ namespace Landetor.Tests.Game
         /// One move as the mouse makes it: press on the last unit of a column (select), drag over another column
         /// (the target slot) and release there (drop).
         /// </summary>
-        private static bool PlayerMove(GameLogic game, GameCommander commander, bool onlyMatching = false)
+        private static bool PlayerMove(GameLogic game, GameCommander commander, bool onlyMatching = false, bool byMouse = false)
         {
             Board board = game.playerBoard;
             for (int pass = 0; pass < (onlyMatching ? 1 : 2); pass++)
@@ -463,6 +498,11 @@ namespace Landetor.Tests.Game
                         {
                             continue;
                         }
+                        if (byMouse)
+                        {
+                            Click(MainOf(), SlotPosition(unit.GetPosition()), SlotPosition(slot));
+                            return true;
+                        }
                         commander.Select(unit.id, Side.Player);
                         game.UpdateSelectionTarget(true, slot);
                         commander.DropUnit(board.selection.targetUnitGridSlot.position, Side.Player);
@@ -473,15 +513,36 @@ namespace Landetor.Tests.Game
             return false;
         }
 
+        private static Vector3 SlotPosition(Vector2i slot)
+        {
+            return MainOf().GetGameViews().playerBoardView.GetUnitSlotView(slot).gameObject.transform.position;
+        }
+
+        /// <summary>
+        /// The mouse through EngineHost, where the game camera shows the world point: pressed there, dragged to the
+        /// other point if one is given, and released.
+        /// </summary>
+        private static void Click(Main main, Vector3 at, Vector3? dragTo = null)
+        {
+            EngineHost.SetMousePosition(main.gameCamera.WorldToScreenPoint(at));
+            EngineHost.PressMouseButton(0);
+            EngineHost.RunFrame();
+            if (dragTo != null)
+            {
+                EngineHost.SetMousePosition(main.gameCamera.WorldToScreenPoint(dragTo.Value));
+                EngineHost.RunFrame();
+            }
+            EngineHost.ReleaseMouseButton(0);
+            EngineHost.RunFrame();
+        }
+
         private static void CloseTutorialPopups(Main main)
         {
             object tutorialManager = Field<object>(main, "tutorialManager");
             Component container = tutorialManager == null ? null : Field<Component>(tutorialManager, "tutorialContainer");
-            if (!container)
-            {
-                return;
-            }
-            foreach (var popup in container.GetComponentsInChildren<landetor.Assets.Source.Ui.TutorialPopupPopup>())
+            // The menus' popups too: the world map's daily quest popup is still open in the level.
+            var popups = Globals.Get().menuSystems.canvasTransform.GetComponentsInChildren<landetor.Assets.Source.Ui.TutorialPopupPopup>();
+            foreach (var popup in container ? popups.Concat(container.GetComponentsInChildren<landetor.Assets.Source.Ui.TutorialPopupPopup>()) : popups)
             {
                 if (popup.closeButton && popup.closeButton.gameObject.activeInHierarchy)
                 {
