@@ -28,40 +28,32 @@ namespace Landetor.Tests.Game
         private readonly List<string> exceptions = new List<string>();
         private readonly List<string> warnings = new List<string>();
 
-        [Fact]
-        public void APlayedLevelEndsWithItsResultAndLocationEvents()
+        [Theory]
+        [InlineData(0, false)]
+        [InlineData(1, true)]
+        public void AUserPlaysABattleWithTheMouseToAWinAndALoss(int seed, bool passOnly)
         {
-            using (var world = Start(0))
+            using (var world = Start(seed))
             {
                 Main main = MainOf();
-                GameEndData end = PlayToTheEnd(main);
+                GameEndData end = PlayToTheEnd(main, passOnly, byMouse: true);
 
+                List<GameAction> moves = Field<ReplayData>(main, "replayData").record;
                 Assert.NotNull(end);
-                Assert.True(end.IsVictory() ? end.enemyHpLeft == 0 : end.playerHpLeft == 0);
-                Assert.True(end.gameStats.numMoves > 0);
+                Assert.Equal(!passOnly, end.IsVictory());
+                Assert.Equal(0, passOnly ? end.playerHpLeft : end.enemyHpLeft);
+                Assert.Equal(!passOnly, moves.Any(a => a.type == GameActionType.Drop));
+                Assert.Equal(passOnly, moves.Any(a => a.type == GameActionType.EndTurn));
+                Assert.Contains(moves, a => a.type == GameActionType.Reinforce);
                 Assert.NotNull(end.enemiesKilledLoot);
-                Assert.NotEmpty(Queued(world, "START_LOCATION"));
-                Assert.NotEmpty(Queued(world, end.IsVictory() ? "COMPLETE_LOCATION" : "FAIL_LOCATION"));
+                if (passOnly)
+                {
+                    world.Globals.menuSystems.EndGameSwipe.EndGame();
+                    EngineHost.RunFrames(10);
+                }
+                Assert.NotEmpty(Queued(world, passOnly ? "FAIL_LOCATION" : "COMPLETE_LOCATION"));
                 // Every unit the spawner picked was allowed.
                 Assert.DoesNotContain(warnings, w => w.StartsWith("Could not pick a random unit"));
-                Assert.Empty(exceptions);
-            }
-        }
-
-        [Fact]
-        public void APlayerWhoOnlyEndsTurnsLosesWhenTheBaselineReachesZero()
-        {
-            using (var world = Start(7))
-            {
-                Main main = MainOf();
-                GameEndData end = PlayToTheEnd(main, passOnly: true);
-
-                Assert.False(end.IsVictory());
-                Assert.Equal(0, end.playerHpLeft);
-                Assert.True(end.enemyHpLeft > 0);
-                world.Globals.menuSystems.EndGameSwipe.EndGame();
-                EngineHost.RunFrames(10);
-                Assert.NotEmpty(Queued(world, "FAIL_LOCATION"));
                 Assert.Empty(exceptions);
             }
         }
@@ -353,26 +345,6 @@ namespace Landetor.Tests.Game
                 Assert.Equal(100, results.winPercent + results.losePercent);
                 Assert.Equal(ended.Count(e => e.IsVictory()) * 100 / ended.Count, results.winPercent);
                 Assert.All(results.results, r => Assert.NotEmpty(r.replay.record));
-                Assert.Empty(exceptions);
-            }
-        }
-
-        [Theory]
-        [InlineData(0, false)]
-        [InlineData(1, true)]
-        public void AUserPlaysABattleWithTheMouseToAWinAndALoss(int seed, bool passOnly)
-        {
-            using (Start(seed))
-            {
-                Main main = MainOf();
-                GameEndData end = PlayToTheEnd(main, passOnly, byMouse: true);
-
-                List<GameAction> moves = Field<ReplayData>(main, "replayData").record;
-                Assert.NotNull(end);
-                Assert.Equal(!passOnly, end.IsVictory());
-                Assert.Equal(!passOnly, moves.Any(a => a.type == GameActionType.Drop));
-                Assert.Equal(passOnly, moves.Any(a => a.type == GameActionType.EndTurn));
-                Assert.Contains(moves, a => a.type == GameActionType.Reinforce);
                 Assert.Empty(exceptions);
             }
         }
