@@ -66,7 +66,7 @@ namespace Landetor.Tests.Game
         [Fact]
         public void AMatchingMoveMakesAChargingUnitThatAttacksTheEnemy()
         {
-            using (var world = Start(5))
+            using (var world = Start(1))
             {
                 Main main = MainOf();
                 GameLogic game = main.GetGame();
@@ -176,6 +176,24 @@ namespace Landetor.Tests.Game
                 Assert.Equal(end.playerHpLeft, again.playerHpLeft);
                 Assert.Equal(end.enemyHpLeft, again.enemyHpLeft);
                 Assert.True(File.Exists(world.PersistentFile("Replays/latestlevel.json")));
+                Assert.Empty(exceptions);
+            }
+        }
+
+        [Fact]
+        public void ABattleWithTwoReinforcementsInARowReplaysToItsRecordedSnapshots()
+        {
+            // The engine's own random is pinned, for the live battle and for the replay, so the run is the same each time.
+            UnityEngine.Random.InitState(1);
+            using (Start(12))
+            {
+                Main main = MainOf();
+                PlayToTheEnd(main, reinforce: true);
+                ReplayData record = Copy(Field<ReplayData>(main, "replayData"));
+
+                UnityEngine.Random.InitState(2);
+                Assert.True(new ReplayValidator2().Validate(record));
+                Assert.True(record.record.Skip(1).Where((action, i) => action.type == GameActionType.Reinforce && record.record[i].type == GameActionType.Reinforce).Any());
                 Assert.Empty(exceptions);
             }
         }
@@ -407,10 +425,11 @@ namespace Landetor.Tests.Game
         }
 
         /// <summary>
-        /// Plays the player's side until the result is decided and the level has ended: a move that matches if the
-        /// board has one, else any move, else the end-turn button. Tutorial popups are closed as the player taps them.
+        /// Plays the player's side until the result is decided and the level has ended: with reinforce the reinforce
+        /// button whenever it can be pressed, then a move that matches if the board has one, else any move, else the
+        /// end-turn button. Tutorial popups are closed as the player taps them.
         /// </summary>
-        private static GameEndData PlayToTheEnd(Main main, bool passOnly = false, bool byBot = false, int maxFrames = 20000)
+        private static GameEndData PlayToTheEnd(Main main, bool passOnly = false, bool byBot = false, int maxFrames = 20000, bool reinforce = false)
         {
             GameLogic game = main.GetGame();
             GameEndData end = null;
@@ -430,6 +449,10 @@ namespace Landetor.Tests.Game
                     {
                         PressKey(KeyCode.B);
                     }
+                }
+                else if (readyFrames >= 3 && reinforce && game.CanPressReinforce())
+                {
+                    commander.Reinforce(Side.Player);
                 }
                 else if (readyFrames >= 3 && (passOnly || !PlayerMove(game, commander)))
                 {

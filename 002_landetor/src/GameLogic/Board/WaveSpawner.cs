@@ -303,7 +303,7 @@ namespace landetor.GameLogic.Board
 								// Each column's delay grows by a random 0 to 2.6 plus the unit
 								// height, e.g. a height-2 unit after a delay of 1.5 leaves the
 								// next unit at least 3.5.
-								float spawnDelay = ySums[x] + UnityEngine.Random.Range(0.0f, 2.6f);
+								float spawnDelay = ySums[x] + board.GetGameRandom().NextFloat() * 2.6f;
 
 
 								ySums[x] = spawnDelay + UnitCalculator.GetSize(wi.unitType, wi.GetUnitFormToSpawn()).y;
