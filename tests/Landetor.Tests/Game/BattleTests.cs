@@ -61,7 +61,7 @@ namespace Landetor.Tests.Game
         [Fact]
         public void AMatchingMoveMakesAChargingUnitThatAttacksTheEnemy()
         {
-            using (var world = Start(5))
+            using (var world = Start(1))
             {
                 Main main = MainOf();
                 GameLogic game = main.GetGame();
@@ -171,6 +171,24 @@ namespace Landetor.Tests.Game
                 Assert.Equal(end.playerHpLeft, again.playerHpLeft);
                 Assert.Equal(end.enemyHpLeft, again.enemyHpLeft);
                 Assert.True(File.Exists(world.PersistentFile("Replays/latestlevel.json")));
+                Assert.Empty(exceptions);
+            }
+        }
+
+        [Fact]
+        public void ABattleWithTwoReinforcementsInARowReplaysToItsRecordedSnapshots()
+        {
+            // The engine's own random is pinned, for the live battle and for the replay, so the run is the same each time.
+            UnityEngine.Random.InitState(1);
+            using (Start(12))
+            {
+                Main main = MainOf();
+                PlayToTheEnd(main, byMouse: true);
+                ReplayData record = Copy(Field<ReplayData>(main, "replayData"));
+
+                UnityEngine.Random.InitState(2);
+                Assert.True(new ReplayValidator2().Validate(record));
+                Assert.True(record.record.Skip(1).Where((action, i) => action.type == GameActionType.Reinforce && record.record[i].type == GameActionType.Reinforce).Any());
                 Assert.Empty(exceptions);
             }
         }
