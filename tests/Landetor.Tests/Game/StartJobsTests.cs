@@ -132,6 +132,8 @@ namespace Landetor.Tests.Game
                 Assert.True(globals.userProgression.ftueProgression.SummonedSecondUnit());
                 world.RunSeconds(2);
                 Assert.NotNull(GameObject.Find("IntroMain2").GetComponent<IntroMain2>().main.GetGame());
+                // Every recorded move of the cut scene fits the board it replays on.
+                Assert.DoesNotContain(log, line => line.StartsWith("Error: Dropping a unit"));
                 NoExceptionLogged();
             }
         }
