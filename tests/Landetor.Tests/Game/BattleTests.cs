@@ -350,7 +350,7 @@ namespace Landetor.Tests.Game
                     difficulty = Difficulty.Easy,
                     units = lineup.Select(u => globals.userProgression.unitProgression.GetUnitProgress(u.data.id)).ToList(),
                     heroProgress = globals.userProgression.heroProgression.GetHeroProgress(),
-                    validateReplay = false
+                    validateReplay = true
                 };
 
                 tester.Go();
@@ -363,6 +363,7 @@ namespace Landetor.Tests.Game
                 Assert.Equal(100, results.winPercent + results.losePercent);
                 Assert.Equal(ended.Count(e => e.IsVictory()) * 100 / ended.Count, results.winPercent);
                 Assert.All(results.results, r => Assert.NotEmpty(r.replay.record));
+                Assert.All(results.results, r => Assert.True(r.validationSuccess));
                 Assert.Empty(exceptions);
             }
         }
