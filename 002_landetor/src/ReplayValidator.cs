@@ -43,8 +43,14 @@ namespace landetor
 			// minute boundary yields a negative or short figure; the value is for log output only.
 			startTime = DateTime.Now.Second * 1000 + DateTime.Now.Millisecond;
 			
-			// Set before the game logic is made, so its matcher takes the replay's unlocks.
+			// Set before the game logic is made, so its matcher takes the replay's unlocks. A missing
+			// file gives an empty replay, which has no start state to build the battle from.
 			ApplicationModel.activeReplay = GameLogic.Replay.ReplayManager.LoadReplay("Replays/playback.json");
+			if (ApplicationModel.activeReplay.record.Count == 0)
+			{
+				ApplicationModel.activeReplay = null;
+				return;
+			}
 			gameLogic = new GameLogic.GameLogic(gameLogicConfig, userProgression, globals.tweakValues, universe);
 			replayData = new GameLogic.Replay.ReplayData();
 			gameCommander = new GameLogic.GameCommander(gameLogic, replayData, false);

@@ -222,6 +222,11 @@ namespace Landetor.Tests.Game
                 record.record.Insert(record.record.IndexOf(pickUp) + 1, new GameAction(Side.Player, GameActionType.Drop, pickUp.target));
                 SaveLoad.SaveJson("Replays/playback.json", record);
                 Assert.True(System.Threading.Tasks.Task.Run(() => world.Restart("ReplayValidator", frames: 1)).Wait(TimeSpan.FromMinutes(1)));
+
+                // An empty recording has no start state: nothing is played, and no replay is left active.
+                SaveLoad.SaveJson("Replays/playback.json", new ReplayData());
+                world.Restart("ReplayValidator", frames: 1);
+                Assert.Null(ApplicationModel.activeReplay);
                 Assert.Empty(exceptions);
             }
         }
