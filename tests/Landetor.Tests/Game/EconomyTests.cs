@@ -13,6 +13,7 @@ using landetor.UserProgress;
 using landetor.UserProgress.Data;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Landetor.Tests.Game
@@ -133,6 +134,7 @@ namespace Landetor.Tests.Game
                 Give(world, "equip_helmet", 1);
                 HeroProfileMenu menu = Menus(world).HeroProfileMenu;
                 menu.Show();
+                int health = Progression(world).heroProgression.GetHeroStats().health + 10;
 
                 // The empty head slot, then the helmet in the picker it opens.
                 menu.equipmentView.equipmentHolders[(int)EquipmentSlot.Head].button.onClick.Invoke();
@@ -141,6 +143,8 @@ namespace Landetor.Tests.Game
                 helmet.button.onClick.Invoke();
 
                 Assert.Equal("equip_helmet", Progression(world).userProgressionData.heroProgress.equipment[EquipmentSlot.Head]);
+                // The health row on screen shows the helmet's 10 health.
+                Assert.Contains(menu.GetComponentsInChildren<Text>(), text => text.text == health.ToString());
                 Assert.Equal(0, Amount(world, "equip_helmet"));
                 JObject applied = Queued(world, "APPLY_EQUIPMENT").Single();
                 Assert.Equal("Head", (string)applied["equipmentSlot"]);
@@ -275,7 +279,11 @@ namespace Landetor.Tests.Game
                 // The other daily quest is done by filling a rune slot, and claimed from its own row.
                 progression.unitProgression.Cheat_SummonUnit("unit_red");
                 Give(world, "stone_red", 3);
-                progression.unitProgression.FillRuneSlotOnUnit(world.Globals.unitDatabase.GetUnitType("unit_red"), 0);
+                UnitProfileMenu profile = Menus(world).UnitProfileMenu;
+                profile.Show(world.Globals.unitDatabase.GetUnitType("unit_red"));
+                world.RunSeconds(0.2f);
+                profile.GetComponentsInChildren<RuneHolder>()[0].button.onClick.Invoke();
+                Menus(world).ItemCardPopup.applyButton.button.onClick.Invoke();
                 world.RunSeconds(0.1f);
                 gold = Amount(world, "item_gold");
                 QuestRow(world, "Daily Upgrade").OnCompleteButton();

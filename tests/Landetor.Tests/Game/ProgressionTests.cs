@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using landetor;
+using landetor.Assets.Source.Ui;
 using landetor.Content;
 using landetor.Game;
 using landetor.GameLogic;
@@ -150,6 +151,9 @@ namespace Landetor.Tests.Game
                 else if (Menus.UnitProfileMenu.IsOpen() && Menus.UnitProfileMenu.uiGroup.activeInHierarchy) Menus.UnitProfileMenu.OnBackButton();
                 if (Menus.LevelUpMenu.IsOpen())
                 {
+                    // the level-up dialog over it is closed with its close button
+                    var dialog = Menus.canvasTransform.GetComponentsInChildren<TutorialPopupPopup>().FirstOrDefault();
+                    if (dialog != null && dialog.closeButton.gameObject.activeInHierarchy) dialog.closeButton.onClick.Invoke();
                     leveledUp = true;
                     Menus.LevelUpMenu.OnDismiss();
                 }
@@ -270,6 +274,8 @@ namespace Landetor.Tests.Game
                 // Shift+W wins with the hero 20 xp short of the next level, so this win levels up.
                 DevKey(KeyCode.W, shift: true);
                 Assert.True(ContinueAfterVictory());
+                // The level-up dialog, closed with its close button, gives way to the world tutorial that follows.
+                Assert.Equal(new[] { "Open your collection." }, Menus.canvasTransform.GetComponentsInChildren<TutorialPopupPopup>().Select(popup => popup.message.text));
 
                 Assert.True(Player.locationProgression.HasCompletedOnce(Location("location_01"), Difficulty.Easy));
                 Assert.Equal(2, Player.heroProgression.GetPlayerLevel());
@@ -488,8 +494,10 @@ namespace Landetor.Tests.Game
                 profile.Show(Unit("unit_red"));
                 EngineHost.RunFrames(10);
 
-                // The rune slot's card offers "apply" for the slot's price.
-                profile.runeHolders[0].button.onClick.Invoke();
+                // The profile's first rune slot, on screen; its card offers "apply" for the slot's price.
+                RuneHolder slot = profile.GetComponentsInChildren<RuneHolder>(true)[0];
+                Assert.True(slot.gameObject.activeInHierarchy);
+                slot.button.onClick.Invoke();
                 Menus.ItemCardPopup.applyButton.button.onClick.Invoke();
                 EngineHost.RunFrames(10);
 
@@ -547,8 +555,10 @@ namespace Landetor.Tests.Game
                 profile.Show(Unit("unit_red"));
                 EngineHost.RunFrames(10);
 
-                // The empty left slot opens the statue picker, which lists the statue owned.
-                profile.statueHolders[0].button.onClick.Invoke();
+                // The empty left slot, on screen, opens the statue picker, which lists the statue owned.
+                StatueHolder left = profile.GetComponentsInChildren<StatueHolder>(true)[0];
+                Assert.True(left.gameObject.activeInHierarchy);
+                left.button.onClick.Invoke();
                 var picker = profile.GetComponentInChildren<SelectItemView>(true);
                 picker.itemGrid.GetChild(0).GetComponent<ItemIcon>().button.onClick.Invoke();
                 EngineHost.RunFrames(10);
