@@ -274,7 +274,13 @@ namespace Landetor.Tests.Game
                 // Shift+W wins with the hero 20 xp short of the next level, so this win levels up.
                 DevKey(KeyCode.W, shift: true);
                 Assert.True(ContinueAfterVictory());
-                // The level-up dialog, closed with its close button, gives way to the world tutorial that follows.
+                // The level-up dialog, closed with its close button, gives way to the world tutorial that follows (once the
+                // prompt to upgrade a unit is dismissed, when the chest gave enough stones for one).
+                if (Menus.NavigationPrompt.gameObject.activeSelf)
+                {
+                    Menus.NavigationPrompt.OnDismiss();
+                    EngineHost.RunFrames(30);
+                }
                 Assert.Equal(new[] { "Open your collection." }, Menus.canvasTransform.GetComponentsInChildren<TutorialPopupPopup>().Select(popup => popup.message.text));
 
                 Assert.True(Player.locationProgression.HasCompletedOnce(Location("location_01"), Difficulty.Easy));
