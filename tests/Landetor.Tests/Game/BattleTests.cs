@@ -26,10 +26,12 @@ namespace Landetor.Tests.Game
     public class BattleTests
     {
         private readonly List<string> exceptions = new List<string>();
-        private readonly List<string> warnings = new List<string>();
+        private readonly List<string> logged = new List<string>();
 
+        // A fixed seed, since a new round's seed differs on every start. Seed 169's win picks the unit in the middle
+        // column's last row, in front of the hero's reinforce object.
         [Theory]
-        [InlineData(0, false)]
+        [InlineData(169, false)]
         [InlineData(1, true)]
         public void AUserPlaysABattleWithTheMouseToAWinAndALoss(int seed, bool passOnly)
         {
@@ -53,7 +55,7 @@ namespace Landetor.Tests.Game
                 }
                 Assert.NotEmpty(Queued(world, passOnly ? "FAIL_LOCATION" : "COMPLETE_LOCATION"));
                 // Every unit the spawner picked was allowed.
-                Assert.DoesNotContain(warnings, w => w.StartsWith("Could not pick a random unit"));
+                Assert.DoesNotContain(logged, w => w.StartsWith("Could not pick a random unit"));
                 Assert.Empty(exceptions);
             }
         }
@@ -238,10 +240,15 @@ namespace Landetor.Tests.Game
             using (var world = Start(3))
             {
                 Main main = MainOf();
+                int refusedSelects = 0;
+                TutorialEvents.onInvalidMove += (selectableType, attacking) => refusedSelects++;
                 world.Globals.menuSystems.IngameMenu.Bot();
                 GameEndData end = PlayToTheEnd(main, byBot: true);
 
                 Assert.NotNull(end);
+                // The bot plans with the matches the game makes, so the game takes each of its moves.
+                Assert.Equal(0, refusedSelects);
+                Assert.DoesNotContain(logged, w => w.StartsWith("Dropping a unit"));
                 List<GameAction> moves = Field<ReplayData>(main, "replayData").record;
                 Assert.Contains(moves, a => a.type == GameActionType.Drop);
                 Assert.All(moves, a => Assert.Equal(Side.Player, a.side));
@@ -339,8 +346,8 @@ namespace Landetor.Tests.Game
             {
                 var tester = GameObject.Find("GameTesterComponent").GetComponent<GameTesterComponent>();
                 Globals globals = Globals.Get();
-                globals.userProgression.locationProgression.Cheat_SetLocationStartedAndCompleted(globals.universe.standardLocations.firstLocation, Difficulty.Easy);
-                Location location = globals.universe.locations.First(l => l.id == "location_02");
+                // A new player's first level, where only column matches are unlocked.
+                Location location = globals.universe.standardLocations.firstLocation;
                 List<UnitType> lineup = globals.userProgression.unitProgression.GetUnitLineup(location.GetExperimentLevel().playerUnitColors);
                 foreach (UnitType unit in lineup)
                 {
@@ -364,7 +371,8 @@ namespace Landetor.Tests.Game
                 GameTesterResults results = tester.results;
                 Assert.Equal(3, results.results.Count);
                 List<GameEndData> ended = results.results.Where(r => r.gameResult != null).Select(r => r.gameResult).ToList();
-                Assert.NotEmpty(ended);
+                // Every run finishes, but one where the bot is left with no move (every unit charging): it ends no turns.
+                Assert.Equal(results.results.Count - logged.Count(e => e.StartsWith("WHAT, no possible moves?")), ended.Count);
                 Assert.Equal(100, results.winPercent + results.losePercent);
                 Assert.Equal(ended.Count(e => e.IsVictory()) * 100 / ended.Count, results.winPercent);
                 Assert.All(results.results, r => Assert.NotEmpty(r.replay.record));
@@ -376,8 +384,8 @@ namespace Landetor.Tests.Game
         // ---------------------------------------------------------------- helpers
 
         /// <summary>
-        /// Boots a player who is past the intro onto the world map and starts the first location: with seed 0 as the world map's play
-        /// button does (START_LOCATION, then the level scene), otherwise with that gameplay seed.
+        /// Boots a player who is past the intro onto the world map and starts the first location (or the one given) with
+        /// that gameplay seed, as the world map does once START_LOCATION has given the seeds.
         /// </summary>
         private GameWorld Start(int seed, string locationId = null, bool firstLocationCompleted = false, Difficulty difficulty = Difficulty.Easy)
         {
@@ -397,28 +405,21 @@ namespace Landetor.Tests.Game
             {
                 globals.userProgression.unitProgression.Cheat_SummonUnit(unit.data.id);
             }
-            if (seed == 0)
-            {
-                Loader.LoadFirstLevel(globals.userProgression, globals.universe);
-            }
-            else
-            {
-                List<UnitType> units = globals.userProgression.unitProgression.GetUnitLineup(location.GetExperimentLevel().playerUnitColors);
-                Main.LoadLevel(location, null, difficulty, units, "round-" + seed, seed, seed);
-            }
+            List<UnitType> units = globals.userProgression.unitProgression.GetUnitLineup(location.GetExperimentLevel().playerUnitColors);
+            Main.LoadLevel(location, null, difficulty, units, "round-" + seed, seed, seed);
             EngineHost.RunUntil(() => GameObject.Find("Main") && MainOf().GetGame() != null && MainOf().GetGame().IsStable(), 600);
             return world;
         }
 
         /// <summary>
-        /// Collects the exceptions the game logs from now on.
+        /// Collects the exceptions, warnings and errors the game logs from now on.
         /// </summary>
         private GameWorld Watched(GameWorld world)
         {
             Application.logMessageReceived += (condition, stack, type) =>
             {
                 if (type == LogType.Exception) exceptions.Add(condition + "\n" + stack);
-                if (type == LogType.Warning) warnings.Add(condition);
+                if (type == LogType.Warning || type == LogType.Error) logged.Add(condition);
             };
             return world;
         }
@@ -462,7 +463,8 @@ namespace Landetor.Tests.Game
                 else if (readyFrames >= 3 && byMouse && game.CanPressReinforce())
                 {
                     // The reinforce object at the player's hero, clicked.
-                    Click(main, main.GetGameViews().playerBoardView.GetBaselinePresenter().GetHero().reinforcementCollider.transform.position);
+                    BoxCollider reinforce = main.GetGameViews().playerBoardView.GetBaselinePresenter().GetHero().reinforcementCollider;
+                    Click(main, reinforce.transform.TransformPoint(reinforce.center));
                 }
                 else if (readyFrames >= 3 && (passOnly || !PlayerMove(game, commander, byMouse: byMouse)))
                 {

@@ -21,7 +21,7 @@ namespace landetor.GameLogic.Replay
 		
 		private readonly bool allowReinforce;
         private readonly MatchGrid matchGridBase;
-       	private readonly MatchFinder finder = new MatchFinder();
+       	private readonly MatchFinder finder;
 
         /// <param name="board">The active board</param>
         /// <param name="gameLogic">The game logic to use for reinforcements. This will not be modified</param>
@@ -37,26 +37,13 @@ namespace landetor.GameLogic.Replay
 			// generator can be reused across turns.
 			matchGridBase = new MatchGrid(board.unitGrid);
 
-            if (!onlyColumns) {
-				finder.AddMatchType(new MatchTypeRow5(null));
-				finder.AddMatchType(new MatchTypeMerge2X2());
-				finder.AddMatchType(new MatchTypeFuse2X2());
-				finder.AddMatchType(new MatchTypeMergeWalls());
-				finder.AddMatchType(new MatchTypeMergeColumn());
-				finder.AddMatchType(new MatchTypeTL());
-				finder.AddMatchType(new MatchType2x2());
-
-				finder.AddMatchType(new MatchTypeFuseColumn());
+			// The planner counts the matches the game makes: it uses the game's own finder, whose match kinds follow
+			// the player's unlocks, unless only column matches are to be used.
+			finder = onlyColumns ? new MatchFinder() : gameLogic.GetMatcher().GetFinder();
+			if (onlyColumns)
+			{
+				finder.AddMatchType(new MatchTypeColumn());
 			}
-
-			// Match types are added in this order, column matches being the only ones kept when
-			// onlyColumns is set.
-			finder.AddMatchType(new MatchTypeColumn());
-
-            if (!onlyColumns)
-            {
-                finder.AddMatchType(new MatchTypeRow());
-            }
 		}
 
 		public ScoredMoveSet CalculateBestMoveSet(int maxMoves)
