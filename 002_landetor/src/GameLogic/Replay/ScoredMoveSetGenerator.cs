@@ -39,10 +39,14 @@ namespace landetor.GameLogic.Replay
 
 			// The planner counts the matches the game makes: it uses the game's own finder, whose match kinds follow
 			// the player's unlocks, unless only column matches are to be used.
-			finder = onlyColumns ? new MatchFinder() : gameLogic.GetMatcher().GetFinder();
 			if (onlyColumns)
 			{
+				finder = new MatchFinder();
 				finder.AddMatchType(new MatchTypeColumn());
+			}
+			else
+			{
+				finder = gameLogic.GetMatcher().GetFinder();
 			}
 		}
 
