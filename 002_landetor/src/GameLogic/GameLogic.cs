@@ -1678,9 +1678,9 @@ namespace landetor.GameLogic
 		public bool IsStable()
 		{
 			// This is true only at a settled input point on a side that acts, with no skill
-			// running.
+			// running. With no move left it is not one: the turn only waits for the post-match delay.
 			return playerBoard.IsStable() && enemyBoard.IsStable() && !waitForStable && gameState.state == GameState.State.WaitForInput &&
-				   (GetTurnSide() == Side.Player || this.EnemyHasMoves()) && !skillManager.SkillsAreRunning();
+				   (GetTurnSide() == Side.Player || this.EnemyHasMoves()) && GetNumMovesLeft() > 0 && !skillManager.SkillsAreRunning();
 		}
 	}
 }

@@ -152,10 +152,12 @@ namespace Landetor.Tests.Game
             }
         }
 
+        // On this seed the replay, played faster than the battle was, has a unit's last move settle before the delay after
+        // the match before it is over; the recording settled after it.
         [Fact]
         public void InstantReplayRunsTheRecordedBattleAgainToTheSameEnd()
         {
-            using (var world = Start(11))
+            using (var world = Start(1038, firstLocationCompleted: true))
             {
                 Main main = MainOf();
                 GameEndData end = PlayToTheEnd(main);
@@ -233,11 +235,14 @@ namespace Landetor.Tests.Game
             }
         }
 
-        [Fact]
-        public void TheBotPlaysThePlayersSideToTheEnd()
+        // A new player's first level, where Delete is not unlocked yet, and the same level for a player who has won it, on
+        // a seed where a unit the bot planned to pick up or delete is gone by the time that step is played.
+        [Theory]
+        [InlineData(3, false)]
+        [InlineData(1002, true)]
+        public void TheBotPlaysThePlayersSideToTheEnd(int seed, bool firstLocationCompleted)
         {
-            // A new player's first level: Delete is not unlocked yet.
-            using (var world = Start(3))
+            using (var world = Start(seed, firstLocationCompleted: firstLocationCompleted))
             {
                 Main main = MainOf();
                 int refusedSelects = 0;
@@ -251,6 +256,9 @@ namespace Landetor.Tests.Game
                 Assert.DoesNotContain(logged, w => w.StartsWith("Dropping a unit"));
                 List<GameAction> moves = Field<ReplayData>(main, "replayData").record;
                 Assert.Contains(moves, a => a.type == GameActionType.Drop);
+                // Each drop follows the pick-up of its unit, a fresh plan's too.
+                Assert.All(Enumerable.Range(1, moves.Count - 1).Where(i => moves[i].type == GameActionType.Drop),
+                    i => Assert.Equal(GameActionType.Select, moves[i - 1].type));
                 Assert.All(moves, a => Assert.Equal(Side.Player, a.side));
                 Assert.Empty(exceptions);
             }
@@ -339,15 +347,31 @@ namespace Landetor.Tests.Game
             }
         }
 
-        [Fact]
-        public void TheGameTesterPlaysALevelWithTheBotAndReportsTheResults()
+        // A new player's first level, where only column matches are unlocked, and the same level for a player who has won
+        // it, where the bot also deletes.
+        [Theory]
+        [InlineData(false, 3)]
+        [InlineData(true, 10)]
+        public void TheGameTesterPlaysALevelWithTheBotAndReportsTheResults(bool firstLocationCompleted, int runs)
         {
             using (GameWorld world = Watched(new GameWorld()).Boot("GameTesterComponent", frames: 1))
             {
                 var tester = GameObject.Find("GameTesterComponent").GetComponent<GameTesterComponent>();
                 Globals globals = Globals.Get();
-                // A new player's first level, where only column matches are unlocked.
                 Location location = globals.universe.standardLocations.firstLocation;
+                if (firstLocationCompleted)
+                {
+                    globals.userProgression.locationProgression.Cheat_SetLocationStartedAndCompleted(location, Difficulty.Easy);
+                }
+                // For each run, whether its recording dropped a unit on a taken slot (its plan was made for another board).
+                var droppedOnATakenSlot = new List<bool>();
+                bool dropped = false;
+                Application.logMessageReceived += (condition, stack, type) =>
+                {
+                    dropped |= condition.StartsWith("Dropping a unit");
+                    if (condition.StartsWith("Botrun done")) droppedOnATakenSlot.Add(dropped);
+                    if (condition.StartsWith("Botrun done") || condition.StartsWith("Validate done")) dropped = false;
+                };
                 List<UnitType> lineup = globals.userProgression.unitProgression.GetUnitLineup(location.GetExperimentLevel().playerUnitColors);
                 foreach (UnitType unit in lineup)
                 {
@@ -356,7 +380,7 @@ namespace Landetor.Tests.Game
                 // As the developer sets it up in the inspector.
                 tester.config = new GameTesterConfig
                 {
-                    numRuns = 3,
+                    numRuns = runs,
                     timeoutMs = 20000,
                     testLocation = location,
                     difficulty = Difficulty.Easy,
@@ -369,14 +393,16 @@ namespace Landetor.Tests.Game
                 EngineHost.RunFrames(2);
 
                 GameTesterResults results = tester.results;
-                Assert.Equal(3, results.results.Count);
+                Assert.Equal(runs, results.results.Count);
                 List<GameEndData> ended = results.results.Where(r => r.gameResult != null).Select(r => r.gameResult).ToList();
                 // Every run finishes, but one where the bot is left with no move (every unit charging): it ends no turns.
                 Assert.Equal(results.results.Count - logged.Count(e => e.StartsWith("WHAT, no possible moves?")), ended.Count);
                 Assert.Equal(100, results.winPercent + results.losePercent);
                 Assert.Equal(ended.Count(e => e.IsVictory()) * 100 / ended.Count, results.winPercent);
                 Assert.All(results.results, r => Assert.NotEmpty(r.replay.record));
-                Assert.All(results.results, r => Assert.True(r.validationSuccess));
+                // Every run's replay validates, but one whose recording dropped a unit on a taken slot: the replay makes that
+                // same drop, and the game pauses a replay there.
+                Assert.All(Enumerable.Range(0, runs), i => Assert.True(results.results[i].validationSuccess || droppedOnATakenSlot[i]));
                 Assert.Empty(exceptions);
             }
         }
@@ -454,11 +480,7 @@ namespace Landetor.Tests.Game
                 readyFrames = game.AcceptsUserInput(Side.Player) && game.IsStable() ? readyFrames + 1 : 0;
                 if (byBot)
                 {
-                    // A bot that stopped on a move it could not make is started again with B.
-                    if (readyFrames == 60)
-                    {
-                        PressKey(KeyCode.B);
-                    }
+                    // The bot, turned on once, plays the player's side.
                 }
                 else if (readyFrames >= 3 && byMouse && game.CanPressReinforce())
                 {

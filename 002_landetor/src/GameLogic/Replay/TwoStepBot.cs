@@ -53,11 +53,11 @@ namespace landetor.GameLogic.Replay
                 {
                     Unit u = board.GetUnit(currentMoves.moves[0].pos);
                     // A planned unit may be gone by the time its step is played; dropping the plan
-                    // forces a fresh search on the next call.
+                    // forces a fresh search in this call.
                     if(u == null)
                     {
                         currentMoves = null;
-                        return null;
+                        return GetNextAction();
                     }
                     action = new GameAction(
                         board.side,
@@ -71,13 +71,13 @@ namespace landetor.GameLogic.Replay
                     // following Drop.
                     if (!didPickup)
                     {
-                        didPickup = true;
                         Unit u = board.GetUnit(currentMoves.moves[0].pos);
                         if(u == null)
                         {
                             currentMoves = null;
-                            return null;
+                            return GetNextAction();
                         }
+                        didPickup = true;
                         return new GameAction(
                             board.side,
                             GameActionType.Select,
