@@ -396,6 +396,8 @@ namespace Landetor.Tests.Game
 
                 menu.inputField.text = "shared";
                 menu.OnAddButton();
+                Assert.True(Run(() => log.Any(line => line.Contains("REPLAY UPLOADED"))));
+                menu.OnRefreshButton();
                 Assert.True(Run(() => menu.grid.transform.childCount == 1));
                 menu.grid.transform.GetChild(0).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
                 Assert.StartsWith("shared-", menu.selectedStats.text);
@@ -409,6 +411,8 @@ namespace Landetor.Tests.Game
                 menu.Show();
                 menu.grid.transform.GetChild(0).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
                 menu.OnDeleteButton();
+                Assert.True(Run(() => log.Any(line => line.Contains("REPLAY DELETED"))));
+                menu.OnRefreshButton();
                 Assert.True(Run(() => menu.grid.transform.childCount == 0 && world.Globals.publicReplayManager.GetReplayHeaders().Count == 0));
                 NoExceptionLogged();
             }
