@@ -21,6 +21,8 @@ namespace TeltaRex.Client.Managers.GameEvent
 				// Matching is by eventId, not by position, so the server may return results in any
 				// order.
 				var matchingResult = FindMatchingResult(gameEventResults, gameEvent.eventId);
+				if (matchingResult == null)
+					continue;
 				
 				var gameEventFailure = ToGameEventFailure(matchingResult);
 				if (gameEventFailure != null)
