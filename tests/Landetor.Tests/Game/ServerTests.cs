@@ -232,6 +232,13 @@ namespace Landetor.Tests.Game
                 Assert.True(connectedAs(UserType.PG));
                 Assert.Equal(userId, services.GetLoginUser().userId);
 
+                // The next start signs in the same way, as the same player.
+                world.Restart();
+                Listen();
+                services = world.Globals.gameServices;
+                Assert.True(connectedAs(UserType.PG));
+                Assert.Equal(userId, services.GetLoginUser().userId);
+
                 // The menu sends one fixed test password, so a wrong one goes in where the menu hands it on.
                 var errors = new List<string>();
                 services.onConnectCompleted += error => errors.Add(error == null ? null : error.ErrorCode);

@@ -308,6 +308,7 @@ namespace TeltaRex.Client.Managers.User
             }
             else
             {
+                connectingType = GetUserType();
                 state = State.WaitingToConnect;
             }
         }
