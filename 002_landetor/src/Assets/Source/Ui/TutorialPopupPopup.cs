@@ -138,7 +138,7 @@ namespace landetor.Assets.Source.Ui
         //Methods
         public void Hide()
         {
-            // Resetting the start time here also restarts the fade timing measured from startTime.
+            // While hiding, Update leaves the alpha and the animator to the Hide animation.
             hiding = true;
             ResetStartTime();
             if (popupAnimator != null)
@@ -267,7 +267,7 @@ namespace landetor.Assets.Source.Ui
                         connector.transform.localPosition = new Vector3(-Math.Abs(localPosition.x), localPosition.y, localPosition.z);
                     }
                 }
-                if (canvasGroup)
+                if (canvasGroup && !hiding)
                 {
                     // Each part starts its fade-in later than the one before. For example, with a
                     // start delay of 0.5 and a per-part delay of 0.3, part 2 appears 1.1 seconds
