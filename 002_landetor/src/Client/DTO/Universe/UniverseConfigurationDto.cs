@@ -343,11 +343,10 @@ namespace landetor.Client.DTO.Universe {
         /// <summary>
         /// Reports whether this lock sets no requirement. A null or zero hero level counts as
         /// unset, and an empty scheduler id counts the same as null.
-        /// requiredCurrentlyCompletedLocationIds is not checked, so a lock that sets only that list
-        /// still reports default.
+        /// requiredCurrentlyCompletedLocationIds is checked against null like the other lists.
         /// </summary>
         public bool IsDefault() {
-            return requiredItems == null && spendItems == null && requiredCompletedOnceLocationIds == null && (requiredHeroLevel == null || requiredHeroLevel == 0) &&
+            return requiredItems == null && spendItems == null && requiredCompletedOnceLocationIds == null && requiredCurrentlyCompletedLocationIds == null && (requiredHeroLevel == null || requiredHeroLevel == 0) &&
                    (maxHeroLevel == null || maxHeroLevel == 0) && requiredUnitIds == null && string.IsNullOrEmpty(schedulerId);
         }
     }
