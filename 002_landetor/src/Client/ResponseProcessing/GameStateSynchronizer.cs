@@ -264,8 +264,8 @@ namespace landetor.Client.ResponseProcessing
                 }
             }
 
-            // Reads hero.lineup without a null check, so a snapshot without lineup throws.
-            if (hero.lineup.unitLineup != null)
+            // A snapshot without a lineup section leaves the local lineup as it is.
+            if (hero.lineup != null && hero.lineup.unitLineup != null)
             {
                 userProgressionData.lineup.Clear();
                 ResponseDtoTranslator.ApplyUnitLineup(hero.lineup, userProgressionData.lineup);

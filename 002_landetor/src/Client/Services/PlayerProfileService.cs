@@ -90,7 +90,8 @@ namespace landetor.Client.Services
             extendedPlayerInfo.level = playerInfoResponseDto.heroInfo.level;
             extendedPlayerInfo.name = playerInfoResponseDto.heroInfo.name;
             extendedPlayerInfo.avatar = playerInfoResponseDto.heroInfo.avatar;
-            ResponseDtoTranslator.ApplyUnitLineup(playerInfoResponseDto.heroInfo.lineup, extendedPlayerInfo.lineup);
+            if (playerInfoResponseDto.heroInfo.lineup != null && playerInfoResponseDto.heroInfo.lineup.unitLineup != null)
+                ResponseDtoTranslator.ApplyUnitLineup(playerInfoResponseDto.heroInfo.lineup, extendedPlayerInfo.lineup);
             foreach (UnitPlayerStateDto unitStateDto in playerInfoResponseDto.heroInfo.units.units)
             {
                 var unitInfo = new UnitInfo
