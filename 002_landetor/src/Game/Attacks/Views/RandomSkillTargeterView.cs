@@ -106,7 +106,7 @@ namespace landetor.Game.Attacks.Views {
 
 				tween = Mathf.Max( 0, tween - Time.deltaTime * 2f );
 				worker = coordinateConverter.GameToWorld( targeter.GetPosition() ) - startDiff * tween;
-				worker.y = startDiff.y;
+				worker.y = -startDiff.y;
 				if( projectileComponent ) {
 					projectileComponent.followProjectile.localRotation = Quaternion.Euler( 0, targeter.GetAngle(), 0 );
 					projectileComponent.followProjectile.position = worker;
