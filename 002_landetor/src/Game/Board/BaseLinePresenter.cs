@@ -257,14 +257,17 @@ namespace landetor.Game.Board
         }
 
         /// <summary>
-        /// Only the player side revives; the animator is used here without a null check.
+        /// Only the player side revives; the animator is used only when present.
         /// </summary>
         public void OnGameRevive()
         {
             if (board.side == Side.Player)
             {
                 dead = false;
-                baselineAnimator.SetTrigger(reviveTrigger);
+                if (baselineAnimator)
+                {
+                    baselineAnimator.SetTrigger(reviveTrigger);
+                }
             }
         }
 
