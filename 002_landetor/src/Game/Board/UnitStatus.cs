@@ -155,7 +155,7 @@ namespace landetor.Game.Board
                 string mode = this.displayMode == DisplayMode.Multiplier ? "x" : string.Empty;
                 string strengthText = active ? this.statusValue.ToString() : string.Empty;
 
-                statusText.gameObject.SetActive(active);
+                statusText.gameObject.SetActive(active && !unit.unitState.doesNotTakeDamage);
                 if (active)
                 {
                     statusText.text = mode + strengthText;
