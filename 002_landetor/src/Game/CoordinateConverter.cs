@@ -47,7 +47,7 @@ namespace landetor.Game
             gameOrigoInWorldCoords = new Vector3(
                 -worldOrigoInGameCoords.x * tweakValues.gridSpacingX,
                 0,
-                -worldOrigoInGameCoords.y * tweakValues.gridSpacingY);
+                worldOrigoInGameCoords.y * tweakValues.gridSpacingY);
         }
 
         /// <summary>
@@ -150,7 +150,7 @@ namespace landetor.Game
         public Vector2 WorldToGame(Vector3 worldCoord)
         {
             Vector3 newPos = worldCoord - gameOrigoInWorldCoords;
-            return new Vector2(newPos.x / tweakValues.gridSpacingX, newPos.z / tweakValues.gridSpacingY);
+            return new Vector2(newPos.x / tweakValues.gridSpacingX, -newPos.z / tweakValues.gridSpacingY);
         }
 
         /// <summary>
