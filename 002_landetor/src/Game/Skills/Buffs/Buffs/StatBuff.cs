@@ -40,8 +40,8 @@ namespace landetor.Game.Skills.Buffs.Buffs
             if (target.IsChargingAttack() || target.state == Unit.State.Attacking)
             {
                 target.unitState.stats.spellPower += multiplier * (definition.fixedSpellPower + (definition.spellPowerToSpellPower ? skillProperties.spellPower : 0));
-                // Strength is added without the multiplier, unlike the other stats.
-                target.AddStrength(definition.fixedStrength + (definition.spellPowerToStrength ? skillProperties.spellPower : 0));
+                // Strength is scaled by the multiplier, like the other stats.
+                target.AddStrength(multiplier * (definition.fixedStrength + (definition.spellPowerToStrength ? skillProperties.spellPower : 0)));
                 // The crit bonus takes one hundredth of spell power, so 25 spell power adds 0.25.
                 target.unitState.stats.critChance += multiplier * (definition.fixedCritChance + (definition.addSpellPowerPercentToCrit ? skillProperties.spellPower * 0.01f : 0));
                 target.unitState.stats.blockChance += multiplier * definition.fixedBlockChance;
@@ -73,7 +73,7 @@ namespace landetor.Game.Skills.Buffs.Buffs
 
         public override void OnRemoved()
         {
-            AddStats(definition.multiplier);
+            AddStats(-definition.multiplier);
         }
 
         public override bool Compare(IBuff other)
