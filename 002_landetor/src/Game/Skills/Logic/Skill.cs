@@ -72,13 +72,13 @@ namespace landetor.Game.Skills.Logic
 
                 // The divisor shrinks as shares are taken, so 9 strength over 3 splits gives 3, 3
                 // and 3.
-                int newStrength = (strength / (splits - i)) + (strength % splits == 0 ? 0 : 1);
+                int newStrength = (strength / (splits - i)) + (strength % (splits - i) == 0 ? 0 : 1);
                 strength -= newStrength;
                 // The running remainder is always updated, but it is only used when divideStrength
                 // is set; otherwise every split keeps the full strength.
                 splitProperties.strength = data.splits.divideStrength ? newStrength : properties.strength;
 
-                int newSpellPower = (spellPower / (splits - i)) + (spellPower % splits == 0 ? 0 : 1);
+                int newSpellPower = (spellPower / (splits - i)) + (spellPower % (splits - i) == 0 ? 0 : 1);
                 spellPower -= newSpellPower;
                 splitProperties.spellPower = data.splits.divideSpellPower ? newSpellPower : properties.spellPower;
 
@@ -162,12 +162,15 @@ namespace landetor.Game.Skills.Logic
 
             for (int i = 0; i < definition.targeters.Count; i++)
             {
-                // MarkTargets is called on every targeter except the last, and the last one is
-                // always assigned, so it is the one kept.
+                // The first targeter whose MarkTargets succeeds is kept; the last one is the
+                // fallback when none earlier succeeds.
                 ISkillTargeter t = targeterFactory.CreateSkillTargeter(definition.targeters[i], this);
 
                 if (i == definition.targeters.Count - 1 || t.MarkTargets())
+                {
                     targeter = t;
+                    break;
+                }
             }
 
             // Only reached when the definition lists no targeters; later calls to the targeter
