@@ -187,10 +187,12 @@ namespace landetor.Game.Skills.Logic.SkillBehaviors
 				size = source.size;
 				if (source.type)
 					unitId = source.type.data.id;
-				// This line reads unitState before the null check on the next lines.
-				baseStrength = source.unitState.baseStats.strength;
+				// Base strength and element are read from unitState only when it is set.
 				if (source.unitState != null)
+				{
+					baseStrength = source.unitState.baseStats.strength;
 					unitElement = source.unitState.element;
+				}
 			}
 		}
 	}
