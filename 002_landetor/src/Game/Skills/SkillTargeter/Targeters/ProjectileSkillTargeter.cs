@@ -96,8 +96,8 @@ namespace landetor.Game.Skills.SkillTargeter.Targeters {
 			}
 
 			float speed = skill.definition.speed * direction * Time.fixedDeltaTime * 60;
-			// Clamps only upward, so a negative enemy-side speed is not limited.
-			speed = Math.Min(1f, speed);
+			// Limits the step to at most one row in either direction.
+			speed = Math.Max(-1f, Math.Min(1f, speed));
 
 			if (definition.moveUnit) {
 				// Moves the source unit's drawing along with the projectile when moveUnit is set.
