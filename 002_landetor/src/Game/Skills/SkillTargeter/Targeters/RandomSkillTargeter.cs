@@ -148,7 +148,9 @@ namespace landetor.Game.Skills.SkillTargeter.Targeters {
         }
 
         void GenerateTargets() {
-            targets.Clear();
+            if (targets != skill.properties.overrideTargets) {
+                targets.Clear();
+            }
             // Override targets replace the generated list, so the list cleared above is not the
             // one used from here on.
             targets = skill.properties.overrideTargets != null
@@ -230,13 +232,13 @@ namespace landetor.Game.Skills.SkillTargeter.Targeters {
             List<Unit> previouslyTargeted) {
             Vector2i newTarget = new Vector2i(-1, -1);
             // Picks any square that keeps the size inside the grid, and may include the baseline
-            // row. It rerolls only when canHitStartPoint is set and the roll lands on the start
-            // point.
+            // row. It rerolls only when canHitStartPoint is not set and the roll lands on the
+            // caster's own square.
             if (definition.canHitNothing) {
                 do {
                     newTarget = new Vector2i(definition.sameColumnOnly ? startCoords.x : targetBoard.GetGameRandom().Next(targetBoard.unitGrid.size.x - size.x + 1),
                         targetBoard.GetGameRandom().Next(targetBoard.unitGrid.size.y + (definition.canHitBaseline ? 1 : 0) - size.y + 1));
-                } while (definition.canHitStartPoint && newTarget == startCoords);
+                } while (!definition.canHitStartPoint && originSide == targetBoard.side && newTarget == startCoords);
             } else {
                 List<Unit> units = targetBoard.unitGrid.GetAllUnitsSnapshot();
                 // Records whether the board had any units, so each filter that empties the list
