@@ -69,7 +69,7 @@ namespace landetor.GameLogic.Attacks
                 if (attackResult.isCrit)
                 {
                     // Removes only the crit part and keeps the base damage.
-                    attackResult.damage -= attackResult.critDamage;
+                    attackResult.damage = System.Math.Max(0, attackResult.damage - attackResult.critDamage);
                     attackResult.critDamage = 0;
                 }
                 attackResult.isCrit = false;
