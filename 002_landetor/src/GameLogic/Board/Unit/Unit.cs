@@ -1360,7 +1360,7 @@ namespace landetor.GameLogic.Board.Unit
 
 		public bool IsLinked()
 		{
-			return this.linkedAttacks.Count == 0;
+			return this.linkedAttacks.Count > 0;
 		}
 
 		public List<IBuff> GetBuffs()
