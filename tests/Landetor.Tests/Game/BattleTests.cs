@@ -32,7 +32,7 @@ namespace Landetor.Tests.Game
         // column's last row, in front of the hero's reinforce object.
         [Theory]
         [InlineData(169, false)]
-        [InlineData(1, true)]
+        [InlineData(2, true)]
         public void AUserPlaysABattleWithTheMouseToAWinAndALoss(int seed, bool passOnly)
         {
             using (var world = Start(seed))

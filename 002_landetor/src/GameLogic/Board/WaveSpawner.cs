@@ -421,7 +421,7 @@ namespace landetor.GameLogic.Board
 					for (int x = 0; x < intoWave.sizeX; ++x)
 					{
 						var wi = intoWave.GetUnit(x, y);
-						if(wi != null)
+						if(wi != null && wi.unitType != null)
 						{
 							// Units from the wave being filled are added to the match grid so new
 							// units are checked against them too.
@@ -681,7 +681,9 @@ namespace landetor.GameLogic.Board
 
 				if (columnSpawnable)
 				{
-					columnSpawnWeights[cell.x] += Globals.Get().tweakValues.columnWeight + 0.01f;
+					double columnBonus = Globals.Get().tweakValues.columnWeight + 0.01f;
+					columnSpawnWeights[cell.x] += columnBonus;
+					totalSpawnWeights += columnBonus;
 				}
 
 				cell.x++;
