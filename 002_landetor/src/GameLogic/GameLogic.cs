@@ -971,6 +971,8 @@ namespace landetor.GameLogic
 		public void StartLevel(GameRoundValues gameRoundValues)
 		{
 			didEndGame = false;
+			gameEvents.onUnitKilled -= OnUnitKilled;
+			gameEvents.onUnitKilled += OnUnitKilled;
 
 			this.gameRoundValues = gameRoundValues;
 			// The gameplay random source is recreated from the round seed on every start. Anything
@@ -1530,6 +1532,8 @@ namespace landetor.GameLogic
 		public void ReviveGame()
 		{
 			didEndGame = false;
+			gameEvents.onUnitKilled -= OnUnitKilled;
+			gameEvents.onUnitKilled += OnUnitKilled;
 			gameState.Revive();
 			
 			movesUsedThisTurn = 0;

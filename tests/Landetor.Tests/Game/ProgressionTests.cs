@@ -322,6 +322,11 @@ namespace Landetor.Tests.Game
                 Assert.Equal(3, Amount("item_hc"));
                 Assert.Equal("product_play_on", (string)Queued("PURCHASE_PRODUCT").Single()["productId"]);
                 Assert.Empty(Queued("FAIL_LOCATION"));
+
+                // An enemy killed after the revive still counts.
+                int killed = game.gameStats.playerStats.numUnitsKilled;
+                game.enemyBoard.unitGrid.GetAllUnits()[0].Kill();
+                Assert.Equal(killed + 1, game.gameStats.playerStats.numUnitsKilled);
                 NoExceptionLogged();
             }
         }
