@@ -163,8 +163,8 @@ namespace landetor.GameLogic
 
 		public void Delay(int delay)
 		{
-			// Re-enters the current state after the delay.
-			Set(state, delay);
+			// Re-enters the current state (or the pending one, if already delayed) after the delay.
+			Set(state == State.Delay ? nextState : state, delay);
 		}
 
 		/// <summary>
