@@ -23,19 +23,21 @@ namespace landetor.GameLogic.UnitBehavior.Behaviors
 
         private void CountUp()
         {
-            count++;
-            // Sends at once only when neither turn step is set to send; otherwise StepStartTurn or
-            // StepEndTurn sends it.
-            if (count == definition.count && !definition.sendOnStepStartTurn && !definition.sendOnStepEndTurn)
-            {
-                parentUnit.SendEvent(definition.onCountEvent);
-            }
-
             // With the default maxCount of -1 a positive count never matches, so looping needs
             // maxCount set. Example: count 3, maxCount 3, loop gives 1,2,3,0,1.
             if (count == definition.maxCount && definition.loop)
             {
                 count = 0;
+            }
+            else
+            {
+                count++;
+            }
+            // Sends at once only when neither turn step is set to send; otherwise StepStartTurn or
+            // StepEndTurn sends it.
+            if (count == definition.count && !definition.sendOnStepStartTurn && !definition.sendOnStepEndTurn)
+            {
+                parentUnit.SendEvent(definition.onCountEvent);
             }
         }
 
