@@ -59,8 +59,8 @@ namespace landetor.GameLogic.UnitBehavior.Behaviors
 
             spawners = new List<Vector2i>();
             moveMin = new Vector2i(0, 0);
-            // Default jump range is the whole grid; instance data can narrow each bound.
-            moveMax = new Vector2i(myBoard.unitGrid.size.x - 1, myBoard.unitGrid.size.y - 1);
+            // Default jump range is every spot where the whole unit fits on the grid; instance data can narrow each bound.
+            moveMax = new Vector2i(myBoard.unitGrid.size.x - unitSize.x, myBoard.unitGrid.size.y - unitSize.y);
             // Constraints must be read before GenerateTeleportPos uses moveMin and moveMax.
             GetOptionalJumpConstraints();
             GenerateTeleportPos();
@@ -226,11 +226,10 @@ namespace landetor.GameLogic.UnitBehavior.Behaviors
                 if (rank == 2)
                 {
                     bool anyEnabled = false;
-                    // Once one spawn point is enabled, short-circuit stops further calls, so at
-                    // most one is enabled per attack turn whatever nofSpawnPointsToEnable is.
+                    // Up to nofSpawnPointsToEnable spawn points are enabled per attack turn.
                     for (int i = 0; i < definition.nofSpawnPointsToEnable; i++)
                     {
-                        anyEnabled = anyEnabled || EnableRandomSpawnPoint();
+                        anyEnabled = EnableRandomSpawnPoint() || anyEnabled;
                     }
 
                     if (anyEnabled)
