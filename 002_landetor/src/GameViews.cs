@@ -223,8 +223,9 @@ namespace landetor
             hasStartedVictory = false;
             faceDamageQueue.Clear();
             queuedFaceDamage = 0;
-            // Unlike the other call sites, this one has no null check on globalMaterialController.
-            globalMaterialController.SetVignetteEnabled(false);
+            // As at the other call sites, globalMaterialController may be absent from the scene.
+            if (globalMaterialController)
+                globalMaterialController.SetVignetteEnabled(false);
             Globals.Get().menuSystems.GameHud.UnEndGame();
 
             TimeScaler.Get().SetTimeScale(1);
@@ -253,6 +254,7 @@ namespace landetor
                 timeTilHit = Mathf.Max(timeTilHit, 0.05f);
 
                 hasStartedVictory = true;
+                unSlowMoed = false;
 
                 var globals = Globals.Get();
 
