@@ -104,10 +104,11 @@ namespace landetor {
             if(currentPopup < tutorialPopups.Count) {
                 var dialog = dialogs[currentPopup];
 
-                if(timeSpent < dialog.delay) {
+                if(timeSpent <= dialog.delay) {
                     timeSpent += Time.deltaTime;
 
                     if(timeSpent >= dialog.delay) {
+                        timeSpent = float.PositiveInfinity;
                         tutorialPopups[currentPopup].Show(OnDialogClicked);
                         if(currentPopup == 0) {
                             soundManager.PlaySoundEvent(soundSetup.introPopup1);
