@@ -101,7 +101,7 @@ namespace King.Sdk
                     // one.
                     offset += Marshal.SizeOf(ptr);
                 }
-                else if (!fieldType.IsValueType && Nullable.GetUnderlyingType(fieldType) != null)
+                else if (Nullable.GetUnderlyingType(fieldType) != null)
                 {
                     Type actualType = Nullable.GetUnderlyingType(fieldType);
 
@@ -117,7 +117,7 @@ namespace King.Sdk
                         field.SetValue(value, null);
                     }
 
-                    offset += Marshal.SizeOf(fieldType);
+                    offset += Marshal.SizeOf(ptr);
                 }
             }
 
