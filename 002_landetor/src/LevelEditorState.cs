@@ -257,7 +257,7 @@ namespace landetor
         
         public void RemoveSelectedTile()
         {
-            if (enabled)
+            if (enabled && IsSelected())
             {
                 RemoveTile(selectedSide, selectedPosition);
             }
@@ -265,7 +265,7 @@ namespace landetor
         
         public void RemoveSelectedUnit()
         {
-            if (enabled)
+            if (enabled && IsSelected())
             {
                 RemoveUnit(selectedSide, selectedPosition);
             }
