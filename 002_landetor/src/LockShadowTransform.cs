@@ -3,8 +3,8 @@ using UnityEngine;
 [ExecuteInEditMode]
 public class LockShadowTransform : MonoBehaviour
 {
-    readonly Space space;
-    private Space m_OldSpace;
+    [SerializeField] Space space;
+    private Space? m_OldSpace;
     Quaternion m_Rotation = Quaternion.identity;
 
     void Update()
