@@ -120,6 +120,8 @@ namespace landetor.Menu
 				up.locationProgression.StartLocation(tryLocation, null, Difficulty.Easy,
 				(startLocationResponse, failure) =>
 				{
+					if (startLocationResponse == null)
+						return;
 					wm.OnPlay(tryLocation, Difficulty.Easy, playerUnits, startLocationResponse.gameRoundId,
 						startLocationResponse.startGameSeeds, null);
 				});
