@@ -67,13 +67,12 @@ namespace landetor.Menu
             this.portrait.sprite = bounty.bounty.villain.portrait;
             levelText.text = bounty.bounty.GetVillainEntry().level.ToString();
 
-            // Only logged; the next line still dereferences the encounter and will throw.
+            // Only logged; the encounter icon is skipped when the encounter is missing.
             if (bounty.bounty.encounter == null)
             {
                 SPLogger.LogError("Villain" + bounty.bounty.villain.title + " has a null encounter, plz fix");
             }
-
-            if (bounty.bounty.encounter.GetExperimentLevel().icon != null)
+            else if (bounty.bounty.encounter.GetExperimentLevel().icon != null)
             {
                 encounterIcon.sprite = bounty.bounty.encounter.GetExperimentLevel().icon;
             }
