@@ -17,6 +17,7 @@ namespace landetor.Menu
 		int newXp = -1;
 		int maxXp = -1;
 		int oldXp = -1;
+		int oldMaxXp = -1;
 
 		public void SetXp(int newXp, int maxXp)
 		{
@@ -35,9 +36,9 @@ namespace landetor.Menu
 
 		public void SetOldXp(int oldXp, int maxXp)
 		{
-			if (this.oldXp != oldXp || this.maxXp != maxXp) {
+			if (this.oldXp != oldXp || this.oldMaxXp != maxXp) {
 				this.oldXp = oldXp;
-				this.maxXp = maxXp;
+				this.oldMaxXp = maxXp;
 				oldXpCircle.fillAmount = (float)oldXp / (float)maxXp;
 			}
 		}
