@@ -72,10 +72,9 @@ namespace landetor.Menu
 					icon2.gameObject.SetActive (false);
 				}
 			}
-			// When menuSetup is set the frame is hidden, even though its rarity color is still
-			// assigned below.
-			if (frame && menuSetup) {
-				frame.gameObject.SetActive (false);
+			// The frame is shown only when useFrame is set; its rarity color is assigned below.
+			if (frame) {
+				frame.gameObject.SetActive (useFrame);
 			}
 
 			if ((item != null) && (frame != null)) {
