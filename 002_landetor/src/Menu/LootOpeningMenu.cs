@@ -346,10 +346,11 @@ namespace landetor.Menu
             int totalCount = 0;
             for (int i=0; i<chests.Count; i++)
             {
-                totalCount += chests[i].lootInChest.shardItems.Count;
-                totalCount += chests[i].lootInChest.goldItems.Count;
-                totalCount += chests[i].lootInChest.hardCurrencyItems.Count;
-                totalCount += chests[i].lootInChest.runeItems.Count;
+                LootInChest openedLoot = GetOpenedLoot(chests[i]);
+                totalCount += openedLoot.shardItems.Count;
+                totalCount += openedLoot.goldItems.Count;
+                totalCount += openedLoot.hardCurrencyItems.Count;
+                totalCount += openedLoot.runeItems.Count;
 
             }
 
@@ -373,11 +374,29 @@ namespace landetor.Menu
             int currentIndex = 0;
             for (int i = 0; i < chests.Count; i++)
             {
-                currentIndex = PreInitItemIcons(chests[i].lootInChest.shardItems, currentIndex);
-                currentIndex = PreInitItemIcons(chests[i].lootInChest.hardCurrencyItems, currentIndex);
-                currentIndex = PreInitItemIcons(chests[i].lootInChest.goldItems, currentIndex);
-                currentIndex = PreInitItemIcons(chests[i].lootInChest.runeItems, currentIndex);
+                LootInChest openedLoot = GetOpenedLoot(chests[i]);
+                currentIndex = PreInitItemIcons(openedLoot.shardItems, currentIndex);
+                currentIndex = PreInitItemIcons(openedLoot.hardCurrencyItems, currentIndex);
+                currentIndex = PreInitItemIcons(openedLoot.goldItems, currentIndex);
+                currentIndex = PreInitItemIcons(openedLoot.runeItems, currentIndex);
             }
+        }
+
+        /// <summary>
+        /// Loot of the chest that is actually opened: the last chest of the upgrade chain.
+        /// </summary>
+        private LootInChest GetOpenedLoot(Chester chest)
+        {
+            if (chest.containedChest == null)
+            {
+                return chest.lootInChest;
+            }
+            landetor.Game.Loot.ChestResult finalChest = chest.containedChest;
+            while (finalChest.upgradedChest != null)
+            {
+                finalChest = finalChest.upgradedChest;
+            }
+            return GatherLootInChest(finalChest.containedLoot, this.standardItems);
         }
 
         /// <summary>
@@ -920,7 +939,7 @@ namespace landetor.Menu
         {
             foreach (var chest in chests)
             {
-                foreach (var itemAmount in chest.lootInChest.shardItems)
+                foreach (var itemAmount in GetOpenedLoot(chest).shardItems)
                 {
                     Item itemCategory = itemAmount.item;
                     if (itemCategory != null && itemCategory.GetSummoningStoneData() != null)
