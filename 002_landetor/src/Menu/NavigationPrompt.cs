@@ -297,7 +297,7 @@ namespace landetor.Menu
                         }
                     }
                     else
-                        TeltaRex.Core.Logging.SPLogger.LogError("We got some loot here that doesnt exist in the item database: " + pair.item.id);
+                        TeltaRex.Core.Logging.SPLogger.LogError("We got some loot here that doesnt exist in the item database: " + pair.item?.id);
                 }
             }
             return null;
