@@ -273,7 +273,9 @@ namespace landetor.Menu
                         effects.PlayEffect("CT_Player_LevelUpTick");
                         // Carries the remainder over: gained 120 with startXp 50 and levelXp 100
                         // leaves 120 + 50 - 100 = 70 for the next level.
-                        CalculateXp(xpBefore - startXp + levelXp, xpGained + startXp - levelXp);
+                        xpGained = xpGained + startXp - levelXp;
+                        xpBefore = xpBefore - startXp + levelXp;
+                        CalculateXp(xpBefore, xpGained);
                         currentTargetXp = targetXp;
                     }
                 }
