@@ -120,6 +120,8 @@ namespace landetor.Menu {
       public void OnDeleteButton() {
          if(selectedReplayIndex >= 0) {
             publicReplayManager.DeleteReplay(selectedReplayIndex);
+            selectedReplayIndex = -1;
+            selectedStats.text = "-";
             OnRefreshButton();
          }
       }
