@@ -165,7 +165,7 @@ namespace landetor.Menu
 				latestDelta = delta.y * referenceScaleMultiplier;
 
 				totalMoved += Mathf.Abs(latestDelta);
-				float disp = openPosition.y + (origin == UIUtils.Direction.Up ? -transform.localPosition.y : transform.localPosition.y);
+				float disp = origin == UIUtils.Direction.Up ? openPosition.y - transform.localPosition.y : transform.localPosition.y - openPosition.y;
 				// Resistance grows with distance past open, up to 99%, and is halved when dragging
 				// back toward closed.
 				float factor = Mathf.Clamp(disp / bounceLength, 0, 0.99f);
