@@ -436,7 +436,7 @@ namespace landetor.Menu {
                     long startTime = unitProgress.trainStart.Value.ToFileTimeUtc();
                     long endTime = (unitProgress.trainStart.Value + GetTrainTime(unitProgress.rank)).ToFileTimeUtc();
                     long currentTime = now.ToFileTimeUtc();
-                    unitProgressBar.SetProgress(currentTime - startTime, (int) (endTime - startTime));
+                    unitProgressBar.SetProgress(currentTime - startTime, endTime - startTime);
                 }
             }
 
