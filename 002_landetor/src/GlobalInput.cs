@@ -28,6 +28,11 @@ namespace landetor
 
 		public void Update()
 		{
+			if (!settings.buildSettings.devBuild)
+			{
+				return;
+			}
+
 			if (Input.GetKeyDown(KeyCode.F6))
 			{
 				settings.SetCheatMode(!settings.IsCheatMode());

@@ -114,7 +114,7 @@ namespace landetor.Controls
                 menuSystems.GameHud.ToggleGameStats();
             }
 
-            if (UnityEngine.Input.GetKeyUp(KeyCode.N))
+            if (settings.buildSettings.devBuild && UnityEngine.Input.GetKeyUp(KeyCode.N))
             {
                 SPLogger.LogDebug("Pressed 'N' in-game. Doing next level.");
                 Location nextLocation = universe.GetNextLocation(ApplicationModel.location);
@@ -144,7 +144,7 @@ namespace landetor.Controls
                 main.PreviousLevel();
             }
 
-            if (UnityEngine.Input.GetKeyUp(KeyCode.F8))
+            if (settings.buildSettings.devBuild && UnityEngine.Input.GetKeyUp(KeyCode.F8))
             {
                 // The level is restarted so that turning the editor on or off takes effect on a
                 // fresh board.

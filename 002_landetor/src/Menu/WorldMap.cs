@@ -619,7 +619,7 @@ namespace landetor.Menu
                 return;
             }
 
-            if (Input.GetKeyDown(KeyCode.S))
+            if (buildSettings.devBuild && Input.GetKeyDown(KeyCode.S))
             {
                 userProgression.locationProgression.ResetCrusadeStamina();
             }
@@ -639,6 +639,11 @@ namespace landetor.Menu
                     menuSystems.MainNavigationMenus.gameObject.SetActive(true);
                     movieOverlay = null;
                 }
+            }
+
+            if (!buildSettings.devBuild)
+            {
+                return;
             }
 
             if (Input.GetKeyDown(KeyCode.F))
@@ -1409,17 +1414,18 @@ namespace landetor.Menu
             dungeonContainer.SetActive(false);
             worldContainer.SetActive(true);
 
-            // Focuses the entrance marker before dungeonEntranceLocation is cleared. Clearing
-            // first would lose the id.
-            if (dungeonEntranceLocation != null)
+            // The entrance is kept in a local so dungeonEntranceLocation can be cleared before
+            // focusing, letting the world bounds apply to the clamp.
+            Location entrance = dungeonEntranceLocation;
+            dungeonEntranceLocation = null;
+            if (entrance != null)
             {
-                FocusLocation(dungeonEntranceLocation.id);
+                FocusLocation(entrance.id);
             }
             else
             {
                 FocusNextLocation();
             }
-            dungeonEntranceLocation = null;
             OnShowWorld();
         }
 
