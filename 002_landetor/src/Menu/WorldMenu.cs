@@ -172,7 +172,7 @@ namespace landetor.Menu
             {
                 if (menuSystems.MainNavigationMenus.IsOnMap() || menuSystems.MainNavigationMenus.IsInStore())
                 {
-                    if (showCollectionTutorial) {
+                    if (showCollectionTutorial && inCollectionTutorial == null) {
                         currentTutorial = new BasicPopupContainer(Globals.Get().menuSetup.goToCollectionTutorial, menuSystems, "map_collection");
                         currentTutorial.Show();
                         inCollectionTutorial = currentTutorial;
@@ -193,7 +193,7 @@ namespace landetor.Menu
                         tutorialState = TutorialState.ShowingLastLocationCompletedTutorial;
                     }
 
-                    if (showStoreTutorial) {
+                    if (showStoreTutorial && inStoreTutorial == null) {
                         currentTutorial = new BasicPopupContainer(Globals.Get().menuSetup.goToStoreTutorial, menuSystems, "map_store");
                         currentTutorial.Show();
                         inStoreTutorial = currentTutorial;
@@ -450,8 +450,11 @@ namespace landetor.Menu
             }
             userProgression.locationProgression.StartLocation(location, lineup, Difficulty.Easy, (StartLocationResponse startLocationResponse, GameEventFailure failure) =>
             {
-                // The failure argument is not checked, so startLocationResponse is assumed
-                // non-null.
+                // A failed request gives no response, so the level is not started.
+                if (startLocationResponse == null)
+                {
+                    return;
+                }
                 worldMap.OnPlay(location, Difficulty.Easy, lineup, startLocationResponse.gameRoundId, startLocationResponse.startGameSeeds);
             }, false);
         }

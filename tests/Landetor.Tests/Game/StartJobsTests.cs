@@ -248,6 +248,31 @@ namespace Landetor.Tests.Game
         }
 
         [Fact]
+        public void ClosingTheRepeatBasicsPromptWithoutEnergyStartsNoLevel()
+        {
+            using (var world = Boot())
+            {
+                UserProgression progression = world.Globals.userProgression;
+                SummonAndWin(world.Globals, "location_01");
+                progression.unitProgression.Cheat_SummonUnit("unit_green");
+                progression.unitProgression.UpdateLineup(UnitElement.GREEN, "unit_green");
+                progression.ftueProgression.SetFirstBonusLevelTutorialShown();
+                progression.ftueProgression.SetDailyQuestTutorialStarted();
+                progression.userProgressionData.energyStatus.SetEnergy(TeltaRex.Core.TimeManager.CurrentClientTimeUtc(), 0);
+                progression.userProgressionData.Save();
+                Restart(world, "World");
+                MenuSystems menus = world.Globals.menuSystems;
+
+                Func<bool> showingRepeat = () => menus.canvasTransform.GetComponentsInChildren<Text>().Any(t => t.text == "Let's go over the basics again.");
+                Assert.True(EngineHost.RunUntil(showingRepeat, 120));
+                Assert.True(TapUntil(menus, () => !showingRepeat(), 2));
+                world.RunSeconds(1);
+                Assert.Equal("World", EngineHost.ActiveSceneName);
+                NoExceptionLogged();
+            }
+        }
+
+        [Fact]
         public void TheUnitPlaygroundSetsUpItsDefaultUnitAgainstEachEnemySetup()
         {
             using (var world = Boot("UnitPlayground"))
