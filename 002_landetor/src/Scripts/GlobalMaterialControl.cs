@@ -150,8 +150,8 @@ namespace landetor.Scripts
 		{
 			// targetFog 0 gives fogStartColor and 1 gives fogColor.
 			RenderSettings.fogColor = Color.Lerp(fogStartColor, fogColor, targetFog);
-			RenderSettings.fogStartDistance = 1f - fogStart - fogAmount * (1f - targetFog);
-			RenderSettings.fogEndDistance = 1f - fogEnd - fogAmount * (1f - targetFog);
+			RenderSettings.fogStartDistance = fogStart - fogAmount * (1f - targetFog);
+			RenderSettings.fogEndDistance = fogEnd - fogAmount * (1f - targetFog);
 			Shader.SetGlobalColor(globalVerticalFogColorID, verticalFogColor);
 			Shader.SetGlobalFloat(globalVerticalFogStartID, verticalFogStart);
 			Shader.SetGlobalFloat(globalVerticalFogEndID, verticalFogEnd);
