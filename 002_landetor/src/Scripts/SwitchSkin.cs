@@ -26,7 +26,7 @@ namespace landetor.Scripts
 
         private void Reset()
         {
-            gameObject.GetComponentInChildren<Renderer>().enabled = meshRenderer;
+            gameObject.GetComponentInChildren<MeshRenderer>().enabled = meshRenderer;
             gameObject.GetComponentInChildren<SkinnedMeshRenderer>().enabled = skinRenderer;
             // The mesh look lasts 5 to 10 seconds. The skinned look lasts 3 seconds, with the idle
             // clip at 1 to 2 times speed.
