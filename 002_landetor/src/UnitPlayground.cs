@@ -30,6 +30,7 @@ namespace landetor
 		public Location location;
 				
 		Main main;
+		Coroutine goRoutine;
 		bool didGo;		
 		UnitPlaygroundConfig config = new UnitPlaygroundConfig();		
 
@@ -310,16 +311,20 @@ namespace landetor
 			// A repeat Go first rebuilds the boards, then waits a per-sequence delay for the
 			// rebuilt units to settle before acting; the first Go acts at once on the existing
 			// setup.
+			if (goRoutine != null)
+			{
+				StopCoroutine(goRoutine);
+			}
 			if (didGo)
 			{
 				// Only lasts until the next Update, which applies config.playbackSpeed again.
 				Time.timeScale = 1f;
 				RefreshPlayGround();
-				StartCoroutine(DelayedGo(GetGoDelay()));
+				goRoutine = StartCoroutine(DelayedGo(GetGoDelay()));
 			}
 			else
 			{				
-				StartCoroutine(DelayedGo(0));
+				goRoutine = StartCoroutine(DelayedGo(0));
 			}
 		}
 
