@@ -608,8 +608,8 @@ namespace landetor.UserProgress
 				webBaseRandomSeed = SeedGenerator.GetSeed();
 			}
 
-			var levelVersion = cheat ? -1 : location.GetExperimentLevel().GetCurrentVersion();
 			var experimentLevel = location.GetExperimentLevel();
+			var levelVersion = cheat || experimentLevel == null ? -1 : experimentLevel.GetCurrentVersion();
 			var levelId = (experimentLevel != null ? location.GetExperimentLevel().data.id : string.Empty).Replace(" ", string.Empty);
 			var isTrainingLevel = experimentLevel != null && location.GetExperimentLevel().data.trainingLevel;
 			if (playOnline)
