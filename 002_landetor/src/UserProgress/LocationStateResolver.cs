@@ -413,9 +413,8 @@ namespace landetor.UserProgress
 			if (playedState == LocationState.TimedLocationState.Started)
 			{
 				SchedulerSlot? activeLocationSchedulerSlot = SchedulerTools.GetActiveLocationSchedulerSlot(now, locationProgress.locationScheduleInformation.schedulerSlots);
-				// This assumes startedOn is set whenever the state is Started. Without an active
-				// slot, play counts as ended.
-				bool playOnGoing = activeLocationSchedulerSlot == null ? false : SchedulerTools.CanPlayWithinActiveSlot(locationProgress.lockInformation.startedOn.Value, activeLocationSchedulerSlot.Value, locationProgress.locationScheduleInformation.openForMinutesMinimum);
+				// Without a recorded startedOn or without an active slot, play counts as ended.
+				bool playOnGoing = activeLocationSchedulerSlot == null || !locationProgress.lockInformation.startedOn.HasValue ? false : SchedulerTools.CanPlayWithinActiveSlot(locationProgress.lockInformation.startedOn.Value, activeLocationSchedulerSlot.Value, locationProgress.locationScheduleInformation.openForMinutesMinimum);
 				if (!playOnGoing)
 				{
 					SetLocationToNotStarted(locationProgress, location);
