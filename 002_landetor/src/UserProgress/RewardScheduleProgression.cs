@@ -94,9 +94,9 @@ namespace landetor.UserProgress
                     return true; // new schedule, can claim
                 }
 
-                // Once the claim count reaches the reward count, nothing more is claimable even in
-                // a new slot.
-                if(rewardScheduleProgressionData.numClaimedRewards >= rewardSchedule.rewards.Count)
+                // Once this period's claim count reaches the reward count, nothing more is
+                // claimable until a new period starts.
+                if(GetNumClaimedScheduledRewards(serverNow, rewardSchedule, rewardScheduleProgressionData) >= rewardSchedule.rewards.Count)
                 {
                     return false; // Finnished all rewards
                 }

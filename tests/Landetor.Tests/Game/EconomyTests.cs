@@ -341,9 +341,15 @@ namespace Landetor.Tests.Game
                 menu.Claim();
 
                 Assert.Equal(gold + 100, Amount(world, "item_gold"));
-                Assert.Equal(1, Progression(world).userProgressionData.rewardScheduleProgressionData["reward_daily"].numClaimedRewards);
+                var daily = Progression(world).userProgressionData.rewardScheduleProgressionData["reward_daily"];
+                Assert.Equal(1, daily.numClaimedRewards);
                 world.RunSeconds(0.1f);
                 Assert.False(menu.claimButton.interactable);
+
+                // All three rewards were claimed in the last period: this one starts them over.
+                daily.SetClaimed(3, daily.lastClaimedTime.AddDays(-3));
+                world.RunSeconds(0.1f);
+                Assert.True(menu.claimButton.interactable);
                 NoExceptionLogged();
             }
         }
