@@ -513,7 +513,9 @@ namespace landetor.UserProgress
 		{
 			foreach (var unit in userProgressionData.units)
 			{
-				if (unit.Value.rank > unitDatabase.GetUnitType(unit.Key).startRank)
+				var unitType = unitDatabase.GetUnitType(unit.Key);
+				var startingRank = unitType != null ? unitType.startRank : 0;
+				if (unit.Value.rank > startingRank)
 				{
 					return true;
 				}
