@@ -8,7 +8,7 @@ using Xunit;
 namespace Landetor.Tests.Game
 {
     /// <summary>
-    /// Job 1: the boot scene's Loader picks the first scene from the saved progress.
+    /// The boot scene's Loader picks the first scene from the saved progress.
     /// </summary>
     public class BootTests
     {

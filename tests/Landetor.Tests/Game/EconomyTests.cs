@@ -19,7 +19,7 @@ using Xunit;
 namespace Landetor.Tests.Game
 {
     /// <summary>
-    /// Jobs 16-24: each from the menu handler the player's click calls, on a player who starts on the world map. With
+    /// The economy's jobs, each from the menu handler the player's click calls, on a player who starts on the world map. With
     /// dontSync off and no server the game events wait in the SDK's queue file; offline (dontSync on, as the debug
     /// menu's toggle sets it) the mock sender answers at once and nothing is queued.
     /// </summary>
@@ -124,8 +124,6 @@ namespace Landetor.Tests.Game
             Progression(world).questProgression.ClaimQuest(DailyQuest(world));
         }
 
-        // Job 16
-
         [Fact]
         public void TheHeroWearsTheItemChosenInTheProfileMenu()
         {
@@ -168,8 +166,6 @@ namespace Landetor.Tests.Game
                 NoExceptionLogged();
             }
         }
-
-        // Job 17
 
         [Fact]
         public void TheCrafterTurnsARecipesComponentsIntoItsResult()
@@ -224,8 +220,6 @@ namespace Landetor.Tests.Game
             }
         }
 
-        // Job 18
-
         [Fact]
         public void TheTeamTabShowsEveryPlayerUnitAndTheFindButtonLeadsToALocationThatDropsItsStone()
         {
@@ -250,8 +244,6 @@ namespace Landetor.Tests.Game
                 NoExceptionLogged();
             }
         }
-
-        // Job 19
 
         [Fact]
         public void ADailyQuestIsTrackedFromAWonLocationAndClaimedFromTheQuestMenu()
@@ -322,8 +314,6 @@ namespace Landetor.Tests.Game
             }
         }
 
-        // Job 20
-
         [Fact]
         public void TheDailyRewardOpensAfterTheFirstDailyQuestAndIsClaimedOfflineOncePerDay()
         {
@@ -371,8 +361,6 @@ namespace Landetor.Tests.Game
                 NoExceptionLogged();
             }
         }
-
-        // Job 21
 
         [Fact]
         public void TheTopBarBuysGoldWithGemsAndRefillsEnergy()
@@ -457,8 +445,6 @@ namespace Landetor.Tests.Game
             }
         }
 
-        // Job 22
-
         [Fact]
         public void AKeyUnlocksTheDungeonOfflineAndItsFirstLevelOpens()
         {
@@ -510,8 +496,6 @@ namespace Landetor.Tests.Game
                 NoExceptionLogged();
             }
         }
-
-        // Job 23
 
         [Fact]
         public void ABountyIsPlayedFromTheBountyMenuAndPaysItsRewardOnAWin()
@@ -567,8 +551,6 @@ namespace Landetor.Tests.Game
                 NoExceptionLogged();
             }
         }
-
-        // Job 24
 
         [Fact]
         public void ANewPlayerIsDrawnIntoAnIntroGroupThatPicksTheIntroScene()

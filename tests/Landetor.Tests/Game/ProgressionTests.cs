@@ -19,7 +19,7 @@ using Xunit;
 namespace Landetor.Tests.Game
 {
     /// <summary>
-    /// Jobs 7-15: the player's state as each menu job changes it, from the world map a boot opens, and the game event
+    /// The player's state as each menu job changes it, from the world map a boot opens, and the game event
     /// each queues for the server (no server answers, so the events stay in the queue file) or, offline, the answer
     /// the mock sender gives at once.
     /// </summary>
