@@ -25,9 +25,9 @@ namespace landetor.Common
 			{
 				// Destroy is deferred to the end of the frame, so childCount stays constant and
 				// indexing by position reaches every child.
-				for (int wardIterator = 0; wardIterator < gameObject.transform.childCount; wardIterator++)
+				for (int i = 0; i < gameObject.transform.childCount; i++)
 				{
-					UnityEngine.Object.Destroy(gameObject.transform.GetChild(wardIterator).gameObject);
+					UnityEngine.Object.Destroy(gameObject.transform.GetChild(i).gameObject);
 				}
 			}
 		}
@@ -36,9 +36,9 @@ namespace landetor.Common
 		{
 			if (transform)
 			{
-				for (int wardIterator = 0; wardIterator < transform.childCount; wardIterator++)
+				for (int i = 0; i < transform.childCount; i++)
 				{
-					UnityEngine.Object.Destroy(transform.GetChild(wardIterator).gameObject);
+					UnityEngine.Object.Destroy(transform.GetChild(i).gameObject);
 				}
 			}
 		}

@@ -98,20 +98,20 @@ namespace landetor.Common.LocalNotifications
 
 			for (int i = 0; i < notifications.Count; i++)
 			{
-				LocalNotificationData lnd = notifications[i];
+				LocalNotificationData notification = notifications[i];
 
 				// Any non-negative badge, 0 included, asks for a reset; the clear notification
 				// itself carries -1 and never triggers one.
-				if (lnd.badgeNumber >= 0)
+				if (notification.badgeNumber >= 0)
 				{
 					doResetBadgeNumber = true;
 				}
 
-				if (!String.Equals(lnd.notificationId, clearNotificationId))
+				if (!String.Equals(notification.notificationId, clearNotificationId))
 				{
 					if (onLocalNotificationShown != null)
 					{
-						onLocalNotificationShown(lnd);
+						onLocalNotificationShown(notification);
 					}
 				}
 			}

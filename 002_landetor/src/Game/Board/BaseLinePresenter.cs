@@ -137,10 +137,10 @@ namespace landetor.Game.Board
         {
             if (hero)
             {
-                var vicCont = hero.GetComponent<PlayerBaselineHero>();
-                if (vicCont)
+                var baselineHero = hero.GetComponent<PlayerBaselineHero>();
+                if (baselineHero)
                 {
-                    vicCont.Victory();
+                    baselineHero.Victory();
                 }
             }
         }
@@ -149,10 +149,10 @@ namespace landetor.Game.Board
         {
             if (hero)
             {
-                var vicCont = hero.GetComponent<PlayerBaselineHero>();
-                if (vicCont)
+                var baselineHero = hero.GetComponent<PlayerBaselineHero>();
+                if (baselineHero)
                 {
-                    vicCont.UnVictory();
+                    baselineHero.UnVictory();
                 }
             }
         }
@@ -163,14 +163,14 @@ namespace landetor.Game.Board
 
             if (hero)
             {
-                var vicCont = hero.GetComponent<PlayerBaselineHero>();
-                if (vicCont)
+                var baselineHero = hero.GetComponent<PlayerBaselineHero>();
+                if (baselineHero)
                 {
                     // Pushes the reinforcement state to the hero every frame; its collider is
                     // disabled while a unit is selected.
-                    vicCont.numReinforcements = numReinforcements;
-                    vicCont.canReinforce = gameLogic.CanPressReinforce();
-                    vicCont.disableCollider = (gameLogic.playerBoard.selection.selectedUnit != null);
+                    baselineHero.numReinforcements = numReinforcements;
+                    baselineHero.canReinforce = gameLogic.CanPressReinforce();
+                    baselineHero.disableCollider = (gameLogic.playerBoard.selection.selectedUnit != null);
                 }
             }
         }

@@ -304,11 +304,11 @@ namespace landetor.Game.Board
 
             if (unit.unitState.stats.growth > 0 && unit.unitState.stats.attackDelay> 0)
             {
-                float seppel = Mathf.Sin(Time.realtimeSinceStartup * 5.0F);
+                float brightness = Mathf.Sin(Time.realtimeSinceStartup * 5.0F);
                 // Pulses between 0.6 and 1.6, clamped to 1. The text dims only within 0.6 to 1.0.
-                seppel = 0.6F + (seppel + 1.0F) / 2.0F;
-                seppel = seppel >= 1.0F ? 1.0F : seppel;
-                this.statusText.color = new Color(seppel, seppel, seppel) * textColor;
+                brightness = 0.6F + (brightness + 1.0F) / 2.0F;
+                brightness = brightness >= 1.0F ? 1.0F : brightness;
+                this.statusText.color = new Color(brightness, brightness, brightness) * textColor;
             }
 
             if (backgroundColor != this.backgroundColor)

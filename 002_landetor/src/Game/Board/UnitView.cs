@@ -290,7 +290,7 @@ namespace landetor.Game.Board
 			// most one time.
 			if (disappearEffect != null)
 			{
-				bool components = false;
+				bool hasComponents = false;
 				foreach (GameObject g in disappearEffect.components)
 				{
 					if (g != null)
@@ -302,10 +302,10 @@ namespace landetor.Game.Board
 						}
 					}
 
-					components = true;
+					hasComponents = true;
 				}
 
-				if (components)
+				if (hasComponents)
 				{
 					disappearEffect = null;
 				}
@@ -704,19 +704,19 @@ namespace landetor.Game.Board
 		        var g = (GameObject)UnityEngine.Object.Instantiate(attackResult.isCrit ? gameViewSetup.damageReceivedCritical : gameViewSetup.damageReceived,
 		            container.transform.position + offsetWorldPosition, Quaternion.Euler(new Vector3(0f, 0f, 0f)));
 
-                var t = g.transform.FindChild("Root").FindChild("Text").gameObject;
-		        var t2 = g.transform.FindChild("Root").FindChild("BlockedText").gameObject;
+                var damageText = g.transform.FindChild("Root").FindChild("Text").gameObject;
+		        var blockedText = g.transform.FindChild("Root").FindChild("BlockedText").gameObject;
 
 		        // Blocked damage is shown only for units that can take damage at all.
 		        var showBlockedText = attackResult.blockedDamage > 0 && !unit.unitState.doesNotTakeDamage;
 
-		        t2.SetActive(showBlockedText);
+		        blockedText.SetActive(showBlockedText);
                 if (showBlockedText)
                 {
-                    t2.GetComponent<TextMesh>().text = "(-" + attackResult.blockedDamage + ")";
+                    blockedText.GetComponent<TextMesh>().text = "(-" + attackResult.blockedDamage + ")";
                 }
 
-                var tm = t.GetComponent<TextMesh>();
+                var tm = damageText.GetComponent<TextMesh>();
 
 		        tm.text = string.Empty + attackResult.damage;
 

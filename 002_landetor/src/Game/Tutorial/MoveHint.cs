@@ -80,8 +80,8 @@ public class MoveHint {
             // positions and type on the passed ForcedMove.
             if (forcedMove.superDynamicMoves > 0) {
                 highlights = new List<TileHighlightConfig>();
-                ScoredMoveSetGenerator genny = new ScoredMoveSetGenerator(gameLogic.playerBoard, gameLogic, true, false);
-                ScoredMoveSet best = genny.CalculateBestMoveSet(forcedMove.superDynamicMoves);
+                ScoredMoveSetGenerator generator = new ScoredMoveSetGenerator(gameLogic.playerBoard, gameLogic, true, false);
+                ScoredMoveSet best = generator.CalculateBestMoveSet(forcedMove.superDynamicMoves);
 
                 if (best != null && best.score > 0) {
                     forcedMove.fromPosition = best.moves[0].pos;
@@ -112,9 +112,9 @@ public class MoveHint {
                 MatchGrid grid = new MatchGrid(gameLogic.playerBoard.unitGrid);
                 bool hasMove = finder.GetFirstMoveThatMatches(grid, out forcedMove.fromPosition, out forcedMove.toPosition);
                 // Three or more reinforcements are enough to continue without a matching move.
-                bool noMatch = gameLogic.GetNumberOfReinforcements(Side.Player) >= 3;
+                bool enoughReinforcements = gameLogic.GetNumberOfReinforcements(Side.Player) >= 3;
 
-                if(!hasMove && !noMatch) {
+                if(!hasMove && !enoughReinforcements) {
                     SPLogger.LogWarning("couldnt find a possible move that creates a match and pool<3 in dynamic move tutorial, bailing");
                     forcedMoveComponent.gameObject.SetActive(false);
                     return;

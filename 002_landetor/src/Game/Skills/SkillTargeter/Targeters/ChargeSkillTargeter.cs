@@ -165,7 +165,7 @@ namespace landetor.Game.Skills.SkillTargeter.Targeters {
 			Vector2 attackPosition = new Vector2(position.x, position.y + definition.attackDistance * direction);
 			Vector2 baselineAttackPosition = new Vector2(position.x, position.y + definition.baselineAttackDistance * direction);
 
-			int yy = CoordinateConverter.GameToBoard(attackPosition, skill.enemyBoard.side).y;
+			int attackRow = CoordinateConverter.GameToBoard(attackPosition, skill.enemyBoard.side).y;
 
 			//setup of intermediate attacks
 			bool anyEnemyUnitBehindAttackRange = false;
@@ -190,14 +190,14 @@ namespace landetor.Game.Skills.SkillTargeter.Targeters {
 					gameEvents.SkillAboutToHit(skill, null, definition.finalHitDelay, position);
 					FinalAttack(true);
 				}
-			} else if (yy > y) {
+			} else if (attackRow > y) {
 				if (!didHit) {
 					if (state == State.Hitting || state == State.FinalAttack || state == State.FinalAttackBaseline) {
 						SPLogger.LogWarning("Had to backup hit from charging attack because \"hit\" wasnt triggered and its potentially already time to attack again");
 						Hit();
 					}
 				}
-				y = yy;
+				y = attackRow;
 				// Beyond the last row only the baseline branch above can act.
 				if (y >= skill.enemyBoard.unitGrid.size.y) {
 					return;
@@ -246,7 +246,7 @@ namespace landetor.Game.Skills.SkillTargeter.Targeters {
 				Hit();
 			}
 
-			float yy = attackCurve.Evaluate(stateTime) - attackCurve.Evaluate(stateTime - Time.fixedDeltaTime);
+			float step = attackCurve.Evaluate(stateTime) - attackCurve.Evaluate(stateTime - Time.fixedDeltaTime);
 			float maxTime = attackCurve[attackCurve.length - 1].time;
 			if (stateTime >= maxTime) {
 				// At the end of the curve the charge resumes only while the unit still has state
@@ -254,7 +254,7 @@ namespace landetor.Game.Skills.SkillTargeter.Targeters {
 				var s = unit.unitState != null && unit.GetStrength() > 0 ? State.Charging : State.Done;
 				SetState(s);
 			}
-			return yy;
+			return step;
 		}
 
 		public override bool IsDone() {
@@ -269,10 +269,10 @@ namespace landetor.Game.Skills.SkillTargeter.Targeters {
 			didHit = true;
 
 			if (state == State.Hitting || state == State.FinalAttack) {
-				Vector2i sizee = unit.size;
+				Vector2i unitSize = unit.size;
 				Unit previousUnit = null;
 				targets.Clear();
-				for (int sizeX = 0; sizeX < sizee.x; sizeX++) {
+				for (int sizeX = 0; sizeX < unitSize.x; sizeX++) {
 					Unit u = skill.enemyBoard.GetUnit(((int)position.x) + sizeX, y);
 					// Skips the same unit seen in neighbouring columns, so a unit wider than one
 					// cell is targeted once.

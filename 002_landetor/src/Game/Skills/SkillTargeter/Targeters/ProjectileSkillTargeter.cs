@@ -111,17 +111,17 @@ namespace landetor.Game.Skills.SkillTargeter.Targeters {
 			position.y += speed;
 		}
 
-		void TryHit(bool aheaddy, float speed) {
+		void TryHit(bool lookAhead, float speed) {
 			Vector2 usePosition = position;
 
-			usePosition.y += aheaddy ? direction * leadDistance : 0f;
+			usePosition.y += lookAhead ? direction * leadDistance : 0f;
 
 			int gameToBoard = CoordinateConverter.GameToBoard(usePosition, skill.enemyBoard.side).y;
 
 			// The baseline is struck only after the current point has passed the last row; the
 			// look-ahead point never strikes it.
 			if (coordinateConverter.IsPastBaseLine(usePosition, skill.enemyBoard.side) && y >= skill.enemyBoard.unitGrid.size.y - 1) {
-				if (aheaddy) {
+				if (lookAhead) {
 					if (!didWarn) {
 						didWarn = true;
 					}
@@ -130,8 +130,8 @@ namespace landetor.Game.Skills.SkillTargeter.Targeters {
 					skill.OnBaselineHit((int)usePosition.x);
 					FinalHit(true);
 				}
-			} else if (aheaddy && gameToBoard > aheadY || !aheaddy && gameToBoard > y) {
-				if (aheaddy) {
+			} else if (lookAhead && gameToBoard > aheadY || !lookAhead && gameToBoard > y) {
+				if (lookAhead) {
 					aheadY = gameToBoard;
 				} else {
 					y = gameToBoard;
@@ -140,9 +140,9 @@ namespace landetor.Game.Skills.SkillTargeter.Targeters {
 					// 0.5 for even widths, 0 for odd ones, to centre hit effects between cells.
 					float projectileEffectStartingOffset = (width + 1) % 2 * 0.5f;
 
-					PopulateTargets(aheaddy);
+					PopulateTargets(lookAhead);
 
-					if (aheaddy) {
+					if (lookAhead) {
 						if (!didWarn) {
 							for (int i = 0; i < attackTargetUnits.Count; i++) {
 
@@ -173,8 +173,8 @@ namespace landetor.Game.Skills.SkillTargeter.Targeters {
 			}
 		}
 
-		void PopulateTargets(bool aheaddy) {
-			int usedIndex = aheaddy ? aheadY : y;
+		void PopulateTargets(bool lookAhead) {
+			int usedIndex = lookAhead ? aheadY : y;
 
 			attackTargets.Clear();
 			attackTargetUnits.Clear();
@@ -221,8 +221,8 @@ namespace landetor.Game.Skills.SkillTargeter.Targeters {
 				return position;
 			}
 
-			for (int aheaddy = 0; aheaddy < skill.enemyBoard.unitGrid.size.y; aheaddy++) {
-				var maybeTarget = new Vector2i((int)startGamePosition.x, aheaddy);
+			for (int row = 0; row < skill.enemyBoard.unitGrid.size.y; row++) {
+				var maybeTarget = new Vector2i((int)startGamePosition.x, row);
 				var maybeTargetUnit = skill.enemyBoard.GetUnit(maybeTarget);
 
 				if (maybeTargetUnit != null && !maybeTargetUnit.IsDead() && !maybeTargetUnit.IsDying() && !maybeTargetUnit.IsEthereal()) {

@@ -243,7 +243,7 @@ namespace landetor.Game.Skills.SkillTargeter.Targeters {
                 List<Unit> units = targetBoard.unitGrid.GetAllUnitsSnapshot();
                 // Records whether the board had any units, so each filter that empties the list
                 // can fall back to a fresh snapshot.
-                bool prevToBeFound = units.Count > 0;
+                bool boardHadUnits = units.Count > 0;
                 if (definition.mustHitStunnable) {
                     for (int i = 0; i < units.Count; i++) {
                         if (!units[i].IsStunnable()) {
@@ -264,7 +264,7 @@ namespace landetor.Game.Skills.SkillTargeter.Targeters {
                     }
                 }
 
-                if (prevToBeFound && units.Count == 0) {
+                if (boardHadUnits && units.Count == 0) {
                     units = targetBoard.unitGrid.GetAllUnitsSnapshot();
                 }
 
@@ -277,7 +277,7 @@ namespace landetor.Game.Skills.SkillTargeter.Targeters {
                     }
                 }
 
-                if (prevToBeFound && units.Count == 0) {
+                if (boardHadUnits && units.Count == 0) {
                     units = targetBoard.unitGrid.GetAllUnitsSnapshot();
                 }
 
@@ -289,7 +289,7 @@ namespace landetor.Game.Skills.SkillTargeter.Targeters {
                     }
                 }
 
-                if (prevToBeFound && units.Count == 0) {
+                if (boardHadUnits && units.Count == 0) {
                     units = targetBoard.unitGrid.GetAllUnitsSnapshot();
                 }
 
@@ -379,17 +379,17 @@ namespace landetor.Game.Skills.SkillTargeter.Targeters {
                 }
             }
 
-            int n = 0;
+            int targetIndex = 0;
             if (potentialTargets.Count > 1) {
-                n = targetBoard.GetGameRandom().Next(0, potentialTargets.Count);
+                targetIndex = targetBoard.GetGameRandom().Next(0, potentialTargets.Count);
             }
 
-            Unit logUnit = targetBoard.GetUnit(potentialTargets[n]);
-            if (previouslyTargeted != null && logUnit) {
-                previouslyTargeted.Add(logUnit);
+            Unit targetUnit = targetBoard.GetUnit(potentialTargets[targetIndex]);
+            if (previouslyTargeted != null && targetUnit) {
+                previouslyTargeted.Add(targetUnit);
             }
 
-            return ExpandTarget(potentialTargets[n], size, targetBoard, definition.allowMultipleTargetsOnSingleUnit);
+            return ExpandTarget(potentialTargets[targetIndex], size, targetBoard, definition.allowMultipleTargetsOnSingleUnit);
         }
 
         static void GeneratePotentialTargets(ref List<Vector2i> potentialTargets, bool hasToBeStunnable, RandomSkillTargeterDefinition definition, Vector2i startCoords,
