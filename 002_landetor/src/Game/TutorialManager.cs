@@ -646,8 +646,8 @@ namespace landetor.Game
 		{
 			public bool attacking = false;
 			public int numInvalidMoves = 0;
-			public float invalidTimer = 0;
-			public float invalidTimer2 = 0;
+			public float tutorialDelayTimer = 0;
+			public float timeSinceCountedInvalidMove = 0;
 			private TweakValues tweakValues;
 
 			public void Init(TweakValues tweakValues)
@@ -660,10 +660,10 @@ namespace landetor.Game
 				this.attacking = attacking;
 				// Invalid moves are counted at most once per second. Several rejected inputs
 				// within one second, such as a drag that fires repeatedly, add only one.
-				if (invalidTimer2 > 1)
+				if (timeSinceCountedInvalidMove > 1)
 				{
 					numInvalidMoves++;
-					invalidTimer2 = 0;
+					timeSinceCountedInvalidMove = 0;
 				}
 			}
 
@@ -675,7 +675,7 @@ namespace landetor.Game
 			public void Reset()
 			{
 				numInvalidMoves = 0;
-				invalidTimer = 0;
+				tutorialDelayTimer = 0;
 			}
 
 			/// <summary>
@@ -687,12 +687,12 @@ namespace landetor.Game
 			{
 				// Runs every fixed step, so the one-second gate in OnInvalidMove measures time
 				// since the last counted wrong move.
-				invalidTimer2 += UnityEngine.Time.fixedDeltaTime;
+				timeSinceCountedInvalidMove += UnityEngine.Time.fixedDeltaTime;
 
 				if (numInvalidMoves >= tweakValues.movesBeforeDynamicMoveTutorial && !showingTutorial)
 				{
-					invalidTimer += UnityEngine.Time.fixedDeltaTime;
-					if (invalidTimer > 0.3f)
+					tutorialDelayTimer += UnityEngine.Time.fixedDeltaTime;
+					if (tutorialDelayTimer > 0.3f)
 					{
 						// Resets before returning so the next trigger needs a fresh run of wrong
 						// moves.

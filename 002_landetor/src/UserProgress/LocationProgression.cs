@@ -76,11 +76,9 @@ namespace landetor.UserProgress
 			}
 			
 			var lootSeed = SeedGenerator.GetSeed();
-			// The value is whether the location was already completed on this difficulty, despite
-			// the variable name; it is passed where the loot decider expects that flag.
-			var firstTimeCompletion = userProgression.locationProgression.HasCompletedOnce(location, difficulty);
+			var completedOnceOnDifficulty = userProgression.locationProgression.HasCompletedOnce(location, difficulty);
 			var wasCompletedBefore = userProgressionData.IsLocationCompletedOnce(location.id);
-			var lootDecider = new LevelLootDecider(location.GetReward(difficulty), firstTimeCompletion, lootSeed);
+			var lootDecider = new LevelLootDecider(location.GetReward(difficulty), completedOnceOnDifficulty, lootSeed);
 
 			StartLocation(location, null, difficulty, (startLocationResponse, failure) =>
 			{
@@ -99,10 +97,10 @@ namespace landetor.UserProgress
 					{
 						if (completeLocationFailure == null)
 						{
-							var encounterReward = location.GetExperimentLevel();
+							var experimentLevel = location.GetExperimentLevel();
 							// Loot, rating and experience are granted here by hand only when the
 							// location has an experiment level.
-							if (encounterReward != null)
+							if (experimentLevel != null)
 							{
 								userProgression.itemProgression.AddLootLocally(lootDecider.GetLevelLoot().everything, "Cheat_SetLocationStartedAndCompleted", true);
 								
@@ -118,9 +116,9 @@ namespace landetor.UserProgress
 									// First-time experience is added on top of the regular
 									// experience below, only on the first completion of the
 									// location at any difficulty.
-									userProgression.heroProgression.ChangeExperienceLocally(encounterReward.GetReward((int) difficulty).firstTimeLootReward.xp, true);
+									userProgression.heroProgression.ChangeExperienceLocally(experimentLevel.GetReward((int) difficulty).firstTimeLootReward.xp, true);
 								}
-								userProgression.heroProgression.ChangeExperienceLocally(encounterReward.GetReward((int) difficulty).lootReward.xp, true);
+								userProgression.heroProgression.ChangeExperienceLocally(experimentLevel.GetReward((int) difficulty).lootReward.xp, true);
 							}
 						}
 
@@ -424,7 +422,7 @@ namespace landetor.UserProgress
 			var gameRoundId = IdGenerator.GenerateId();
 			var locationProgress = userProgressionData.GetLocationProgress(location.id);
 			// A location already marked as started is not tracked as a new start again.
-			var isLocationInFtue = locationProgress != null && locationProgress.started;
+			var wasStartedBefore = locationProgress != null && locationProgress.started;
 
 			var unitRed = GetUnitOfElement(playerUnits, landetor.GameLogic.Board.Unit.UnitElement.RED);
 			var unitGreen = GetUnitOfElement(playerUnits, landetor.GameLogic.Board.Unit.UnitElement.GREEN);
@@ -442,12 +440,12 @@ namespace landetor.UserProgress
 			);
 
 			// The start-tracking event is sent only when the start went ahead.
-			if (!StartLocation2(location, playerUnits, difficulty, gameRoundId, startLocationInfo, onStartLocationCompleted, cheat))
+			if (!TryStartLocation(location, playerUnits, difficulty, gameRoundId, startLocationInfo, onStartLocationCompleted, cheat))
 			{
 				return false;
 			}
 
-			if (!isLocationInFtue)
+			if (!wasStartedBefore)
 			{
 				ftueTrackingService.TrackStartLocation(location.id, (int) difficulty);
 			}
@@ -569,7 +567,7 @@ namespace landetor.UserProgress
 			return onlineResolver.ShouldPlayOnline(location, difficulty) && !cheat;
 		}
 
-		private bool StartLocation2(Location location, List<landetor.Game.UnitType> playerUnits, Difficulty difficulty, string gameRoundId, StartLocationInfo startLocationInfo, GameEventService.StartLocationCompleted startLocationCompletedCallback, bool cheat = false)
+		private bool TryStartLocation(Location location, List<landetor.Game.UnitType> playerUnits, Difficulty difficulty, string gameRoundId, StartLocationInfo startLocationInfo, GameEventService.StartLocationCompleted startLocationCompletedCallback, bool cheat = false)
 		{
 			if (!HasStamina(location, playerUnits))
 			{

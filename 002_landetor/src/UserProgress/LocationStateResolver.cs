@@ -80,9 +80,9 @@ namespace landetor.UserProgress
 			//How many times each player have attempted
 			foreach(UserProgressionData.PugData.PugAttempt attempt in pugData.pugAttempts ){
 				if (location.id == attempt.locationId) {
-					bool attemptedBySameUser = attempt.pugAttemptType == UserProgressionData.PugData.PugAttempt.PugAttemptType.START;
+					bool isStartAttempt = attempt.pugAttemptType == UserProgressionData.PugData.PugAttempt.PugAttemptType.START;
 
-					if (attemptedBySameUser) {
+					if (isStartAttempt) {
 						if (!playerAttempts.ContainsKey (attempt.userId)) {
 							playerAttempts [attempt.userId] = 1;
 						}
@@ -508,25 +508,25 @@ namespace landetor.UserProgress
 			else if(timedLocationState == LocationStateResolver.LocationState.TimedLocationState.Completed)
 			{
 				//Find the next slot which will be the first slot where *scheduledAvailabilityFrom* is greater than now.
-				DateTime nextEndDate = new DateTime();
+				DateTime nextOpening = new DateTime();
 				
-				bool foundNextEndDate = false;
+				bool foundNextOpening = false;
 				// Assumes the slots are in time order, so the first future start is the next
 				// opening.
 				foreach (SchedulerSlot schedulerSlot in schedulerSlots)
 				{
 					if (schedulerSlot.scheduledAvailabilityFrom > now)
 					{
-						nextEndDate = schedulerSlot.scheduledAvailabilityFrom;
-						foundNextEndDate = true;
+						nextOpening = schedulerSlot.scheduledAvailabilityFrom;
+						foundNextOpening = true;
 						break;
 					}
 					
 				}
 				
-				if (foundNextEndDate)
+				if (foundNextOpening)
 				{
-					timeLeft = nextEndDate - now;
+					timeLeft = nextOpening - now;
 				}
 				else
 				{

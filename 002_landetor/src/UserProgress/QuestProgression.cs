@@ -306,8 +306,8 @@ namespace landetor.UserProgress {
 			OnLocationCompleted(location, difficulty, true);
 			List<Quest> activeQuests = GetActiveQuests();
 			foreach (var quest in activeQuests) {
-				QuestProgressionData.QuestProgress question2Progress = userProgression.questProgression.GetQuestProgress(quest.id);
-				if (userProgression.questProgression.QuestIsInStartedState(question2Progress)) {
+				QuestProgressionData.QuestProgress progress = userProgression.questProgression.GetQuestProgress(quest.id);
+				if (userProgression.questProgression.QuestIsInStartedState(progress)) {
 					foreach (var questObjective in quest.objectives) {
 						QuestObjective.QuestObjectiveType questObjectiveType = questObjective.questObjectiveType;
 						if (questObjectiveType == QuestObjective.QuestObjectiveType.RaidLocation) {

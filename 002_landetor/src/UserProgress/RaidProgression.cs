@@ -44,10 +44,10 @@ namespace landetor.UserProgress {
 			DateTime clientNow = TimeManager.CurrentClientTimeUtc();
 
 			Item raidTicketItem = universe.standardItems.raidTicketItem;
-			// Also used as the ticket count: each raid needs and consumes one ticket.
-			int energyPerRaidAttempt = 1;
+			// Each raid needs and consumes one ticket.
+			int ticketsPerRaid = 1;
 			
-			bool hasEnoughTickets = userProgression.itemProgression.GetAmountOf(raidTicketItem.id) >= energyPerRaidAttempt;
+			bool hasEnoughTickets = userProgression.itemProgression.GetAmountOf(raidTicketItem.id) >= ticketsPerRaid;
 			if (!hasEnoughTickets && !settings.IsCheatMode()) {
 				raidLocationCallback(0, new GameEventFailure("TOO_FEW_ITEMS", null));
 				return RaidLocationResult.NotEnoughRaidTickets;
@@ -65,7 +65,7 @@ namespace landetor.UserProgress {
 			// always succeeds.
 			if (settings.IsCheatMode()) {
 				if (!hasEnoughTickets) {
-					userProgression.itemProgression.Cheat_AddItem(raidTicketItem.id, energyPerRaidAttempt);
+					userProgression.itemProgression.Cheat_AddItem(raidTicketItem.id, ticketsPerRaid);
 				}
 				if (!hasEnoughEnergy) {
 					userProgression.energyProgression.Cheat_Energy(35);
@@ -75,7 +75,7 @@ namespace landetor.UserProgress {
 
 			// Cost is taken and saved before the request so it is paid even if the app closes
 			// while waiting.
-			userProgression.itemProgression.TryConsumeItemLocally(raidTicketItem.id, energyPerRaidAttempt, false);
+			userProgression.itemProgression.TryConsumeItemLocally(raidTicketItem.id, ticketsPerRaid, false);
 			userProgression.energyProgression.SpendEnergy(levelEnergyCost, clientNow);
 			userProgressionData.Save();
 

@@ -154,8 +154,8 @@ namespace landetor.Client.ResponseProcessing
             userProgressionData.energyStatus.maxEnergy = energyStatus.maxAmount;
 
             userProgressionData.energyStatus.energyDelayInMinutes = energyStatus.energyDelayInMinutes;
-            DateTime onServerTime = energyStatus.lastUpdatedThreshold.ToDateTimeUtcFromUnixMs().Value.ConvertToClientTime();
-            userProgressionData.energyStatus.SetEnergy(onServerTime, energyStatus.currentAmount);
+            DateTime energyUpdatedAtClientTime = energyStatus.lastUpdatedThreshold.ToDateTimeUtcFromUnixMs().Value.ConvertToClientTime();
+            userProgressionData.energyStatus.SetEnergy(energyUpdatedAtClientTime, energyStatus.currentAmount);
             // This limit comes from local universe settings, not the server.
             userProgressionData.energyStatus.maxPredictedEnergyUseageAllowed = energySettings.maxPredictedEnergyUseageAllowed;
         }

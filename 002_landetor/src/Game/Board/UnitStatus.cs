@@ -52,7 +52,7 @@ namespace landetor.Game.Board
         /// </summary>
         private int bonusAttackValue = -1;
         private int statusValue = -1;
-        private bool takesDamage = false;
+        private bool doesNotTakeDamage = false;
         private bool show = false;
         private bool hide = false;
         private Color frameColor = Color.white;
@@ -129,9 +129,9 @@ namespace landetor.Game.Board
                 bonusAttackText.text = "+" + unitBonusAttackValue;
                 bonusAttackText.gameObject.SetActive(unitBonusAttackValue > 0);
             }
-            if (takesDamage != unit.unitState.doesNotTakeDamage || forceUpdate)
+            if (doesNotTakeDamage != unit.unitState.doesNotTakeDamage || forceUpdate)
             {
-                takesDamage = unit.unitState.doesNotTakeDamage;
+                doesNotTakeDamage = unit.unitState.doesNotTakeDamage;
                 invulnerable.SetActive(unit.unitState.doesNotTakeDamage);
                 statusText.gameObject.SetActive(!unit.unitState.doesNotTakeDamage);
             }

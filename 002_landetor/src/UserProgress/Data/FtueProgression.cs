@@ -387,10 +387,10 @@ namespace landetor.UserProgress.Data
         {
 			var firstLocationDone = userProgression.locationProgression.HasCompletedOnce(universe.standardLocations.firstLocation, Difficulty.Easy);
 			var secondLocationDone = userProgression.locationProgression.HasCompletedOnce(universe.standardLocations.secondLocation, Difficulty.Easy);
-			var completedLocationShipLocationPopup = ftueProgressionData.CheckFlag(FtueProgressionData.Flags.FollowedDragonOnMap);
+			var followedDragonOnMap = ftueProgressionData.CheckFlag(FtueProgressionData.Flags.FollowedDragonOnMap);
 			// Only between finishing the first and second locations, and only until the dragon was
 			// followed on the map.
-			return firstLocationDone && !secondLocationDone && !completedLocationShipLocationPopup;
+			return firstLocationDone && !secondLocationDone && !followedDragonOnMap;
         }
     }
 }

@@ -118,10 +118,10 @@ namespace landetor.UserProgress.Data
 
 		public int GetCurrentEnergy(DateTime utcNow)
 		{
-			var max = GetCurrentEnergyWithoutRegenerationCap(utcNow);
+			var regeneratedEnergy = GetCurrentEnergyWithoutRegenerationCap(utcNow);
 
 			// Example: regen energy 5, budget 7, used 4 gives 3.
-			return Math.Min(max, allowedEnergyUseageBeforeServerUpdate - energyUsedSinceServerUpdate);
+			return Math.Min(regeneratedEnergy, allowedEnergyUseageBeforeServerUpdate - energyUsedSinceServerUpdate);
 		}
 
 		int GetCurrentEnergyWithoutRegenerationCap(DateTime utcNow)
