@@ -94,7 +94,7 @@ public class MouseInput {
 		// or paused. It advances even when input is blocked below.
 		currentTime += Time.unscaledDeltaTime;
 
-		if (!gameLogic.AcceptsUserInput2() || menuSystems.IsBlockingGameInput()) {
+		if (!gameLogic.HasNoQueuedAction() || menuSystems.IsBlockingGameInput()) {
 			return;
 		}
 

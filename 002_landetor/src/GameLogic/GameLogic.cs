@@ -409,13 +409,13 @@ namespace landetor.GameLogic
 		{
 			bool shouldStillWait = true;
 			Board.Board board = GetBoard(gameState.turnSide);
-			Side opositeTurnSide = gameState.turnSide == Side.Player ? Side.Enemy : Side.Player;
-			Board.Board oppositeSide = GetBoard(opositeTurnSide);
-			if (board.IsStable() && oppositeSide.IsStable())
+			Side oppositeTurnSide = gameState.turnSide == Side.Player ? Side.Enemy : Side.Player;
+			Board.Board oppositeBoard = GetBoard(oppositeTurnSide);
+			if (board.IsStable() && oppositeBoard.IsStable())
 			{
 				// Sorting takes priority over matching, and matching over attacks. Each step waits
 				// a frame so animations can finish before the next phase is evaluated.
-				if (board.Sort() || oppositeSide.Sort())
+				if (board.Sort() || oppositeBoard.Sort())
 				{
 					// Resort units in case they still need to animate.
 				}
@@ -1208,15 +1208,15 @@ namespace landetor.GameLogic
 
 			int cost = board.population;
 
-			Wave reinforcement = board.GetWave(gameState.turn + 1);
-			if (reinforcement != null)
+			Wave nextWave = board.GetWave(gameState.turn + 1);
+			if (nextWave != null)
 			{
-				cost += reinforcement.spawnRandomUnits;
-				for (int i = 0; i < reinforcement.units_new.size; ++i)
+				cost += nextWave.spawnRandomUnits;
+				for (int i = 0; i < nextWave.units_new.size; ++i)
 				{
-					if (reinforcement.units_new[i] != null && reinforcement.units_new[i].unitType)
+					if (nextWave.units_new[i] != null && nextWave.units_new[i].unitType)
 					{
-						int unitCost = UserProgress.UnitCalculator.GetSpawnCost(reinforcement.units_new[i].unitType, gameLogicConfig);
+						int unitCost = UserProgress.UnitCalculator.GetSpawnCost(nextWave.units_new[i].unitType, gameLogicConfig);
 						cost += unitCost;
 					}
 				}
@@ -1295,17 +1295,17 @@ namespace landetor.GameLogic
 		
 		public bool AcceptsUserInput(Side side)
 		{
-			bool AcceptsUserInput = !waitForStable 				//waitForStable is false when units are done dying, grow and moing
+			bool acceptsInput = !waitForStable 				//waitForStable is false when units are done dying, grow and moing
 									&& !directAttacks 			//directAttacks is false when there are no more attacks to queue up
 									&& gameState.turnSide == side //this tells us whos turn it is
 									&& gameState.state == GameState.State.WaitForInput //short lived gameState only occuries after direct attacks and right before a person can take a turn
 									&& !blockInput //a thing that stops use input, should be false when its a persons turn in a pvp game
 									&& GetNumMovesLeft() > 0 //how many moves a player has left this turn
 									&& queuedAction == null; //the last few inputs that weren't processed when there are too many;
-			return AcceptsUserInput;
+			return acceptsInput;
 		}
 		
-		public bool AcceptsUserInput2()
+		public bool HasNoQueuedAction()
 		{	
 			return queuedAction == null; //the last few inputs that weren't processed when there are too many;
 		}
@@ -1421,7 +1421,7 @@ namespace landetor.GameLogic
 			// This holds whether the previous action was a failed select, not this one. The
 			// "select failed" tracking below is therefore reported on the next action, and it is
 			// skipped if that next action is a successful delete.
-			bool suceededSelectAction = didAFailedSelect;
+			bool previousSelectFailed = didAFailedSelect;
 			didAFailedSelect = false;
 
 			switch (action.type)
@@ -1476,7 +1476,7 @@ namespace landetor.GameLogic
 					break;
 			}
 
-			if (suceededSelectAction && !didKillUnitAction)
+			if (previousSelectFailed && !didKillUnitAction)
 			{
 				Globals.Get().gameServices.gameTrackingServices.levelMovesTracker.TrackPlayerMove(gameRoundValues.location.level.data.id,GetTurn(),moveTrackingBefore,"select failed");
 			}

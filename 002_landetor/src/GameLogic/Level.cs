@@ -196,12 +196,12 @@ namespace landetor.GameLogic
 
 		public int GetEnemyLevel(UnitType enemy, int level)
 		{
-			var ee = GetEnemy(enemy);
+			var enemyDifficulty = GetEnemy(enemy);
 			int ret = level;
-			if (ee != null)
+			if (enemyDifficulty != null)
 			{
 				// The adjustment is clamped so the result never goes below 0.
-				ret = Math.Max(0, ret + ee.enemyLevelAdjustment);
+				ret = Math.Max(0, ret + enemyDifficulty.enemyLevelAdjustment);
 			}
 			return ret;
 		}

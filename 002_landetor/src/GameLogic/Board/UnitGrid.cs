@@ -129,10 +129,10 @@ namespace landetor.GameLogic.Board
         {
             for(int x = 0; x < slots.Count; x++)
             {
-                List<UnitGridSlot> row = slots[x];
-                for(int y = 0; y < row.Count; y++)
+                List<UnitGridSlot> column = slots[x];
+                for(int y = 0; y < column.Count; y++)
                 {
-                    row[y].StepStartTurn();
+                    column[y].StepStartTurn();
                 }
             }
         }
@@ -269,21 +269,21 @@ namespace landetor.GameLogic.Board
         /// </summary>
         public void SwapUnits(Vector2i from, Vector2i to)
         {
-            var OgFromSlot = slots[from.x][from.y];
-            var OgToSlot = slots[to.x][to.y];
-            var fromUnit = OgFromSlot.unit;
-            var toUnit = OgToSlot.unit;
+            var fromSlot = slots[from.x][from.y];
+            var toSlot = slots[to.x][to.y];
+            var fromUnit = fromSlot.unit;
+            var toUnit = toSlot.unit;
             
-            OgFromSlot.SetUnit(toUnit);
+            fromSlot.SetUnit(toUnit);
             if (toUnit)
             {
-                toUnit.SetSlot(OgFromSlot);
+                toUnit.SetSlot(fromSlot);
             }
             
-            OgToSlot.SetUnit(fromUnit);
+            toSlot.SetUnit(fromUnit);
             if (fromUnit)
             {
-                fromUnit.SetSlot(OgToSlot);
+                fromUnit.SetSlot(toSlot);
             }
         }
 
@@ -291,10 +291,10 @@ namespace landetor.GameLogic.Board
         {
             for(int x = 0; x < slots.Count; x++)
             {
-                List<UnitGridSlot> row = slots[x];
-                for(int y = 0; y < row.Count; y++)
+                List<UnitGridSlot> column = slots[x];
+                for(int y = 0; y < column.Count; y++)
                 {
-                    UnitGridSlot currentSlot = row[y];
+                    UnitGridSlot currentSlot = column[y];
                     if (currentSlot.HasTileEffects())
                     {
                         return true;

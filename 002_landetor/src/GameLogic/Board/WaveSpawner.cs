@@ -334,10 +334,10 @@ namespace landetor.GameLogic.Board
 								{
 									// Villain unit configs are matched by index in unitSetup; an
 									// index outside unitConfig leaves uc null.
-									int ind = gameRoundValues.bounty.villain.unitSetup.IndexOf(unit);
-									if(ind >= 0 && ind < gameRoundValues.bounty.GetVillainEntry().unitConfig.Count)
+									int setupIndex = gameRoundValues.bounty.villain.unitSetup.IndexOf(unit);
+									if(setupIndex >= 0 && setupIndex < gameRoundValues.bounty.GetVillainEntry().unitConfig.Count)
 									{
-										uc = gameRoundValues.bounty.GetVillainEntry().unitConfig[ind];
+										uc = gameRoundValues.bounty.GetVillainEntry().unitConfig[setupIndex];
 									}
 								}
 								board.SpawnUnit(new Vector2i(x, bottom), unit, lvl, uc, fromBehind, false, spawnDelay, wi.GetUnitFormToSpawn(), (wi.overrideStats) ? wi.unitStats : null, wi.instanceData);
@@ -440,12 +440,12 @@ namespace landetor.GameLogic.Board
 			// Rows are only blocked when the board has no row match yet.
 			bool allowRows = onlyRowsFinder.HasMatches(matchGrid);
 
-			wave = GenerateRandomWave2(board, numUnitsToSpawn, requireStable, gameRoundValues.level.data.kindReinforceColums, wave, allowRows, matchGrid);
+			wave = FillRandomWave(board, numUnitsToSpawn, requireStable, gameRoundValues.level.data.kindReinforceColums, wave, allowRows, matchGrid);
 
 			return wave;
 		}
 
-		private Wave GenerateRandomWave2(Board board, int numUnitsToSpawn, bool requireStable, bool helpful, Wave wave, bool allowRows, MatchGrid matchGrid)
+		private Wave FillRandomWave(Board board, int numUnitsToSpawn, bool requireStable, bool helpful, Wave wave, bool allowRows, MatchGrid matchGrid)
 		{
 			// After 40 failed placements the wave stops with fewer units than asked for, so the
 			// loop always ends.

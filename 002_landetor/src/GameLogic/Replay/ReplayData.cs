@@ -135,22 +135,22 @@ namespace landetor.GameLogic.Replay
 
         /// <summary>
         /// Returns true when snapshots match: CompareSnapshots reports a difference, and that is
-        /// inverted. An out of range index counts as a match.
+        /// inverted. An out of range index counts as a mismatch.
         /// </summary>
         public bool CompareSnapshot(int snapshotIndex, GameLogic gameLogic)
         {
-            bool equal = true; //default
+            bool differs = true; //default
             if (gameStateSnapshots.Count > snapshotIndex)
             {
-                ReplayGameState oldState = MakeSnapshot(gameLogic);
-                equal = CompareSnapshots(oldState, gameStateSnapshots[snapshotIndex]);
+                ReplayGameState currentState = MakeSnapshot(gameLogic);
+                differs = CompareSnapshots(currentState, gameStateSnapshots[snapshotIndex]);
             }
             else
             {
                 SPLogger.LogWarning("REPLAY: snapshot index greater than number of recorded snapshots");
             }
 
-            return !equal;
+            return !differs;
         }
         
         /// <summary>

@@ -117,7 +117,7 @@ namespace landetor.GameLogic.Replay
                 else if(validate)
                 {
                     // CompareSnapshot returns true on a match, so "changed" holds true when the
-                    // snapshots agree.
+                    // snapshots differ.
                     bool changed = !playback.CompareSnapshot(playbackSnapshot, gameLogic);
                     if (changed)
                     {

@@ -56,7 +56,7 @@ namespace landetor.GameLogic.Replay
 
 			// Depth counts up to 1: starting at 0 gives two steps (a move plus a follow-up),
 			// starting at 1 gives a single step when only one move is left.
-			ScoredMoveSet bestMoveSet = RecurseBaby(matchGridBase, null, maxMoves > 1 ? 0 : 1);
+			ScoredMoveSet bestMoveSet = FindBestMoveSet(matchGridBase, null, maxMoves > 1 ? 0 : 1);
 
             if (allowReinforce)
             {
@@ -86,7 +86,7 @@ namespace landetor.GameLogic.Replay
 		/// Returns null when there are no moves and no deletables; otherwise the best set built on
 		/// top of baseMoveset.
 		/// </summary>
-		private ScoredMoveSet RecurseBaby(MatchGrid baseGrid, ScoredMoveSet baseMoveset, int depth)
+		private ScoredMoveSet FindBestMoveSet(MatchGrid baseGrid, ScoredMoveSet baseMoveset, int depth)
 		{
             MatchGrid workGrid = new MatchGrid(baseGrid);                                   //Copy our base grid to start testing on
 
@@ -105,27 +105,27 @@ namespace landetor.GameLogic.Replay
 					// Resolve mutate workGrid.
 					workGrid.Refresh(baseGrid);                                             //Restart from the base grid on each step, erasing the swap done before
 
-					Vector2i t = possibleTargets[j];
-					Vector2i m = possibleMoves[i];
+					Vector2i drop = possibleTargets[j];
+					Vector2i pickup = possibleMoves[i];
 
 					// A unit dropped back into its own column is not a move.
-					if (t.x == m.x) continue;
+					if (drop.x == pickup.x) continue;
 
 					ScoredMoveSet currentMoveSet = new ScoredMoveSet(baseMoveset);          //Score for this move ("alt-version")
-					PossibleMove possibleMove = PossibleMove.MakeMove(m, t);
+					PossibleMove possibleMove = PossibleMove.MakeMove(pickup, drop);
 
-					workGrid.Swap(m, t);                                                    //Do the swap request
-					int thisScore = Resolve(workGrid, t.x);
+					workGrid.Swap(pickup, drop);                                                    //Do the swap request
+					int thisScore = Resolve(workGrid, drop.x);
 					currentMoveSet.score += thisScore;
 					currentMoveSet.moves.Add(possibleMove);
 
 					// Continue recursion until our desired depth..
 					if (depth < 1)
 					{
-						ScoredMoveSet compareScore = RecurseBaby(workGrid, currentMoveSet, depth + 1);
+						ScoredMoveSet followUpMoveSet = FindBestMoveSet(workGrid, currentMoveSet, depth + 1);
 						// Keeps the one-step set if the follow-up adds nothing, because PickBest
 						// prefers fewer moves on a tie.
-						currentMoveSet = PickBest(compareScore, currentMoveSet);
+						currentMoveSet = PickBest(followUpMoveSet, currentMoveSet);
 					}
 
 					bestOfLot = PickBest(bestOfLot, currentMoveSet);
@@ -135,20 +135,20 @@ namespace landetor.GameLogic.Replay
 			for (int i = 0; i < deletables.Count; ++i) {
 				workGrid.Refresh(baseGrid);
 
-				Vector2i d = deletables[i];
+				Vector2i deletePosition = deletables[i];
 
 				ScoredMoveSet currentMoveSet = new ScoredMoveSet(baseMoveset);
-				PossibleMove possibleMove = PossibleMove.MakeDelete(d);
-				workGrid.Remove(d);
+				PossibleMove possibleMove = PossibleMove.MakeDelete(deletePosition);
+				workGrid.Remove(deletePosition);
 
-				int thisScore = Resolve(workGrid, d.x);
+				int thisScore = Resolve(workGrid, deletePosition.x);
 				currentMoveSet.score += thisScore;
 				currentMoveSet.moves.Add(possibleMove);
 
 				if (depth < 1)
 				{
-					ScoredMoveSet compareScore = RecurseBaby(workGrid, currentMoveSet, depth + 1);
-					currentMoveSet = PickBest(compareScore, currentMoveSet);
+					ScoredMoveSet followUpMoveSet = FindBestMoveSet(workGrid, currentMoveSet, depth + 1);
+					currentMoveSet = PickBest(followUpMoveSet, currentMoveSet);
 				}
 
 				bestOfLot = PickBest(bestOfLot, currentMoveSet);

@@ -32,7 +32,7 @@ namespace landetor.GameLogic.Board.Unit
         public void OnSetSelected(bool selected) { }
         public void OnInvalidAction() { }
         public void SetMovable(bool movable) { }
-        public void SetRotation(float angle, bool derp) { }
+        public void SetRotation(float angle, bool useWhenAttacking) { }
         public void MoveTo(Vector2i to, float duration, bool willMatch) { }
         public void OnDamage(AttackResult attackResult) { }
         public void OnFuse() { }

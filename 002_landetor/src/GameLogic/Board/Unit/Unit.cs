@@ -1189,14 +1189,14 @@ namespace landetor.GameLogic.Board.Unit
 			{
 				return false;
 			}
-            SkillData attack = unitSkills.GetSkill(moment);
+            SkillData skillData = unitSkills.GetSkill(moment);
 			bool directAttack = moment == AttackTrigger.NormalAttack || moment == AttackTrigger.Square2x2Attack;
 			if (directAttack)
 			{
 				ConsumeLinkedAttacksRoot();
 			}
 
-			if (attack != null)
+			if (skillData != null)
 			{
 				SkillProperties skillProperties = new SkillProperties(
 						this,
@@ -1214,7 +1214,7 @@ namespace landetor.GameLogic.Board.Unit
 				}
 
 				this.activeSkill = board.skillHelper.CreateSkill(
-						attack,
+						skillData,
 						skillProperties);
 				SetState(State.Attacking);
 				if (directAttack)

@@ -43,7 +43,7 @@ namespace landetor.GameLogic.UnitBehavior.Behaviors
         /// <summary>
         /// Starts at (0,0), so a first target at (0,0) would never be shown by UpdateHint.
         /// </summary>
-        private Vector2i previousTellyPort = new Vector2i();
+        private Vector2i previousTeleport = new Vector2i();
         private bool showingTarget;
 
         public DraugrBossBehavior(DraugrBossBehaviorDefinition definition, Unit unit, GameEvents gameEvents) : base(definition, unit)
@@ -149,12 +149,12 @@ namespace landetor.GameLogic.UnitBehavior.Behaviors
         /// </summary>
         private void UpdateHint()
         {
-            if (previousTellyPort != nextTeleport) {
+            if (previousTeleport != nextTeleport) {
                 if (showingTarget) {
                     RemoveTarget();
                 }
 
-                previousTellyPort = nextTeleport;
+                previousTeleport = nextTeleport;
                 showingTarget = true;
                 ViewEvents.AddTarget(TargetType.MoveTarget, nextTeleport, unitSize, myBoard.side);
             }
@@ -163,7 +163,7 @@ namespace landetor.GameLogic.UnitBehavior.Behaviors
         private void RemoveTarget()
         {
             showingTarget = false;
-            ViewEvents.RemoveTarget(previousTellyPort, myBoard.side);
+            ViewEvents.RemoveTarget(previousTeleport, myBoard.side);
         }
 
 

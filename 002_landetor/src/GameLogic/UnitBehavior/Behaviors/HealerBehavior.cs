@@ -25,27 +25,27 @@ namespace landetor.GameLogic.UnitBehavior.Behaviors
 
         public override void StepStartTurn()
         {
-            FindFreeAdjacentSlot();
+            HealAdjacentUnits();
         }
 
         public override void FixedUpdate()
         {
         }
 
-        private bool FindFreeAdjacentSlot()
+        private bool HealAdjacentUnits()
         {
             List<Unit> list = new List<Unit>();
             Vector2i position = parentUnit.GetPosition();
             Vector2i size = myBoard.unitGrid.size;
             // Clamps the 3x3 square to the board; example: at x 0, columns 0 to 1 only.
-            int num = position.x - 1 >= 0 ? position.x - 1 : 0;
-            int num2 = position.x + 1 < size.x ? position.x + 1 : position.x;
-            int num3 = position.y - 1 >= 0 ? position.y - 1 : 0;
-            int num4 = position.y + 1 < size.y ? position.y + 1 : position.y;
+            int minX = position.x - 1 >= 0 ? position.x - 1 : 0;
+            int maxX = position.x + 1 < size.x ? position.x + 1 : position.x;
+            int minY = position.y - 1 >= 0 ? position.y - 1 : 0;
+            int maxY = position.y + 1 < size.y ? position.y + 1 : position.y;
 
-            for (int i = num; i <= num2; i++)
+            for (int i = minX; i <= maxX; i++)
             {
-                for (int j = num3; j <= num4; j++)
+                for (int j = minY; j <= maxY; j++)
                 {
                     Unit unit = myBoard.GetUnit(new Vector2i(i, j));
                     // Skips the healer itself and empty cells.
@@ -61,16 +61,16 @@ namespace landetor.GameLogic.UnitBehavior.Behaviors
                 // Walls are never healed.
                 if (list[k].unitState.form != UnitForm.Wall)
                 {
-                    int strength = list[k].GetUnitStats().strength;
-                    int strength2 = list[k].GetStrength();
-                    int num8 = definition.healStrength;
+                    int maxStrength = list[k].GetUnitStats().strength;
+                    int currentStrength = list[k].GetStrength();
+                    int healAmount = definition.healStrength;
                     // Caps healing at full strength; example: max 10, current 8, heal 5 gives +2.
-                    if (definition.healStrength + strength2 > strength)
+                    if (definition.healStrength + currentStrength > maxStrength)
                     {
-                        num8 = strength - strength2;
+                        healAmount = maxStrength - currentStrength;
                     }
 
-                    list[k].AddStrength(num8);
+                    list[k].AddStrength(healAmount);
                 }
             }
 

@@ -18,7 +18,7 @@ namespace landetor.GameLogic.UnitBehavior.Behaviors
     [Serializable]
     public class KingCrockBehavior : UnitBehavior
     {
-        private Vector2i previousTellyPort = new Vector2i();
+        private Vector2i previousTeleport = new Vector2i();
         public int teleportInterval;
         public List<Vector2i> movepattern = new List<Vector2i>();
 
@@ -120,14 +120,14 @@ namespace landetor.GameLogic.UnitBehavior.Behaviors
         private void UpdateHint()
         {
             // Replaces the shown marker only when the destination changes.
-            if (previousTellyPort != nextTeleport)
+            if (previousTeleport != nextTeleport)
             {
                 if (showingTarget)
                 {
                     RemoveTarget();
                 }
 
-                previousTellyPort = nextTeleport;
+                previousTeleport = nextTeleport;
                 showingTarget = true;
                 ViewEvents.AddTarget(TargetType.MoveTarget, nextTeleport, parentUnit.size, myBoard.side);
             }
@@ -136,7 +136,7 @@ namespace landetor.GameLogic.UnitBehavior.Behaviors
         private void RemoveTarget()
         {
             showingTarget = false;
-            ViewEvents.RemoveTarget(previousTellyPort, myBoard.side);
+            ViewEvents.RemoveTarget(previousTeleport, myBoard.side);
         }
 
         public override void StepEndTurn()

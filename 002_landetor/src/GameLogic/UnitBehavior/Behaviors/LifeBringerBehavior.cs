@@ -35,7 +35,7 @@ namespace landetor.GameLogic.UnitBehavior.Behaviors
     public override void OnSpawnedAndStill()
     {
       base.OnSpawnedAndStill();
-      FindFreeAdjacentSlot();
+      AwakenAdjacentUnits();
     }
 
     public override bool HandlesDamage() {
@@ -73,7 +73,7 @@ namespace landetor.GameLogic.UnitBehavior.Behaviors
     /// Scans the 3x3 block around this unit, clamped to the board edges; for example, at (0,0) on a
     /// 5x5 board only x and y 0..1 are visited.
     /// </summary>
-    private bool FindFreeAdjacentSlot()
+    private bool AwakenAdjacentUnits()
     {
       // find all adjacent units
       List<Unit> unitsToAwake = new List<Unit>();
@@ -130,7 +130,7 @@ namespace landetor.GameLogic.UnitBehavior.Behaviors
     /// </summary>
     public override void StepEndTurn()
     {
-      FindFreeAdjacentSlot();
+      AwakenAdjacentUnits();
     }
     
     public override void Destroy() {

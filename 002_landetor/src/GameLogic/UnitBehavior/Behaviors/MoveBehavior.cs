@@ -31,7 +31,7 @@ namespace landetor.GameLogic.UnitBehavior.Behaviors {
     private Dictionary<string, int> instanceDataInts;
     private int currentMoveIndex;
     private bool paused;
-    private Vector2i previousTellyPort;
+    private Vector2i previousTeleport;
     private bool showingTarget = false;
 
     public MoveBehavior(MoveBehaviorDefinition definition, Unit unit) : base(definition, unit) {
@@ -133,12 +133,12 @@ namespace landetor.GameLogic.UnitBehavior.Behaviors {
     private void UpdateTarget() {
       // Redraws the target marker only when the destination changes, then removes it once the unit
       // is standing on it.
-      if (previousTellyPort != nextTeleport) {
+      if (previousTeleport != nextTeleport) {
         if (showingTarget) {
           RemoveTarget();
         }
 
-        previousTellyPort = nextTeleport;
+        previousTeleport = nextTeleport;
         showingTarget = true;
         ViewEvents.AddTarget(Game.Board.TargetType.MoveTarget, nextTeleport, parentUnit.size, myBoard.side);
 
@@ -152,7 +152,7 @@ namespace landetor.GameLogic.UnitBehavior.Behaviors {
 
     public void RemoveTarget() {
       showingTarget = false;
-      ViewEvents.RemoveTarget(previousTellyPort, myBoard.side);
+      ViewEvents.RemoveTarget(previousTeleport, myBoard.side);
     }
 
     /// <summary>

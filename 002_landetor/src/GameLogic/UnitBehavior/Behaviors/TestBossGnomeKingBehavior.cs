@@ -140,7 +140,7 @@ namespace landetor.GameLogic.UnitBehavior.Behaviors
             }
         }
 
-        private bool InExludeList(Unit.Unit unit)
+        private bool IsInExcludeList(Unit.Unit unit)
         {
             if (definition.excludeUnitList != null && definition.excludeUnitList.Count > 0)
             {
@@ -173,7 +173,7 @@ namespace landetor.GameLogic.UnitBehavior.Behaviors
                 {
                     Unit.Unit unit = playerBoard.GetUnit(x, y);
 
-                    if (unit != null && unit.unitState.form != UnitForm.Wall && !columnRoots.Contains(unit) && !unit.IsChargingAttack() && !InExludeList(unit))
+                    if (unit != null && unit.unitState.form != UnitForm.Wall && !columnRoots.Contains(unit) && !unit.IsChargingAttack() && !IsInExcludeList(unit))
                     {
                         columnRoots.Add(unit);
                         break;
