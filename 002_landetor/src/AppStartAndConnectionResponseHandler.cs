@@ -62,13 +62,13 @@ namespace landetor
 			else if (message != null) {
 				// The message is matched case-insensitively; an unknown message shows nothing.
 				if (message.ToLower() == "recommend_client_update") {
-					string commitMessage = string.IsNullOrEmpty(customMessage) ? "Your client is outdated. It is recommended that you update it to the latest version. Some features might not work as intended unless you do so." : customMessage;
-					menuSystems.MessagePopup.Show("Warning: " + commitMessage, false, null, null, true);
+					string warningMessage = string.IsNullOrEmpty(customMessage) ? "Your client is outdated. It is recommended that you update it to the latest version. Some features might not work as intended unless you do so." : customMessage;
+					menuSystems.MessagePopup.Show("Warning: " + warningMessage, false, null, null, true);
 				}
 				else if (message.ToLower() == "force_client_update") {
-					string commitMessage = string.IsNullOrEmpty(customMessage) ? "Your client is outdated. You are required to update it to the latest version. Some features might not work as intended unless you do so." : customMessage;
+					string warningMessage = string.IsNullOrEmpty(customMessage) ? "Your client is outdated. You are required to update it to the latest version. Some features might not work as intended unless you do so." : customMessage;
 					// Same popup as the recommended update except that the last argument is false.
-					menuSystems.MessagePopup.Show("Warning: " + commitMessage, false, null, null, false);
+					menuSystems.MessagePopup.Show("Warning: " + warningMessage, false, null, null, false);
 				}
 			}
 			else {

@@ -568,10 +568,10 @@ namespace landetor
             }
             // Finished views are removed after enumeration; removing inside the loop would
             // invalidate the enumerator.
-            for (int va = 0; va < removes.Count; va++)
+            for (int i = 0; i < removes.Count; i++)
             {
-                friendlyUnitViews.Remove(removes[va]);
-                unitViews.Remove(removes[va]);
+                friendlyUnitViews.Remove(removes[i]);
+                unitViews.Remove(removes[i]);
             }
 
             UpdateEndGameSequence();

@@ -88,9 +88,9 @@ public class ItemCraftingMenu : landetor.Menu.IModal
 		int itemAmountUserHas = userProgression.itemProgression.GetAmountOf (item.id);
 
 		int itemAmountResultItem = 0;
-		Recipe rcipie = recipeDatabase.GetRecipeCreatingItem (item.id);
-		if (rcipie != null && rcipie.components.Count > 0) {
-			itemAmountResultItem = rcipie.result.itemAmount; // 1 resutl needs X materials
+		Recipe recipe = recipeDatabase.GetRecipeCreatingItem (item.id);
+		if (recipe != null && recipe.components.Count > 0) {
+			itemAmountResultItem = recipe.result.itemAmount; // 1 resutl needs X materials
 		}
 
 		ItemCraftingMaterial itemCraftingMaterial = RenderUtil.InstantiatePrefab<ItemCraftingMaterial> (itemCraftingMaterialPrefab, materialContainer);
@@ -125,7 +125,7 @@ public class ItemCraftingMenu : landetor.Menu.IModal
 			}
 			// The shortfall is passed on as the count, so the next level's need is its cost times
 			// the shortfall.
-			AddMaterial (rcipie.components [0].item, itemAmountNeeded - itemAmountUserHas, rcipie.components [0].itemAmount, focusedItemId, stop, showProgress, false);
+			AddMaterial (recipe.components [0].item, itemAmountNeeded - itemAmountUserHas, recipe.components [0].itemAmount, focusedItemId, stop, showProgress, false);
 		}
 	}
 

@@ -30,7 +30,7 @@ namespace landetor
         private bool isDone;
         private static Loader loader;
         private static bool shouldLoad;
-        private static bool shouldLoad2;
+        private static bool emptySceneLoaded;
         private static readonly List<string> loadScenes = new List<string>();
         private readonly List<AsyncOperation> loadingOperations = new List<AsyncOperation>();
         private LoadingScreen loadingScreen;
@@ -125,12 +125,12 @@ namespace landetor
         {
             if (shouldLoad)
             {
-                if (shouldLoad2)
+                if (emptySceneLoaded)
                 {
                     isDone = false;
                     StartCoroutine(Load());
                     shouldLoad = false;
-                    shouldLoad2 = false;
+                    emptySceneLoaded = false;
                 }
                 else
                 {
@@ -140,7 +140,7 @@ namespace landetor
                         // Only once fully faded in is the scene swapped to "Empty", and loading
                         // begins on the next frame so the old scenes are unloaded first.
                         SceneManager.LoadScene("Empty");
-                        shouldLoad2 = true;
+                        emptySceneLoaded = true;
                     }
                     else
                     {

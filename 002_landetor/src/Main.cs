@@ -382,7 +382,7 @@ namespace landetor
 
 		/// <summary>
 		/// Throws away and rebuilds every per-level object in the same order as Start, instead of
-		/// reloading the scene. The round id and the old unit loot seed (held in oldBounty) are
+		/// reloading the scene. The round id and the old unit loot seed (held in oldUnitLootSeed) are
 		/// read first so that the new round can reuse them.
 		/// </summary>
 		public void RestartLevel()
@@ -390,7 +390,7 @@ namespace landetor
 		    gameViews.Destroy();
 			soundController.Destroy();
 			string oldGameRoundId = gameLogic.gameRoundValues.gameRoundId;
-			int oldBounty = gameLogic.gameRoundValues.unitLootSeed;
+			int oldUnitLootSeed = gameLogic.gameRoundValues.unitLootSeed;
 
             GameRoundValues oldGameRoundValues = gameLogic.gameRoundValues;
 
@@ -451,7 +451,7 @@ namespace landetor
 			else
 			{
 				ClearReplay();
-				StartLevel(SeedGenerator.GetSeed(), oldBounty, replay: false, cutScene: false, gameRoundId: oldGameRoundId);
+				StartLevel(SeedGenerator.GetSeed(), oldUnitLootSeed, replay: false, cutScene: false, gameRoundId: oldGameRoundId);
 			}
 			menuSystems.PostGameMenu.HideForward();
 			if (DelegateHelper.IsValidCallback(onLevelRestart))

@@ -32,12 +32,12 @@ public class MovieOverlay : MonoBehaviour
             {
                 // With a zero timeToBlack this branch never runs and the image goes straight to
                 // opaque.
-                float alfa = Mathf.Min(1f, timer / timeToBlack);
-                SetFullBlackAlfa(alfa);
+                float alpha = Mathf.Min(1f, timer / timeToBlack);
+                SetFullBlackAlpha(alpha);
             }
             else
             {
-                SetFullBlackAlfa(1);
+                SetFullBlackAlpha(1);
                 fadingtoBlack = false;
 
                 black = true;
@@ -48,23 +48,23 @@ public class MovieOverlay : MonoBehaviour
             
             if(timer < timeFromBlack)
             {
-                float alfa = Mathf.Max(0, 1 - timer / timeFromBlack);
-                SetFullBlackAlfa(alfa);
+                float alpha = Mathf.Max(0, 1 - timer / timeFromBlack);
+                SetFullBlackAlpha(alpha);
             }
             else
             {
                 fadingAway = false;
-                SetFullBlackAlfa(0);
+                SetFullBlackAlpha(0);
 
                 done = true;
             }
         }
     }
 
-    private void SetFullBlackAlfa(float alfa)
+    private void SetFullBlackAlpha(float alpha)
     {
         Color color = fullBlack.color;
-        color.a = alfa;
+        color.a = alpha;
         fullBlack.color = color;
     }
 

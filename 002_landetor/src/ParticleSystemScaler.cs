@@ -28,10 +28,10 @@ namespace landetor
             originalStartSize = particleSystem.startSize;
             originalStartSpeed = particleSystem.startSpeed;
 
-            Applyscale();
+            ApplyScale();
         }
 
-        void Applyscale()
+        void ApplyScale()
         {
             float newScale = transform.lossyScale.x * scale;
             particleSystem.startSize = originalStartSize * newScale;
@@ -45,7 +45,7 @@ namespace landetor
             if (transform.lossyScale.x * scale != previousScale)
             {
                 previousScale = transform.lossyScale.x * scale;
-                Applyscale();
+                ApplyScale();
             }
         }
     }

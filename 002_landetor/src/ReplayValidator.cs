@@ -22,7 +22,7 @@ namespace landetor
 		bool done;
 		int extraSteps;
 		int startTime;
-		int startTime2;
+		int validateStartTime;
 		GameEndData result;
 
 
@@ -68,7 +68,7 @@ namespace landetor
 
 		void Validate()
 		{
-			startTime2 = DateTime.Now.Second * 1000 + DateTime.Now.Millisecond;
+			validateStartTime = DateTime.Now.Second * 1000 + DateTime.Now.Millisecond;
 			// Steps until the game result is decided; once the replay has stopped or paused itself,
 			// at most 500 further steps are allowed so a replay that never decides a result still ends.
 			while (!done && extraSteps < 500)
@@ -100,7 +100,7 @@ namespace landetor
 		void Done()
 		{
 			int t = DateTime.Now.Second * 1000 + DateTime.Now.Millisecond;
-			TeltaRex.Core.Logging.SPLogger.LogDebug("Validate done (" + replayData.record.Count + " steps) in " + (t - startTime2) + "ms, plus initiation that took " + (startTime2 - startTime) + "ms");
+			TeltaRex.Core.Logging.SPLogger.LogDebug("Validate done (" + replayData.record.Count + " steps) in " + (t - validateStartTime) + "ms, plus initiation that took " + (validateStartTime - startTime) + "ms");
 			// A null result means the step limit ran out before any outcome was reported.
 			TeltaRex.Core.Logging.SPLogger.LogDebug("result: " + (result != null ? (result.IsVictory() ? "WIN" : "LOSS") : "UNFINISHED"));
 		}

@@ -192,13 +192,12 @@ namespace landetor.Controls
        
             if (levelEditorState.enabled)
             {
-                // Despite its name, this is the Shift key; it switches the delete, copy and paste
-                // keys from units to tiles.
-                bool control = UnityEngine.Input.GetKey(KeyCode.LeftShift) || UnityEngine.Input.GetKey(KeyCode.RightShift);
+                // Shift switches the delete, copy and paste keys from units to tiles.
+                bool shiftHeld = UnityEngine.Input.GetKey(KeyCode.LeftShift) || UnityEngine.Input.GetKey(KeyCode.RightShift);
 
                 if (UnityEngine.Input.GetKeyUp(KeyCode.Delete) || UnityEngine.Input.GetKeyUp(KeyCode.D))
                 {
-                    if (control)
+                    if (shiftHeld)
                     {
                         levelEditorState.RemoveSelectedTile();
                     }
@@ -244,7 +243,7 @@ namespace landetor.Controls
                 // on the press.
                 if (UnityEngine.Input.GetKeyDown(KeyCode.C))
                 {
-                    if (control)
+                    if (shiftHeld)
                     {
                         levelEditorState.CopyTile();
                     }
@@ -255,7 +254,7 @@ namespace landetor.Controls
                 }
                 if (UnityEngine.Input.GetKeyDown(KeyCode.V))
                 {
-                    if (control)
+                    if (shiftHeld)
                     {
                         levelEditorState.PasteTile();
                     }

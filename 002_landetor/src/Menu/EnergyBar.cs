@@ -17,7 +17,7 @@ namespace landetor.Menu
 		public Text energyText;
 		public Text timeText;
 
-		private int dummy = 0;
+		private int fixedStepCount = 0;
 		private UserProgression userProgression;
 
 		private bool manualEnergyOverride;
@@ -55,8 +55,8 @@ namespace landetor.Menu
 			{
 				// This counter only advances when there is no manual override, so the periodic
 				// refresh pauses during a count-up.
-				dummy++;
-				if (dummy % 60 == 0)
+				fixedStepCount++;
+				if (fixedStepCount % 60 == 0)
 				{
 					TimeSpan time = userProgression.userProgressionData.energyStatus.TimeUntilNextEnergy(TimeManager.CurrentClientTimeUtc());
 					timeText.text = String.Format("{0:0}:{1:00}", time.Minutes, time.Seconds);

@@ -195,12 +195,12 @@ namespace landetor.Menu
                         {
                             // Only offered while the player has never equipped a rune, so these
                             // prompts act as first-time guidance.
-                            foreach (var pair2 in unlockedUnits)
+                            foreach (var unlockedUnit in unlockedUnits)
                             {
-                                UnitType unitType = unitDatabase.GetUnitType(pair2.Key);
+                                UnitType unitType = unitDatabase.GetUnitType(unlockedUnit.Key);
                                 if( unitType == null )
                                 {
-                                    TeltaRex.Core.Logging.SPLogger.LogWarning("Unit with key id " + pair2.Key + " not found.");
+                                    TeltaRex.Core.Logging.SPLogger.LogWarning("Unit with key id " + unlockedUnit.Key + " not found.");
                                     continue;
                                 }
 
@@ -209,7 +209,7 @@ namespace landetor.Menu
                                 // Rune slot indices run across all ranks, so the offset adds the
                                 // slot counts of every lower rank to find the index in
                                 // filledRuneSlots.
-                                int rank = pair2.Value.rank;
+                                int rank = unlockedUnit.Value.rank;
                                 int rankIndexOffset = 0;
                                 for(int r = 0; r < unitType.gemTable.ranks.Count; ++r)
                                 {
@@ -222,7 +222,7 @@ namespace landetor.Menu
                                             {
                                                 // Points the player to the first unit whose matching
                                                 // rune slot in its current rank is still empty.
-                                                if (!pair2.Value.filledRuneSlots.Contains(rankIndexOffset + i))
+                                                if (!unlockedUnit.Value.filledRuneSlots.Contains(rankIndexOffset + i))
                                                 {
                                                     gotoUnitProfile = unitType;
                                                     return item;
@@ -248,24 +248,24 @@ namespace landetor.Menu
                             var runeData = statueItem.GetRuneData();
                             if (statueData != null)
                             {
-                                foreach (var pair2 in unlockedUnits )
+                                foreach (var unlockedUnit in unlockedUnits )
                                 {
-                                    UnitType unitType = unitDatabase.GetUnitType(pair2.Key);
+                                    UnitType unitType = unitDatabase.GetUnitType(unlockedUnit.Key);
                                     if (unitType == null)
                                     {
-                                        TeltaRex.Core.Logging.SPLogger.LogWarning("Unit with key id " + pair2.Key + " not found.");
+                                        TeltaRex.Core.Logging.SPLogger.LogWarning("Unit with key id " + unlockedUnit.Key + " not found.");
                                         continue;
                                     }
-                                    int rank = pair2.Value.rank;
+                                    int rank = unlockedUnit.Value.rank;
                                     var stats = UnitCalculator.GetSpawnStats(unitType, landetor.GameLogic.Board.Unit.UnitForm.Column);
                                     // Check stat requirements
                                     bool validAttackBonus = (runeData == null || runeData.stats.attackBonus.growth == 0 || stats.attackDelay > 0);
                                     // A spell power bonus needs at least rank 1.
-                                    bool validSpellPowerBonus = (runeData == null || runeData.stats.attackBonus.spellPower == 0 || ( pair2.Value.rank >= 1));
+                                    bool validSpellPowerBonus = (runeData == null || runeData.stats.attackBonus.spellPower == 0 || ( unlockedUnit.Value.rank >= 1));
 
                                     // requiresRank is compared with rank plus one, so a unit at
                                     // rank 0 meets a requirement of 1.
-                                    if ( pair2.Value.IsValidStatueSlot(statueData.slot) && statueData.requiresRank <= rank + 1 && validAttackBonus && validSpellPowerBonus)
+                                    if ( unlockedUnit.Value.IsValidStatueSlot(statueData.slot) && statueData.requiresRank <= rank + 1 && validAttackBonus && validSpellPowerBonus)
                                     {
                                         gotoUnitProfile = unitType;
                                         return item;

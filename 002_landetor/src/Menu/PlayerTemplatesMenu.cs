@@ -206,21 +206,21 @@ namespace landetor.Menu {
           return null;
         }
       }
-      var element2 = RenderUtil.InstantiatePrefab<PlayerTemplateElement>(elementPrefab, grid.transform, -1);
-      element2.playerTemplateId.text = playerTemplateId;
-      element2.description.text = description;
-      element2.level.text = "LVL " + level;
-      element2.SetSelect(false);
-      element2.button.onClick.AddListener(() => {
+      var newElement = RenderUtil.InstantiatePrefab<PlayerTemplateElement>(elementPrefab, grid.transform, -1);
+      newElement.playerTemplateId.text = playerTemplateId;
+      newElement.description.text = description;
+      newElement.level.text = "LVL " + level;
+      newElement.SetSelect(false);
+      newElement.button.onClick.AddListener(() => {
         if (selectedElement) {
           selectedElement.SetSelect(false);
         }
-        Select(element2);
+        Select(newElement);
       });
 
-      elements.Add(element2);
+      elements.Add(newElement);
 
-      return element2;
+      return newElement;
     }
   }
 }

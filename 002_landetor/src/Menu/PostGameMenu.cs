@@ -102,34 +102,34 @@ namespace landetor.Menu
 
                 // Reward and kill loot are merged by item id so each item gets a single icon with
                 // the summed amount.
-                var phatDreamTeamLoot = new Dictionary<string, ItemAmount>();
+                var lootById = new Dictionary<string, ItemAmount>();
                 if(result != null)
-                    foreach (var loottt in result.everything.items)
+                    foreach (var rewardItem in result.everything.items)
                     {
-                        if (phatDreamTeamLoot.ContainsKey(loottt.item.id))
+                        if (lootById.ContainsKey(rewardItem.item.id))
                         {
                             // Adds into the stored ItemAmount object itself, so the first instance
                             // of each id seen is mutated.
-                            phatDreamTeamLoot[loottt.item.id].amount += loottt.amount;
+                            lootById[rewardItem.item.id].amount += rewardItem.amount;
                         }else
                         {
-                            phatDreamTeamLoot.Add(loottt.item.id, loottt);
+                            lootById.Add(rewardItem.item.id, rewardItem);
                         }
                     }
 
                 foreach (var item in gameEndData.enemiesKilledLoot.items)
                 {
-                    if(phatDreamTeamLoot.ContainsKey(item.item.id))
+                    if(lootById.ContainsKey(item.item.id))
                     {
-                        phatDreamTeamLoot[item.item.id].amount += item.amount;
+                        lootById[item.item.id].amount += item.amount;
                     }else
                     {
-                        phatDreamTeamLoot.Add(item.item.id, item);
+                        lootById.Add(item.item.id, item);
                     }
                 }
-                foreach (var phatAhhhhLoot in phatDreamTeamLoot.Values)
+                foreach (var itemAmount in lootById.Values)
                 {
-                    AddLootObject(phatAhhhhLoot);
+                    AddLootObject(itemAmount);
                 }
 
                 var effect = Globals.Get().soundSetup.starScreenWinJingle;
@@ -184,11 +184,11 @@ namespace landetor.Menu
             SetSortingLayer();
         }
 
-        private void AddLootObject(ItemAmount phatLoot)
+        private void AddLootObject(ItemAmount itemAmount)
         {
-            var item = Globals.Get().itemDatabase.GetItem(phatLoot.item.id);
+            var item = Globals.Get().itemDatabase.GetItem(itemAmount.item.id);
             var lootObject = RenderUtil.InstantiatePrefab<ItemIcon>( Globals.Get().menuSetup.icon, loot.transform );
-            lootObject.Init(item, menuSetup, useFrame : true, amount : phatLoot.amount);
+            lootObject.Init(item, menuSetup, useFrame : true, amount : itemAmount.amount);
             lootObject.InitItemCard(Globals.Get().menuSystems.ItemCardPopup);
             // Creature stones get a red-dot marker.
             if( item.category == ItemCategory.CreatureStone )

@@ -718,25 +718,25 @@ namespace landetor.Menu
       // The paid reset is only offered inside an active slot with no raids left. Outside a slot
       // the timer only counts down to the next slot.
       var raidButtonRed = inSlot && outOfRaids;
-      var raidRaidActive = locationRaidable && (outOfRaids || !inSlot);
+      var raidOnCooldown = locationRaidable && (outOfRaids || !inSlot);
       var waiting = WaitingForPlay();
 
       // While raiding is on cooldown the play button stays clickable, so a normal play remains
       // possible.
-      playButton.SetInteractable(raidRaidActive || (cheatAllowedToPlayOfflineOrOnline && !waiting));
+      playButton.SetInteractable(raidOnCooldown || (cheatAllowedToPlayOfflineOrOnline && !waiting));
       playButton.EnableSpinner(needsConnection && waitingForStart);
-      playButton.ShowNoConnection(needsConnection && allowedToPlay && !raidRaidActive && !waiting);
+      playButton.ShowNoConnection(needsConnection && allowedToPlay && !raidOnCooldown && !waiting);
 
       this.raidGroupGraphics.enabled = locationRaidable;
       raidGroup.gameObject.SetActive(locationRaidable);
 
-      raidGroupFade.gameObject.SetActive(raidRaidActive);
+      raidGroupFade.gameObject.SetActive(raidOnCooldown);
       raidButton.gameObject.SetActive(locationRaidable);
-      raidButton.SetInteractable(raidRaidActive || (allowedToPlayOfflineOrOnline && !waiting));
+      raidButton.SetInteractable(raidOnCooldown || (allowedToPlayOfflineOrOnline && !waiting));
       raidButton.EnableSpinner(waitingForRaid);
-      raidButton.ShowNoConnection(noInternetConnection && allowedToPlay && locationRaidable && !raidRaidActive && !waiting);
+      raidButton.ShowNoConnection(noInternetConnection && allowedToPlay && locationRaidable && !raidOnCooldown && !waiting);
 
-      raidTimerButton.gameObject.SetActive(raidRaidActive);
+      raidTimerButton.gameObject.SetActive(raidOnCooldown);
       raidTimerButton.SetInteractable(raidButtonRed);
       raidTimerButton.EnableSpinner(waitingForRaidRestart && !this.restartRaidPopup.activeSelf);
       restartRaidButton.SetInteractable(!noInternetConnection && raidButtonRed);

@@ -163,10 +163,10 @@ namespace landetor.Menu {
          for(int i = 0; i < publicReplayManager.GetReplayHeaders().Count; i++) {
             // A per-iteration copy, so each click handler keeps its own index rather than the
             // final loop value.
-            int myInt = i;
+            int replayIndex = i;
 
             Button button = RenderUtil.InstantiatePrefab<Button>(elementPrefab, grid.transform, -1);
-            button.onClick.AddListener(() => OnItemClicked(myInt));
+            button.onClick.AddListener(() => OnItemClicked(replayIndex));
 
             entries.Add(button.gameObject);
             Text text = button.gameObject.GetComponentInChildren<Text>();

@@ -21,7 +21,7 @@ namespace landetor.Menu
 		/// <summary>
 		/// Releasing a slow drag reopens only if more than 90% open; otherwise it closes.
 		/// </summary>
-		private float closeOnReleaseThreshold1 = 0.1f;
+		private float closeOnReleaseThreshold = 0.1f;
 
 		private AnimationCurve openCurve, closeCurve;
 
@@ -146,7 +146,7 @@ namespace landetor.Menu
 				}
 				else {
 					velocity = 0;
-					if (openFraction > 1 - closeOnReleaseThreshold1) {
+					if (openFraction > 1 - closeOnReleaseThreshold) {
 						Open();
 					} else {
 						Close();

@@ -216,7 +216,7 @@ namespace landetor.Menu
             // summon button rendering
             if (summonButton)
             {
-                // Saved as one end of the summon button's pulsing colour in Update2.
+                // Saved as one end of the summon button's pulsing colour in UpdateLiveVisuals.
                 initialSummonButtonColor = summonButton.colors.normalColor;
             }
 
@@ -228,9 +228,9 @@ namespace landetor.Menu
                 progressBar.SetActive(true);
             }
 
-            // Runs one Update2 pass immediately, so stamina, pulse and model scale are correct
+            // Runs one UpdateLiveVisuals pass immediately, so stamina, pulse and model scale are correct
             // before the first frame.
-            Update2();
+            UpdateLiveVisuals();
             UpdateRarity();
         }
 
@@ -453,14 +453,14 @@ namespace landetor.Menu
         // On-going updates
         public void Update()
         {
-            Update2();
+            UpdateLiveVisuals();
         }
 
         /***********************
         * Logic
         ***********************/
 
-        private void Update2()
+        private void UpdateLiveVisuals()
         {
             if (staminaText)
             {

@@ -654,10 +654,10 @@ namespace landetor.Menu {
             if (unitProgress != null && unitProgress.trainStart != null) {
                 TimeSpan timeLeft =
                     GetTrainingTimeLeft(unitProgress, TimeManager.CurrentClientTimeUtc());
-                int dollarsForMinute = 200;
+                int goldPerMinute = 200;
 
 
-                return ((timeLeft.Days * 24 + timeLeft.Hours) * 60 + timeLeft.Minutes + 1) * dollarsForMinute;
+                return ((timeLeft.Days * 24 + timeLeft.Hours) * 60 + timeLeft.Minutes + 1) * goldPerMinute;
             }
             else {
                 return 0;

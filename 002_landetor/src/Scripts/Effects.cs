@@ -143,7 +143,7 @@ namespace landetor.Scripts
             EffectTriggeredData data = effectsPlayer.GenerateDebugData(name, gameObject);
 
             bool success;
-            EffectsPlayer.ActiveEffect effect = effectsPlayer.PlayEffect2(name, parameters, effects, false, Color.white, data, gameObject, out success);
+            EffectsPlayer.ActiveEffect effect = effectsPlayer.PlayEffectsNamed(name, parameters, effects, false, Color.white, data, gameObject, out success);
 
             // The own list is tried first, then packages from last to first until one plays the
             // name, so later packages win. Null packages are skipped.
@@ -151,7 +151,7 @@ namespace landetor.Scripts
             {
                 if (effectPackages[i].package)
                 {
-                    effect = effectsPlayer.PlayEffect2(name, parameters, effectPackages[i].package.effects, effectPackages[i].overrideColor, effectPackages[i].overrideColorColor, data, gameObject, out  success);
+                    effect = effectsPlayer.PlayEffectsNamed(name, parameters, effectPackages[i].package.effects, effectPackages[i].overrideColor, effectPackages[i].overrideColorColor, data, gameObject, out  success);
                 }
             }
 

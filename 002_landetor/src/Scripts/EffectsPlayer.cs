@@ -80,13 +80,13 @@ namespace landetor.Scripts
 					{
 						// The search starts at the parent so sibling transforms can be found. The
 						// first transform with a matching name wins.
-						Transform transform2 = ((!transform.parent) ? transform : transform.parent);
-						Transform[] componentsInChildren = transform2.GetComponentsInChildren<Transform>();
-						for (int k = 0; k < componentsInChildren.Length; k++)
+						Transform searchRoot = ((!transform.parent) ? transform : transform.parent);
+						Transform[] candidates = searchRoot.GetComponentsInChildren<Transform>();
+						for (int k = 0; k < candidates.Length; k++)
 						{
-							if (componentsInChildren[k].name == effectComponent.locatorId)
+							if (candidates[k].name == effectComponent.locatorId)
 							{
-								effectComponent.locator = componentsInChildren[k];
+								effectComponent.locator = candidates[k];
 								break;
 							}
 						}
@@ -105,8 +105,8 @@ namespace landetor.Scripts
 		{
 			if ((bool)gameObject)
 			{
-				Effects[] componentsInChildren = gameObject.GetComponentsInChildren<Effects>();
-				foreach (Effects effects in componentsInChildren)
+				Effects[] effectsComponents = gameObject.GetComponentsInChildren<Effects>();
+				foreach (Effects effects in effectsComponents)
 				{
 					effects.PlayEffect(name);
 				}
@@ -126,7 +126,7 @@ namespace landetor.Scripts
 		/// the last one played, or null if none played. didPlayWithOverride is set if any played
 		/// effect has overrides.
 		/// </summary>
-		public ActiveEffect PlayEffect2(string name, Effects.PlayEffectParameters parameters, List<Effect> effects, bool overrideColor, Color overrideColorColor, EffectTriggeredData debugData, GameObject gameObject, out bool didPlayWithOverride)
+		public ActiveEffect PlayEffectsNamed(string name, Effects.PlayEffectParameters parameters, List<Effect> effects, bool overrideColor, Color overrideColorColor, EffectTriggeredData debugData, GameObject gameObject, out bool didPlayWithOverride)
 		{
 			didPlayWithOverride = false;
 			ActiveEffect result = null;
@@ -249,16 +249,16 @@ namespace landetor.Scripts
 					GameObject gameObject = activeEffect.components[j];
 					if ((bool)gameObject)
 					{
-						ParticleSystem[] componentsInChildren = gameObject.GetComponentsInChildren<ParticleSystem>();
-						for (int k = 0; componentsInChildren != null && k < componentsInChildren.Length; k++)
+						ParticleSystem[] particleSystems = gameObject.GetComponentsInChildren<ParticleSystem>();
+						for (int k = 0; particleSystems != null && k < particleSystems.Length; k++)
 						{
-							ParticleSystem.EmissionModule emission = componentsInChildren[k].emission;
+							ParticleSystem.EmissionModule emission = particleSystems[k].emission;
 							emission.enabled = false;
 						}
-						AudioSource[] componentsInChildren2 = gameObject.GetComponentsInChildren<AudioSource>();
-						for (int l = 0; componentsInChildren2 != null && l < componentsInChildren2.Length; l++)
+						AudioSource[] audioSources = gameObject.GetComponentsInChildren<AudioSource>();
+						for (int l = 0; audioSources != null && l < audioSources.Length; l++)
 						{
-							componentsInChildren2[l].Stop();
+							audioSources[l].Stop();
 						}
 					}
 				}
@@ -274,10 +274,10 @@ namespace landetor.Scripts
 		/// </summary>
 		private static GameObject PlayEffectComponent(EffectComponent component, Transform transform, Effects.PlayEffectParameters parameters, bool overrideColor, Color overrideColorColor)
 		{
-			Transform transform2 = transform;
+			Transform anchor = transform;
 			if ((bool)component.locator)
 			{
-				transform2 = component.locator;
+				anchor = component.locator;
 			}
 			if (component.effect == null)
 			{
@@ -298,11 +298,11 @@ namespace landetor.Scripts
 				// A non-unit scale wraps the instance in a uniformly scaled container, and
 				// KillWhenNoChildren removes the container once the effect is gone. For example,
 				// scale 2 gives a container localScale of (2,2,2).
-				GameObject gameObject2 = new GameObject("ScaleContainer");
-				gameObject2.AddComponent<KillWhenNoChildren>();
-				gameObject.transform.SetParent(gameObject2.transform, false);
-				gameObject = gameObject2;
-				gameObject2.transform.localScale = new Vector3(component.scale, component.scale, component.scale);
+				GameObject scaleContainer = new GameObject("ScaleContainer");
+				scaleContainer.AddComponent<KillWhenNoChildren>();
+				gameObject.transform.SetParent(scaleContainer.transform, false);
+				gameObject = scaleContainer;
+				scaleContainer.transform.localScale = new Vector3(component.scale, component.scale, component.scale);
 			}
 			// The prefab's own local offset and rotation are captured first and reapplied relative
 			// to the locator or target.
@@ -316,9 +316,9 @@ namespace landetor.Scripts
 			}
 			else
 			{
-				gameObject.transform.position = transform2.position;
+				gameObject.transform.position = anchor.position;
 				gameObject.transform.localPosition += localPosition;
-				gameObject.transform.rotation = transform2.rotation;
+				gameObject.transform.rotation = anchor.rotation;
 				gameObject.transform.localRotation *= localRotation;
 			}
 			// A world position replaces the placement above. locatorOverridesY takes only the
@@ -327,7 +327,7 @@ namespace landetor.Scripts
 			{
 				if (parameters.locatorOverridesY && (bool)component.locator)
 				{
-					parameters.worldPos.y = transform2.position.y;
+					parameters.worldPos.y = anchor.position.y;
 				}
 				gameObject.transform.position = parameters.worldPos;
 			}

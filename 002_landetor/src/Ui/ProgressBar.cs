@@ -33,10 +33,10 @@ namespace landetor.Ui {
             previousProgress = maxProgress;
         }
 
-        public void SetHighlight(bool hightlight)
+        public void SetHighlight(bool highlight)
         {
             if (fullHighlight) {
-                fullHighlight.SetActive(hightlight);
+                fullHighlight.SetActive(highlight);
             }
         }
 
