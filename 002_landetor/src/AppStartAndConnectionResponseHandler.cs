@@ -34,7 +34,7 @@ namespace landetor
 			if (error != null) {
 				// Only "no_such_user" is acted on; other connect errors are ignored. The local
 				// user is reset before the popup asks for a restart.
-				if (error.ErrorCode == "no_such_user") {
+				if (error.ErrorCode == TeltaRex.Client.API.ErrorCodes.no_such_user) {
 					CreateNewUser();
 					menuSystems.MessagePopup.Show("That user does not exist. You will need to restart the game.");
 				}
@@ -56,7 +56,7 @@ namespace landetor
 			// An error takes precedence over any message. Only a missing universe version is
 			// surfaced, as a dev notification shown for 10 seconds.
 			if (error != null) {
-				if (error.ErrorCode == "missing_universe_version")
+				if (error.ErrorCode == TeltaRex.Client.API.ErrorCodes.missing_universe_version)
 					menuSystems.NotificationView.ShowDevErrorNotification("THE UNIVERSE DATA HAS CHANGES WHICH ARE NOT YET UPLOADED TO THE SERVER", 10.0f);
 			}
 			else if (message != null) {

@@ -455,9 +455,9 @@ namespace TeltaRex.Client.API
             userManager.Debug_UploadAllLogFilesInDirectory(directoryPath, logMetadata);
         }
 
-        public void Debug_UploadStringToLogService(string daString, LogMetadata logMetadata)
+        public void Debug_UploadStringToLogService(string logText, LogMetadata logMetadata)
         {
-            userManager.Debug_UploadStringToLogService(daString, logMetadata);
+            userManager.Debug_UploadStringToLogService(logText, logMetadata);
         }
 
         public string GetUniverseHash()

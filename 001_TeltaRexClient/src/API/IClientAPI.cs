@@ -48,7 +48,7 @@ namespace TeltaRex.Client.API
         string Debug_GetClientSecret();
         void Debug_RegisterNewUser();
         void Debug_UploadAllFilesInDirectory(string directoryPath, LogMetadata logMetadata);
-        void Debug_UploadStringToLogService(string daString, LogMetadata logMetadata);
+        void Debug_UploadStringToLogService(string logText, LogMetadata logMetadata);
         string GetUniverseHash();
         void Debug_LogOut();
         void Debug_TestTimeout();

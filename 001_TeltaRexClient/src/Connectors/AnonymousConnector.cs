@@ -17,7 +17,7 @@ namespace TeltaRex.Client.Connectors
         /// <summary>
         /// Starts as a no-op so invoking it never fails when no caller has subscribed.
         /// </summary>
-        public ConnectCompleted onConnectCompleted = (s, n) => { };
+        public ConnectCompleted onConnectCompleted = (userId, error) => { };
 
         private readonly UserServiceClient userServiceClient;
         private readonly IClientSaveData clientSaveData;
@@ -63,10 +63,10 @@ namespace TeltaRex.Client.Connectors
         /// Callback when the connect is completed. If the user is restored, userId is available
         /// </summary>
         /// <param name="userId">The userId which we return which will be used for subsequent calls</param>
-        /// <param name="password">The secret key for the client</param>
+        /// <param name="clientSecret">The secret key for the client</param>
         /// <param name="sessionId">The session id</param>
         /// <param name="error">Error object</param>
-        private void OnConnect(string userId, string password, string sessionId, Error error)
+        private void OnConnect(string userId, string clientSecret, string sessionId, Error error)
         {
             if(error == null)
             {
@@ -75,7 +75,7 @@ namespace TeltaRex.Client.Connectors
                 SessionHandler.SessionId = sessionId;
                 // Saved in memory first and written by Save only after all fields are set, keeping
                 // id, secret and type together.
-                clientSaveData.GetUserData().clientSecret = password;
+                clientSaveData.GetUserData().clientSecret = clientSecret;
                 clientSaveData.GetUserData().userId = userId;
                 clientSaveData.GetUserData().userType = UserType.Anonymous;
                 clientSaveData.Save();

@@ -14,7 +14,7 @@ namespace TeltaRex.Client.Connectors
         /// <summary>
         /// Starts as a no-op so invoking it never fails without a subscriber.
         /// </summary>
-        public ConnectCompleted onConnectCompleted = (string n, Error s) => { };
+        public ConnectCompleted onConnectCompleted = (userId, error) => { };
 
         private readonly UserServiceClient userServiceClient;
         private readonly IClientSaveData clientSaveData;

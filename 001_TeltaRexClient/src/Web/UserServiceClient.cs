@@ -17,7 +17,7 @@ namespace TeltaRex.Client.Web
     {
         public delegate void AppStartCompleted(string status, string customMessage, string serverTimeMillis, string serverVersion, Error error = null);
 
-        public delegate void ConnectCompleted(string userId, string password, string sessionId, Error error = null);
+        public delegate void ConnectCompleted(string userId, string clientSecret, string sessionId, Error error = null);
 
         public delegate void FacebookConnectCompleted(string serverUserId, string sessionId, Error error = null);
 
@@ -25,7 +25,7 @@ namespace TeltaRex.Client.Web
 
         public delegate void PgRegisterUserCompleted(string username, string password, string sessionId, string serverUserId, Error error = null);
 
-        public delegate void RegisterNewUserCompleted(string userId, string password, string sessionId, Error error = null);
+        public delegate void RegisterNewUserCompleted(string userId, string clientSecret, string sessionId, Error error = null);
 
         private readonly PlayerEventSender playerEventSender;
         /// <summary>
@@ -33,11 +33,11 @@ namespace TeltaRex.Client.Web
         /// was assigned.
         /// </summary>
         public AppStartCompleted onAppStartCompleted = (status, customMessage, serverTimeMillis, serverVersion, error) => { };
-        public ConnectCompleted onConnectCompleted = (userId, password, sessionId, error) => { };
+        public ConnectCompleted onConnectCompleted = (userId, clientSecret, sessionId, error) => { };
         public FacebookConnectCompleted onFacebookConnectCompleted = (serverUserId, sessionId, error) => { };
         public PgConnectCompleted onPgConnectCompleted = (userId, username, password, sessionId, error) => { };
         public PgRegisterUserCompleted onPgRegisterUserCompleted = (username, password, sessionId, serverUserId, error) => { };
-        public RegisterNewUserCompleted onRegisterNewUserCompleted = (userId, password, sessionId, error) => { };
+        public RegisterNewUserCompleted onRegisterNewUserCompleted = (userId, clientSecret, sessionId, error) => { };
 
 
         private readonly ServiceEndpointData serviceEndpointData;
@@ -91,9 +91,9 @@ namespace TeltaRex.Client.Web
         /// The body goes out as text/plain with the admin basic auth header, and request logging is
         /// skipped so the log text is not echoed into the log.
         /// </summary>
-        public void UploadLogToServer(string theString, string userId)
+        public void UploadLogToServer(string logText, string userId)
         {
-            var www = WwwWebHelper.Post($"{serviceEndpointData.LogService}/storeClientLog/userId/{userId}", theString,
+            var www = WwwWebHelper.Post($"{serviceEndpointData.LogService}/storeClientLog/userId/{userId}", logText,
                 WwwWebHelper.GetAdminBasicAuthHeader(), "text/plain", true);
             // Allows 60 seconds because a log upload can be far larger than the other requests.
             webSender.CallWwwWithTimeout(www, OnFileUploaded, 60000);

@@ -148,7 +148,7 @@ namespace TeltaRex.Client.Web
 
         private static Error UnreadableError(string wwwError)
         {
-            return new Error("unreadable_error",
+            return new Error(API.ErrorCodes.unreadable_error,
                 "Failed to parse error from response: " + (wwwError ?? ""));
         }
 

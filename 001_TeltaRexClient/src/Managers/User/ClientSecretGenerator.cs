@@ -3,8 +3,8 @@ using TeltaRex.Core;
 namespace TeltaRex.Client.Managers.User
 {
     /// <summary>
-    /// Client secrets are plain generated ids; OnRegister later stores the server's returned
-    /// password as the secret, not this value.
+    /// Client secrets are plain generated ids; OnRegister stores this value, passed back with
+    /// the register reply, as the secret.
     /// </summary>
     public static class ClientSecretGenerator
     {

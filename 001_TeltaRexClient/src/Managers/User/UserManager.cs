@@ -320,7 +320,7 @@ namespace TeltaRex.Client.Managers.User
             if (state == State.Init)
             {
                 state = State.AppStart;
-                userServiceClient.AppStart("Landetor", "0.0.9", DeviceData.GetOs(), DeviceData.GetModel(),
+                userServiceClient.AppStart(DeviceData.appId, DeviceData.apiVersion, DeviceData.GetOs(), DeviceData.GetModel(),
                     DeviceData.GetDeviceName(), DeviceData.GetLocale(),
                     clientSaveData.GetUserData().userId, gameVersion, universeHash,
                     DeviceData.GetDeviceId());
@@ -370,22 +370,22 @@ namespace TeltaRex.Client.Managers.User
 
         private void DoRegisterUser()
         {
-            // A new secret is generated on every attempt; only the server's returned password is
-            // kept.
+            // A new secret is generated on every attempt; only the one sent with the attempt that
+            // succeeds is kept.
             state = State.RegisteringNewUser;
             userServiceClient.RegisterNewUser(ClientSecretGenerator.GenerateClientSecret(),
                 DeviceData.GetDeviceDataInfoForTracking());
         }
 
-        private void OnRegister(string userId, string password, string sessionId, Error error)
+        private void OnRegister(string userId, string clientSecret, string sessionId, Error error)
         {
             if (error == null)
             {
                 registerRetryTracker.ResetRetryCount();
                 SessionHandler.SessionId = sessionId;
-                // The server's returned password becomes the client secret and is saved with the
-                // new user id before Connected is set.
-                clientSaveData.GetUserData().clientSecret = password;
+                // The secret sent with the request is saved with the new user id before Connected
+                // is set.
+                clientSaveData.GetUserData().clientSecret = clientSecret;
                 clientSaveData.GetUserData().userId = userId;
                 clientSaveData.GetUserData().userType = UserType.Anonymous;
                 clientSaveData.GetUserData().pgUsername = null;
@@ -498,10 +498,10 @@ namespace TeltaRex.Client.Managers.User
 
         }
 
-        public void Debug_UploadStringToLogService(string daString, LogMetadata logMetadata)
+        public void Debug_UploadStringToLogService(string logText, LogMetadata logMetadata)
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder(logMetadata.ToLogHeaderFormat()).AppendLine();
-            sb.AppendLine(daString);
+            sb.AppendLine(logText);
             userServiceClient.UploadLogToServer(sb.ToString(), clientSaveData.GetUserData().userId);
         }
     }

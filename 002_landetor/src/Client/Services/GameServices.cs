@@ -254,9 +254,9 @@ namespace landetor.Client.Services
             clientApi.Debug_UploadAllFilesInDirectory(directoryPath, logMetadata);
         }
 
-        public void Debug_UploadStringToLogService(string theString, LogMetadata logMetadata)
+        public void Debug_UploadStringToLogService(string logText, LogMetadata logMetadata)
         {
-            clientApi.Debug_UploadStringToLogService(theString, logMetadata);
+            clientApi.Debug_UploadStringToLogService(logText, logMetadata);
         }
         
         /// <summary>
