@@ -25,7 +25,7 @@ public class InstantiatePrefabAnimatorState : MonoBehaviour
 
 	private void ClonePrefab()
 	{
-		GameObject gameObject = (GameObject)Object.Instantiate(prefab, base.transform.position, base.transform.rotation);
+		GameObject gameObject = Object.Instantiate(prefab, base.transform.position, base.transform.rotation);
 		gameObject.transform.parent = base.transform;
 	}
 }

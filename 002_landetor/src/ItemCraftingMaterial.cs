@@ -123,8 +123,7 @@ public class ItemCraftingMaterial : MonoBehaviour
             }
 
 
-            float fill = progress;
-            expandedProgressBar.fillAmount = fill;
+            expandedProgressBar.fillAmount = progress;
             expandedProgressText.text = progressText;
                 expandedProgressGroup.gameObject.SetActive(showProgress);
         }
@@ -153,8 +152,7 @@ public class ItemCraftingMaterial : MonoBehaviour
                 smallContainer.GetComponent<Button>().interactable = false;
             }
 
-            float fill = progress;
-            smallProgressBar.fillAmount = fill;
+            smallProgressBar.fillAmount = progress;
             smallProgressText.text = progressText;
             smallProgressGroup.gameObject.SetActive(showProgress);
         }

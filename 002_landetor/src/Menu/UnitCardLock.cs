@@ -97,7 +97,7 @@ namespace landetor.Menu
             // in that case.
             if (this.shardsProgress && numStonesNeeded > 0)
             {
-                this.shardsProgress.fillAmount = (float)numStones / (float)numStonesNeeded;
+                this.shardsProgress.fillAmount = numStones / (float)numStonesNeeded;
             }
 
             if (this.shardsProgressEffectRoot && numStonesNeeded > 0)

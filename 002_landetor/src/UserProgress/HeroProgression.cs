@@ -128,8 +128,7 @@ namespace landetor.UserProgress
         public HeroStats GetHeroStats()
 		{
 			int level = GetPlayerLevel();
-			HeroStats stats = new HeroStats(level, universe.playerLevelStatsTable.GetStats(level));
-			return stats;
+			return new HeroStats(level, universe.playerLevelStatsTable.GetStats(level));
 		}
 
 		public bool ApplyEquipment(Item item)

@@ -242,8 +242,7 @@ namespace landetor.UserProgress
 		{
 			// The same seed always gives the same loot, so the seed decides the result.
 			landetor.Game.Loot.LootCalculator calculator = new landetor.Game.Loot.LootCalculator(lootSeed);
-			landetor.Game.Loot.LootRewardResult loot = calculator.GenerateLoot(lootReward);
-			return loot;
+			return calculator.GenerateLoot(lootReward);
 		}
 	}
 }

@@ -98,9 +98,7 @@ namespace TeltaRex.Client.Managers.Universe
                 return "";
             }
             
-            var universe = SaveLoad.LoadOrGetDefaultString(GetFilename(latestVersion));
-            
-            return universe;
+            return SaveLoad.LoadOrGetDefaultString(GetFilename(latestVersion));
         }
     }
 }

@@ -331,8 +331,7 @@ namespace landetor.Client.ResponseProcessing
 
         private bool CheckForUnitProgressDiscrepency(landetor.Client.DTO.Common.UnitsDto serverUnitProgress, Dictionary<string, UnitProgress> localUnitProgress)
         {
-            var foundDiscrepency = false;
-            return foundDiscrepency;
+            return false;
         }
 
         /// <summary>

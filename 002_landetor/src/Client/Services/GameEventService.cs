@@ -401,8 +401,7 @@ namespace landetor.Client.Services
                 }
             }
 
-            var lootDataDto = new LootDataDto(offlineRewardSeed, lootEvents);
-            return lootDataDto;
+            return new LootDataDto(offlineRewardSeed, lootEvents);
         }
 
         public delegate void FailLocationCompleted(GameEventFailure gameEventFailure);

@@ -78,7 +78,7 @@ namespace landetor.Game.Board
 
             for (int i = 0; i < board.unitGrid.size.x; i++)
             {
-                WaveItem hint = (WaveItem)hints.GetBaselineHint(i);
+                WaveItem hint = hints.GetBaselineHint(i);
                 UnitType currentUnit = hint != null ? hint.unitType : null;
                 int turn = hints.GetHintTurns(i);
 

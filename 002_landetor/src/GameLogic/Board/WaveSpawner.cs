@@ -710,7 +710,7 @@ namespace landetor.GameLogic.Board
 		private int PickRandomColumn(Board board, double[] columnSpawnWeights, double totalWeights)
 		{
 			//pick random column (use column weights for better distribution)
-			var randomWeight = ((MersenneTwister)board.GetGameRandom()).NextDouble() * totalWeights;
+			var randomWeight = board.GetGameRandom().NextDouble() * totalWeights;
 			double columnWeightSum = 0;
 			int column = 0;
 			while (column < board.unitGrid.size.x)

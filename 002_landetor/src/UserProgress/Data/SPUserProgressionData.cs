@@ -173,8 +173,7 @@ namespace landetor.UserProgress.Data
 												  timeBetweenEnergyTicksInMillis;
 			var millisecondsUntilNextEnergyTick = (timeBetweenEnergyTicksInMillis + millisecondsSinceLastEnergyTick) % timeBetweenEnergyTicksInMillis;
 
-			// TimeSpan ticks are 100 ns, so ms times 10000.
-			return new TimeSpan(millisecondsUntilNextEnergyTick * 10000);
+			return new TimeSpan(millisecondsUntilNextEnergyTick * TimeSpan.TicksPerMillisecond);
 		}
 
 		public TimeSpan TimeToEnergyFull(DateTime utcNow)

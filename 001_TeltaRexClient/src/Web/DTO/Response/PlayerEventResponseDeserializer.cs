@@ -46,8 +46,7 @@ namespace TeltaRex.Client.Web.DTO.Response
         where T : PlayerEventResponseData
         {
             PlayerEventResultWrapper wrapper = JsonConvert.DeserializeObject<PlayerEventResultWrapper>(playerEventResultString);
-            T payload = JsonConvert.DeserializeObject<T>(wrapper.eventResult.eventResponseData.ToString());
-            return payload;
+            return JsonConvert.DeserializeObject<T>(wrapper.eventResult.eventResponseData.ToString());
         }
     }
 }

@@ -901,9 +901,9 @@ namespace landetor.GameLogic.Board.Unit
 		{
 			this.buffWorker.Clear();
 
-			// The turn flag is cleared here only on side 0. PostStepEndTurn clears it for every
-			// side.
-			if (board.side == 0)
+			// The turn flag is cleared here only on the enemy side. PostStepEndTurn clears it for
+			// every side.
+			if (board.side == Side.Enemy)
 			{
 				attackedThisTurn = false;
 			}

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CenterSpace.Free;
 using landetor.Game;
 using landetor.Game.Behavior;
 using landetor.Game.Skills.Logic;
@@ -144,7 +143,7 @@ namespace landetor.GameLogic.UnitBehavior.Behaviors
             
             if (availableOffsets.Count > 0)
             {
-                var random = (MersenneTwister) parentUnit.GetGameRandom();
+                var random = parentUnit.GetGameRandom();
                 // Next() is not negative, so the modulo yields a valid index.
                 point = availableOffsets[random.Next() % availableOffsets.Count];
                 return true;

@@ -193,21 +193,21 @@ namespace landetor.GameLogic.UnitBehavior.Behaviors
         private void ShowAttack1Text()
         {
             Vector3 posOnScreen = coordinateConverter.GameToWorld(CoordinateConverter.BoardToGame(parentUnit.slot.position, parentUnit.board.side));
-            GameObject temp = (GameObject)GameObject.Instantiate(definition.attack1Text, posOnScreen, Quaternion.Euler(new Vector3(0, 0, 0)));
+            GameObject temp = GameObject.Instantiate(definition.attack1Text, posOnScreen, Quaternion.Euler(new Vector3(0, 0, 0)));
             Object.Destroy(temp, 5f);
         }
 
         private void ShowAttack2Text()
         {
             Vector3 posOnScreen = coordinateConverter.GameToWorld(CoordinateConverter.BoardToGame(parentUnit.slot.position, parentUnit.board.side));
-            GameObject temp = (GameObject)GameObject.Instantiate(definition.attack2Text, posOnScreen, Quaternion.Euler(new Vector3(0, 0, 0)));
+            GameObject temp = GameObject.Instantiate(definition.attack2Text, posOnScreen, Quaternion.Euler(new Vector3(0, 0, 0)));
             Object.Destroy(temp, 5f);
         }
 
         private void ShowAttack3Text()
         {
             Vector3 posOnScreen = coordinateConverter.GameToWorld(CoordinateConverter.BoardToGame(parentUnit.slot.position, parentUnit.board.side));
-            GameObject temp = (GameObject)GameObject.Instantiate(definition.attack3Text, posOnScreen, Quaternion.Euler(new Vector3(0, 0, 0)));
+            GameObject temp = GameObject.Instantiate(definition.attack3Text, posOnScreen, Quaternion.Euler(new Vector3(0, 0, 0)));
             Object.Destroy(temp, 5f);
         }
 

@@ -1,5 +1,4 @@
 namespace landetor.Game.Skills.Buffs.Buffs {
-    using CenterSpace.Free;
 
     using landetor.GameLogic.Attacks;
     using landetor.GameLogic.Board.Unit;
@@ -51,7 +50,7 @@ namespace landetor.Game.Skills.Buffs.Buffs {
                 }
                                 
                 // Uses the unit's game random so rolls follow the shared seeded sequence.
-                if (((MersenneTwister)target.GetGameRandom()).NextFloat() <= critChance)
+                if (target.GetGameRandom().NextFloat() <= critChance)
                 {
                     // A crit doubles the hit, e.g. 40 damage becomes 80 with critDamage 40.
                     properties.critDamage = properties.damage;
