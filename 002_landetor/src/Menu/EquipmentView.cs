@@ -22,18 +22,18 @@ namespace landetor.Menu {
 		private MenuSetup menuSetup;
 
 		public delegate void OnSelect(Item item, EquipmentIcon equipmentIcon);
-		public delegate void OnSelect2(Item item, EquipmentIcon equipmentIcon);
+		public delegate void OnSelectEquipped(Item item, EquipmentIcon equipmentIcon);
 
 		private OnSelect onSelect;
-		private OnSelect2 onSelect2;
+		private OnSelectEquipped onSelectEquipped;
 
-		public void Init(UserProgression userProgression, ItemDatabase itemDatabase, Settings settings, MenuSetup menuSetup, OnSelect onSelect, OnSelect2 onSelect2) {
+		public void Init(UserProgression userProgression, ItemDatabase itemDatabase, Settings settings, MenuSetup menuSetup, OnSelect onSelect, OnSelectEquipped onSelectEquipped) {
 			this.menuSetup = menuSetup;
 			this.settings = settings;
 			this.itemDatabase = itemDatabase;
 			this.userProgression = userProgression;
 			this.onSelect = onSelect;
-			this.onSelect2 = onSelect2;
+			this.onSelectEquipped = onSelectEquipped;
 		}
 
 		public void PopulateEquipment() {
@@ -86,10 +86,10 @@ namespace landetor.Menu {
 				equipmentHolder.Set(equipmentIcon.canAdd, equippedItem);
 				
 				if (equipedItem != null) {
-					// Filled slots open the equipped item through onSelect2 via the icon's own
+					// Filled slots open the equipped item through onSelectEquipped via the icon's own
 					// button.
 					equipmentItemIcon.AddButtonListener(() => {
-						onSelect2(equipedItem, equipmentIcon);
+						onSelectEquipped(equipedItem, equipmentIcon);
 					});
 				}
 				else {

@@ -75,7 +75,7 @@ namespace landetor.Menu
 			this.menuSetup = menuSetup;
 			this.soundManager = soundManager;
 			this.soundSetup = soundSetup;
-			equipmentView.Init(userProgression, itemDatabase, settings, menuSetup, OnSelectEquipment, OnSelectEquipment2);
+			equipmentView.Init(userProgression, itemDatabase, settings, menuSetup, OnSelectEquipment, OnSelectEquippedItem);
 			gameObject.SetActive(false);
 
 			selectEquipmentView = RenderUtil.InstantiatePrefab(menuSetup.selectItemView, transform);
@@ -229,7 +229,7 @@ namespace landetor.Menu
 			PopulateHeroAbilities();
 		}
 
-		void OnSelectEquipment2(Item selectedItem, EquipmentView.EquipmentIcon equipmentIcon)
+		void OnSelectEquippedItem(Item selectedItem, EquipmentView.EquipmentIcon equipmentIcon)
 		{
 			ItemCard.OnItemAction equip = null;
 			// Equip is offered only when the slot accepts an item; unequip only in cheat mode. A

@@ -1375,7 +1375,7 @@ namespace landetor.Menu
                 userProgression.questProgression.ClaimQuest(claimableQuest, false, null, true);
             }
 
-            List<Quest> activeQuests = userProgression.questProgression.GetActiveQuests2();
+            List<Quest> activeQuests = userProgression.questProgression.GetActiveQuestsInBuffer();
             for (int i = 0; i < activeQuests.Count; i++)
             {
                 Quest activeQuest = activeQuests[i];

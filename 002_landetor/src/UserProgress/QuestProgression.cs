@@ -31,10 +31,10 @@ namespace landetor.UserProgress {
 		private readonly Settings settings;
 		private readonly UserProgression userProgression;
 		/// <summary>
-		/// Reused buffer for GetActiveQuests2, so the returned list is overwritten by the next call
+		/// Reused buffer for GetActiveQuestsInBuffer, so the returned list is overwritten by the next call
 		/// and must not be held onto.
 		/// </summary>
-		private readonly List<Quest> activeQuests2 = new List<Quest>();
+		private readonly List<Quest> activeQuestsBuffer = new List<Quest>();
 		/// <summary>
 		/// Set while a claim request is outstanding and cleared when the online response arrives or
 		/// right after a local claim.
@@ -106,10 +106,10 @@ namespace landetor.UserProgress {
 		/// Same as GetActiveQuests but fills the shared buffer instead of allocating a new list
 		/// each call.
 		/// </summary>
-		public List<Quest> GetActiveQuests2() {
-			activeQuests2.Clear();
-			UpdateActiveQuests(activeQuests2);
-			return activeQuests2;
+		public List<Quest> GetActiveQuestsInBuffer() {
+			activeQuestsBuffer.Clear();
+			UpdateActiveQuests(activeQuestsBuffer);
+			return activeQuestsBuffer;
 		}
 
 		public List<Quest> GetActiveQuests() {
@@ -181,7 +181,7 @@ namespace landetor.UserProgress {
 		/// </summary>
 		public List<Quest> GetCompletableQuestsWithNoEndLocationSet() {
 			List<Quest> quests = new List<Quest>();
-			var activeQuests = GetActiveQuests2();
+			var activeQuests = GetActiveQuestsInBuffer();
 			for (int i = 0; i<activeQuests.Count;i++) {
 				var quest = activeQuests[i];
 				if (IsQuestStartedAndObjectivesCompleted(quest)) {

@@ -13,7 +13,7 @@ namespace landetor.Game.Behavior {
   [Serializable]
   public class MoveBehaviorDefinition : UnitBehaviorDefinition {
     /// <summary>
-    /// Each entry is a keypad digit, as read by MoveBehavior.IntToPoint2; an empty list falls back
+    /// Each entry is a keypad digit, as read by MoveBehavior.KeypadDigitToOffset; an empty list falls back
     /// to the unit's instance ints.
     /// </summary>
     [Exposed]

@@ -34,8 +34,8 @@ namespace landetor.Game.Events
         /// <summary>
         /// The arguments are duration then shake strength, matching ShakeCamera.
         /// </summary>
-        public event OnRequestCameraShake onRequestCameraShake = (float f1, float f2) => { };
-        public delegate void OnRequestCameraShake(float f1, float f2);
+        public event OnRequestCameraShake onRequestCameraShake = (float duration, float shakeStrength) => { };
+        public delegate void OnRequestCameraShake(float duration, float shakeStrength);
 
         public event OnBoardStable onStable = (Board board) => { };
         public void BoardStable(Board board)
@@ -85,11 +85,11 @@ namespace landetor.Game.Events
 
         public delegate void OnBaselineItemDropped(ItemAmount itemAmount, Side side, int column);
 
-        public delegate void SideTurnFunction2(Side side, int turn, int value);
+        public delegate void SideTurnValueFunction(Side side, int turn, int value);
         /// <summary>
         /// The third value is the number of moves to use this turn.
         /// </summary>
-        public event SideTurnFunction2 onStartTurn = (Side side, int turn, int value) => { };
+        public event SideTurnValueFunction onStartTurn = (Side side, int turn, int value) => { };
         public void StartTurn(Side side, int turn, int movesToUse)
         {
             onStartTurn(side, turn, movesToUse);
@@ -196,7 +196,7 @@ namespace landetor.Game.Events
             onSkillAboutToHit(skill, target, timeTilHit, gameCoords);
         }
 
-        public delegate void OnPlayerReinforce(bool finalAttack, bool intial);
+        public delegate void OnPlayerReinforce(bool finalAttack, bool initial);
         public event OnPlayerReinforce onPlayerReinforce = (finalAttack, initial) => { };
 
         public void PlayerReinforce(bool finalAttack, bool initial)

@@ -22,7 +22,7 @@ namespace landetor.Game.Events
         public delegate void OnBoardsCreated(GameLogic.GameLogic gameLogic, Board board, Board enemyBoard);
         public delegate void OnBaselineItemDropped(ItemAmount itemAmount, GameLogic.Side side, int column);
         public delegate void OnUnitKilled(Unit unit);
-        public delegate void OnRequestCameraShake(float f1, float f2);
+        public delegate void OnRequestCameraShake(float duration, float shakeStrength);
         public delegate void OnItemDropped(ItemAmount itemAmount, Unit fromUnit);
 
         public static event VoidFunction onPlayerMoveDone = () => { };

@@ -151,7 +151,7 @@ namespace landetor.UserProgress.Data
 			bool startTutorial = false;
 			// Only starts while the tutorial quest is active, not yet flagged as started, and
 			// never claimed; missing progress counts as not claimed.
-			if (userProgression.questProgression.GetActiveQuests2().Contains(universe.unlocks.dailyQuestTutorialQuest))
+			if (userProgression.questProgression.GetActiveQuestsInBuffer().Contains(universe.unlocks.dailyQuestTutorialQuest))
 			{
 				var questProgress =  userProgression.questProgression.GetQuestProgress(universe.unlocks.dailyQuestTutorialQuest.id);
 
@@ -200,7 +200,7 @@ namespace landetor.UserProgress.Data
 
 				// Claim time means the quest is active, not yet claimed once, and its objectives
 				// are done.
-				return userProgression.questProgression.GetActiveQuests2().Contains(universe.unlocks.dailyQuestTutorialQuest) &&
+				return userProgression.questProgression.GetActiveQuestsInBuffer().Contains(universe.unlocks.dailyQuestTutorialQuest) &&
 					!DailyQuestTutorialCompleted() &&
 					userProgression.questProgression.IsQuestStartedAndObjectivesCompleted(universe.unlocks.dailyQuestTutorialQuest);
 			}

@@ -70,11 +70,11 @@ namespace landetor.GameLogic.UnitBehavior.Behaviors
             movepattern.Clear();
             foreach (int i in sequence)
             {
-                movepattern.Add(IntToPoint2(i));
+                movepattern.Add(KeypadDigitToOffset(i));
             }
         }
 
-        private Vector2i IntToPoint2(int number)
+        private Vector2i KeypadDigitToOffset(int number)
         {
             // A 2x2 unit steps two cells so it clears its own area.
             int unitSize = parentUnit.unitState.form == UnitForm.Large2x2 ? 2 : 1;

@@ -77,7 +77,7 @@ namespace landetor.GameLogic.UnitBehavior.Behaviors {
     private void ConvertToMoves(List<int> sequence) {
       movepattern.Clear();
       foreach (var move in sequence) {
-        movepattern.Add(IntToPoint2(move));
+        movepattern.Add(KeypadDigitToOffset(move));
       }
     }
 
@@ -91,7 +91,7 @@ namespace landetor.GameLogic.UnitBehavior.Behaviors {
     /// same row, 1 2 3 one row up. A 2x2 unit with moveUnitSize steps twice as far, so 6 gives
     /// (2,0). Unknown numbers, and both 0 and 5, mean staying put.
     /// </summary>
-    private Vector2i IntToPoint2(int number) {
+    private Vector2i KeypadDigitToOffset(int number) {
       int unitSizeInt = parentUnit.unitState.form == UnitForm.Large2x2 && definition.moveUnitSize ? 2 : 1;
       
       switch (number) {
