@@ -96,6 +96,19 @@ namespace Landetor.Tests.Game
             }
         }
 
+        /// <summary>
+        /// After the first win: the third unit slotted and the bonus location shown.
+        /// </summary>
+        private static UserProgression WinTheFirstLocationWithAThirdUnit(Globals globals)
+        {
+            UserProgression progression = globals.userProgression;
+            SummonAndWin(globals, "location_01");
+            progression.unitProgression.Cheat_SummonUnit("unit_green");
+            progression.unitProgression.UpdateLineup(UnitElement.GREEN, "unit_green");
+            progression.ftueProgression.SetFirstBonusLevelTutorialShown();
+            return progression;
+        }
+
         private static bool TheFirstLevelRunsWithTheFirstTwoUnits(Globals globals)
         {
             var units = new[] { globals.universe.playerStartState.GetUnit(0), globals.universe.playerStartState.GetUnit(1) };
@@ -222,12 +235,8 @@ namespace Landetor.Tests.Game
         {
             using (var world = Boot())
             {
-                // After the first win: the third unit slotted, the bonus location shown and the basics repeated.
-                UserProgression progression = world.Globals.userProgression;
-                SummonAndWin(world.Globals, "location_01");
-                progression.unitProgression.Cheat_SummonUnit("unit_green");
-                progression.unitProgression.UpdateLineup(UnitElement.GREEN, "unit_green");
-                progression.ftueProgression.SetFirstBonusLevelTutorialShown();
+                // After the first win with a third unit, the basics repeated.
+                UserProgression progression = WinTheFirstLocationWithAThirdUnit(world.Globals);
                 progression.ftueProgression.SetFtueProgressFlag(FtueProgressionData.Flags.RepeatBasicSkillsPlayed);
                 Restart(world, "World");
                 MenuSystems menus = world.Globals.menuSystems;
@@ -252,11 +261,7 @@ namespace Landetor.Tests.Game
         {
             using (var world = Boot())
             {
-                UserProgression progression = world.Globals.userProgression;
-                SummonAndWin(world.Globals, "location_01");
-                progression.unitProgression.Cheat_SummonUnit("unit_green");
-                progression.unitProgression.UpdateLineup(UnitElement.GREEN, "unit_green");
-                progression.ftueProgression.SetFirstBonusLevelTutorialShown();
+                UserProgression progression = WinTheFirstLocationWithAThirdUnit(world.Globals);
                 progression.ftueProgression.SetDailyQuestTutorialStarted();
                 progression.userProgressionData.energyStatus.SetEnergy(TeltaRex.Core.TimeManager.CurrentClientTimeUtc(), 0);
                 progression.userProgressionData.Save();
