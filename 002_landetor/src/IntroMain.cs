@@ -285,8 +285,13 @@ namespace landetor {
             List<UnitType> playerUnits = userProgression.unitProgression.GetUnitLineup(location.GetExperimentLevel().playerUnitColors);
 
             // Global ApplicationModel state for the next scene is set only in the callback. This
-            // object and the hero are switched off right away, without waiting for it.
+            // object and the hero are switched off right away, without waiting for it. On a failed
+            // start the player goes to the world instead, as Loader.LoadFirstLevel does.
             userProgression.locationProgression.StartLocation(location, playerUnits, Difficulty.Easy, delegate(StartLocationResponse startLocationResponse, GameEventFailure failure) {
+                if (failure != null) {
+                    Loader.LoadWorld();
+                    return;
+                }
                 ApplicationModel.dungeonLocation = null;
                 ApplicationModel.location = location;
                 ApplicationModel.difficulty = Difficulty.Easy;

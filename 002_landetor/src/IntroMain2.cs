@@ -451,9 +451,15 @@ namespace landetor
             Location location = universe.standardLocations.firstLocation;
             List<UnitType> playerUnits = userProgression.unitProgression.GetUnitLineup(location.GetExperimentLevel().playerUnitColors);
             // The first level is always started on Easy with the lineup built for its unit
-            // colours. The callback reads startLocationResponse without checking failure.
+            // colours. On a failed start the player goes to the world instead, as
+            // Loader.LoadFirstLevel does.
             userProgression.locationProgression.StartLocation(location, playerUnits, Difficulty.Easy, delegate(StartLocationResponse startLocationResponse, GameEventFailure failure)
             {
+                if (failure != null)
+                {
+                    Loader.LoadWorld();
+                    return;
+                }
                 ApplicationModel.dungeonLocation = null;
                 ApplicationModel.location = location;
                 ApplicationModel.difficulty = Difficulty.Easy;

@@ -174,6 +174,22 @@ namespace Landetor.Tests.Game
         }
 
         [Fact]
+        public void WhenTheServerRefusesTheFirstLevelTheIntroGoesToTheWorld()
+        {
+            using (var server = new TestServer("--RefuseGameEvents", "START_LOCATION"))
+            using (var world = Boot(world: new GameWorld(server.Url)))
+            {
+                world.Globals.settings.SetExperimentOverride(ExperimentId.Intro, 0);
+                Restart(world);
+                // A build that plays every level online asks the server for the first one too.
+                world.Globals.buildSettings.onlineOnly = true;
+
+                Assert.True(TapUntil(world.Globals.menuSystems, () => EngineHost.ActiveSceneName == "World", 120));
+                NoExceptionLogged();
+            }
+        }
+
+        [Fact]
         public void TheFirstWinGivesTheThirdUnitWhichTheChestOpeningSummons()
         {
             using (var world = Boot())
