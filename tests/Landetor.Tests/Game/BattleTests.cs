@@ -204,6 +204,9 @@ namespace Landetor.Tests.Game
             {
                 GameEndData end = PlayToTheEnd(MainOf());
                 ReplayData record = Field<ReplayData>(MainOf(), "replayData");
+                // The player puts on a helmet after the battle; the recording keeps the hero as it went in.
+                world.Globals.userProgression.userProgressionData.AddItem("equip_helmet", 1);
+                Assert.True(world.Globals.userProgression.heroProgression.ApplyEquipment(world.Globals.itemDatabase.GetItem("equip_helmet")));
                 // The developer puts the recording where the validator reads it; the player has won the location since.
                 SaveLoad.SaveJson("Replays/playback.json", record);
                 world.Globals.userProgression.locationProgression.Cheat_SetLocationStartedAndCompleted(world.Globals.universe.GetLocation("location_01"), Difficulty.Easy);

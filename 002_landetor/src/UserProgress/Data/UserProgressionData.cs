@@ -330,14 +330,14 @@ namespace landetor.UserProgress.Data
             }
 
             /// <summary>
-            /// The equipment dictionary is shared, not copied, so editing equipment on the clone
-            /// also changes the original.
+            /// The equipment dictionary is copied, so editing equipment on the clone or the
+            /// original leaves the other as it was.
             /// </summary>
             public HeroProgressionData Clone()
             {
                 return new HeroProgressionData
                        {
-                           equipment     = equipment,
+                           equipment     = new Dictionary<EquipmentSlot, string>(equipment, comparer),
                            crusadeTier   = crusadeTier,
                            rating        = rating,
                            xp            = xp,
