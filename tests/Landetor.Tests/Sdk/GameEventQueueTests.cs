@@ -3,6 +3,7 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using TeltaRex.Client.API;
 using TeltaRex.Client.Session;
+using UnityEngine;
 using Xunit;
 
 namespace Landetor.Tests.Sdk
@@ -32,6 +33,28 @@ namespace Landetor.Tests.Sdk
 
                 Assert.Equal(1, restarted.GetGameEventQueueSize());
                 Assert.Equal(queueNumber + 1, restarted.SendGameEvent(SdkWorld.NewGameEvent("CLAIM_QUEST"), false));
+            }
+        }
+
+        [Fact]
+        public void AFullQueueSavedBeforeARestartIsSentByTheFirstPassWhenASessionIsOpen()
+        {
+            using (var world = new SdkWorld())
+            {
+                world.SaveUser("user-1");
+                var clientApi = world.CreateClientAPI();
+                for (int i = 0; i < 50; i++)
+                {
+                    clientApi.SendGameEvent(SdkWorld.NewGameEvent("START_QUEST"), false);
+                }
+
+                world.Restart();
+                SessionHandler.SessionId = "session-1";
+                var restarted = world.CreateClientAPI();
+
+                // The closed port refuses the batch: it was sent, and its 50 events wait for the retry.
+                Assert.True(EngineHost.RunUntil(() => restarted.GetSyncStatus() == SyncStatus.Error, 600, 5));
+                Assert.Equal(50, restarted.GetGameEventQueueSize());
             }
         }
 

@@ -143,12 +143,11 @@ namespace TeltaRex.Client.Managers.GameEvent
             currentQueueLappNummer = Convert.ToInt64(SaveLoad.LoadOrGetDefaultString(currentQueueLappNummerFilename, "0"));
 
             LoadGameEventQueue();
-            // The queue must be loaded before the coroutine starts, because the loop reads it on
-            // every tick.
-            coroutineStarter.StartChildCoroutine(ProcessQueue());
-
             retryTracker = new RetryTracker(coroutineStarter);
             gameEventBatchCallbackDispatcher = new GameEventBatchCallbackDispatcher();
+            // The queue and the retry tracker must exist before the coroutine starts, because the
+            // loop reads them on every tick, the first one included.
+            coroutineStarter.StartChildCoroutine(ProcessQueue());
         }
 
         private void RegisterEvents()
