@@ -313,15 +313,15 @@ namespace landetor
 
         public void FixedUpdate()
         {
-            // Runs in FixedUpdate but adds unscaled frame time, so the total tracks real time
-            // whatever the time scale is.
-            PGTime.unscaledTimeSinceStartup += Time.unscaledDeltaTime;
             gameServices.FixedUpdate();
             menuSystems.FixedUpdate();
         }
 
         public void Update()
         {
+            // Adds the unscaled frame time once a frame, so the total tracks real time whatever
+            // the time scale is.
+            PGTime.unscaledTimeSinceStartup += Time.unscaledDeltaTime;
             globalInput.Update();
             localNotificationManager.Update();
             SPInput.Update();

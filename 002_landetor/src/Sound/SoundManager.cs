@@ -526,13 +526,13 @@ public class SoundManager : MonoBehaviour
             {
                 soundEffect.transform.position = transform.position;
             }
+        }
 
-            if (!audioSource.loop)
-            {
-                // Kept for clip length plus delay plus a 0.5 s margin; with no clip the object is
-                // destroyed immediately.
-                Destroy(soundEffect, audioSource.clip ? audioSource.clip.length + delay + 0.5f : 0);
-            }
+        if (!audioSource.loop)
+        {
+            // Kept for clip length plus delay plus a 0.5 s margin, whether or not it follows its
+            // parent; with no clip the object is destroyed immediately.
+            Destroy(soundEffect, audioSource.clip ? audioSource.clip.length + delay + 0.5f : 0);
         }
 
         return soundEffect;
