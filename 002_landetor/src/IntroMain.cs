@@ -217,8 +217,15 @@ namespace landetor {
 
             UnitType firstUnit = universe.playerStartState.GetUnit(0);
             UnitType secondUnit = universe.playerStartState.GetUnit(1);
-            userProgression.itemProgression.Cheat_AddItem(Globals.Get().itemDatabase.GetSummoningStone(firstUnit).GetExperimentItem(), 10);
-            userProgression.itemProgression.Cheat_AddItem(Globals.Get().itemDatabase.GetSummoningStone(secondUnit).GetExperimentItem(), 10);
+            // Only the stones still missing for a unit not summoned yet are added, so an intro
+            // played again after a summon does not give them twice.
+            foreach(UnitType unit in new[] { firstUnit, secondUnit }) {
+                var summoningStone = Globals.Get().itemDatabase.GetSummoningStone(unit).GetExperimentItem();
+                int missing = 10 - userProgression.itemProgression.GetAmountOf(summoningStone);
+                if(!userProgression.unitProgression.HasUnlockedUnit(unit) && missing > 0) {
+                    userProgression.itemProgression.Cheat_AddItem(summoningStone, missing);
+                }
+            }
             bool summonedFirstUnit = userProgression.ftueProgression.SummonedFirstUnit();
             bool summonedSecondUnit = userProgression.ftueProgression.SummonedSecondUnit();
 
@@ -284,11 +291,12 @@ namespace landetor {
             // The lineup is read after the summons, so it holds the units just added.
             List<UnitType> playerUnits = userProgression.unitProgression.GetUnitLineup(location.GetExperimentLevel().playerUnitColors);
 
-            // Global ApplicationModel state for the next scene is set only in the callback. This
+            // Global ApplicationModel state for the level is set only in the callback, and the
+            // level is switched on there, so an online start waits for the server's round. This
             // object and the hero are switched off right away, without waiting for it. On a failed
             // start the player goes to the world instead, as Loader.LoadFirstLevel does.
             userProgression.locationProgression.StartLocation(location, playerUnits, Difficulty.Easy, delegate(StartLocationResponse startLocationResponse, GameEventFailure failure) {
-                if (failure != null) {
+                if(failure != null) {
                     Loader.LoadWorld();
                     return;
                 }
@@ -300,10 +308,10 @@ namespace landetor {
                 ApplicationModel.gameplaySeed = startLocationResponse.startGameSeeds.gameplaySeed;
                 ApplicationModel.unitLootSeed = startLocationResponse.startGameSeeds.unitLootSeed;
                 ApplicationModel.bounty = null;
+                main.gameObject.SetActive(true);
             }, false);
 
             embla.gameObject.SetActive(false);
-            main.gameObject.SetActive(true);
             enemyBaseline.SetActive(false);
             gameObject.SetActive(false);
         }

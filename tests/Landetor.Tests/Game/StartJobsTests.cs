@@ -173,18 +173,53 @@ namespace Landetor.Tests.Game
             }
         }
 
-        [Fact]
-        public void WhenTheServerRefusesTheFirstLevelTheIntroGoesToTheWorld()
+        // A build that plays every level online asks the server for the intro's level too: the level waits for the
+        // server's round, and a refused start goes to the world.
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void InAnOnlineBuildTheIntroStartsTheFirstLevelWithTheServersRoundOrGoesToTheWorld(bool refused)
         {
-            using (var server = new TestServer("--RefuseGameEvents", "START_LOCATION"))
+            using (var server = refused ? new TestServer("--RefuseGameEvents", "START_LOCATION") : new TestServer())
             using (var world = Boot(world: new GameWorld(server.Url)))
             {
                 world.Globals.settings.SetExperimentOverride(ExperimentId.Intro, 0);
                 Restart(world);
-                // A build that plays every level online asks the server for the first one too.
                 world.Globals.buildSettings.onlineOnly = true;
+                Main main = GameObject.Find("IntroMain").GetComponent<IntroMain>().main;
 
-                Assert.True(TapUntil(world.Globals.menuSystems, () => EngineHost.ActiveSceneName == "World", 120));
+                if (refused)
+                {
+                    Assert.True(TapUntil(world.Globals.menuSystems, () => EngineHost.ActiveSceneName == "World", 120));
+                }
+                else
+                {
+                    Assert.True(TapUntil(world.Globals.menuSystems, () => main.GetGame() != null, 120));
+                    Assert.False(string.IsNullOrEmpty(main.GetGame().gameRoundValues.gameRoundId));
+                }
+                NoExceptionLogged();
+            }
+        }
+
+        [Fact]
+        public void Intro1PlayedAgainAfterTheFirstSummonGivesNoStonesTwice()
+        {
+            using (var world = Boot())
+            {
+                world.Globals.settings.SetExperimentOverride(ExperimentId.Intro, 0);
+                Restart(world);
+                Assert.True(TapUntil(world.Globals.menuSystems, () => world.Globals.userProgression.ftueProgression.SummonedFirstUnit(), 60));
+
+                // The app is closed before the second summon: the next start plays the intro again.
+                Restart(world);
+                Assert.Equal("Intro_01", EngineHost.ActiveSceneName);
+                Globals globals = world.Globals;
+                Assert.True(TapUntil(globals.menuSystems, () => TheFirstLevelRunsWithTheFirstTwoUnits(globals), 60));
+                for (int i = 0; i < 2; i++)
+                {
+                    Item stone = globals.itemDatabase.GetSummoningStone(globals.universe.playerStartState.GetUnit(i)).GetExperimentItem();
+                    Assert.Equal(0, globals.userProgression.itemProgression.GetAmountOf(stone));
+                }
                 NoExceptionLogged();
             }
         }
