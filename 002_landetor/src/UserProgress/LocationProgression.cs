@@ -650,8 +650,12 @@ namespace landetor.UserProgress
 					
 					if (DelegateHelper.IsValidCallback(startLocationCompletedCallback))
 					{
-						// The location is only marked as started when a valid callback exists.
-						userProgressionData.StartLocation(location.id, serverNow, isTrainingLevel, levelVersion, save: false);
+						// The location is only marked as started when a valid callback exists and
+						// the server accepted the start.
+						if (failure == null)
+						{
+							userProgressionData.StartLocation(location.id, serverNow, isTrainingLevel, levelVersion, save: false);
+						}
 						startLocationCompletedCallback(startLocationResponse, failure);
 					}
 					if (!ignoreSave)

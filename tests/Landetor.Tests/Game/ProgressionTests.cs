@@ -238,6 +238,8 @@ namespace Landetor.Tests.Game
                 Assert.Equal(energy, Energy());
                 Assert.Equal("World", EngineHost.ActiveSceneName);
                 Assert.True(preGameMenu.IsOpen());
+                // The refused start is not kept as a start.
+                Assert.False(Player.locationProgression.IsLocationStartedBefore(Location("location_02")));
                 NoExceptionLogged();
             }
         }
