@@ -51,6 +51,17 @@ namespace Landetor.Tests.Game
             Listen();
         }
 
+        /// <summary>
+        /// A new player whose intro experiment is set to the story intro, started again into it.
+        /// </summary>
+        private GameWorld BootIntro1(GameWorld world = null)
+        {
+            world = Boot(world: world);
+            world.Globals.settings.SetExperimentOverride(ExperimentId.Intro, 0);
+            Restart(world);
+            return world;
+        }
+
         private static JObject SavedSettings(GameWorld world)
         {
             return JObject.Parse(File.ReadAllText(world.PersistentFile("settings.json")));
@@ -154,10 +165,8 @@ namespace Landetor.Tests.Game
         [Fact]
         public void Intro1ShowsTheStoryThenTheFirstTwoSummonsAndStartsTheFirstLevel()
         {
-            using (var world = Boot())
+            using (var world = BootIntro1())
             {
-                world.Globals.settings.SetExperimentOverride(ExperimentId.Intro, 0);
-                Restart(world);
                 Assert.Equal("Intro_01", EngineHost.ActiveSceneName);
                 Globals globals = world.Globals;
                 Main main = GameObject.Find("IntroMain").GetComponent<IntroMain>().main;
@@ -181,10 +190,8 @@ namespace Landetor.Tests.Game
         public void InAnOnlineBuildTheIntroStartsTheFirstLevelWithTheServersRoundOrGoesToTheWorld(bool refused)
         {
             using (var server = refused ? new TestServer("--RefuseGameEvents", "START_LOCATION") : new TestServer())
-            using (var world = Boot(world: new GameWorld(server.Url)))
+            using (var world = BootIntro1(new GameWorld(server.Url)))
             {
-                world.Globals.settings.SetExperimentOverride(ExperimentId.Intro, 0);
-                Restart(world);
                 world.Globals.buildSettings.onlineOnly = true;
                 Main main = GameObject.Find("IntroMain").GetComponent<IntroMain>().main;
 
@@ -204,10 +211,8 @@ namespace Landetor.Tests.Game
         [Fact]
         public void Intro1PlayedAgainAfterTheFirstSummonGivesNoStonesTwice()
         {
-            using (var world = Boot())
+            using (var world = BootIntro1())
             {
-                world.Globals.settings.SetExperimentOverride(ExperimentId.Intro, 0);
-                Restart(world);
                 Assert.True(TapUntil(world.Globals.menuSystems, () => world.Globals.userProgression.ftueProgression.SummonedFirstUnit(), 60));
 
                 // The app is closed before the second summon: the next start plays the intro again.
